@@ -1,0 +1,9 @@
+namespace Lorvaren
+{
+	/// <summary>
+  	/// オートトレースレールの距離メータ
+	/// </summary>
+	public class StraightLabel
+	{
+	}
+}

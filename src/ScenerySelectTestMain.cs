@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Adds nothing; it behaves exactly like ScenerySelectMain.
+/// </summary>
+public class ScenerySelectTestMain : ScenerySelectMain
+{
+}
