@@ -92,7 +92,7 @@ public class CourseList : MonoBehaviour {
         StaticObj.SceneLoadDone();
         // After a copy refresh the welcome flow is replayed: InitialBoot is reset and the welcome
         // scene loads on top of this one.
-        if (StaticObj.isCopyRefresh)
+        if (StaticObj.IS_INITIAL_BOOT)
         {
             PlayerPrefs.SetInt("InitialBoot", 0);
 
@@ -246,7 +246,7 @@ public class CourseList : MonoBehaviour {
 			metaDataList.Sort (delegate(MetaData m1, MetaData m2) {
 				// Comparisons are written out instead of returning the difference, because the
 				// long tick difference cannot be narrowed to int safely.
-				long sub = m1.modifiedTicks - m2.modifiedTicks;
+				long sub = m1.m_stampTime - m2.m_stampTime;
 				if (sub == 0) {
 					return 0;
 				} else if (sub > 0) {
@@ -259,7 +259,7 @@ public class CourseList : MonoBehaviour {
 			break;
 		case SORT_TYPE.OLDEST:
 			metaDataList.Sort (delegate(MetaData m1, MetaData m2) {
-				long sub = m1.modifiedTicks - m2.modifiedTicks;
+				long sub = m1.m_stampTime - m2.m_stampTime;
 				if (sub == 0) {
 					return 0;
 				} else if (sub > 0) {
@@ -271,9 +271,9 @@ public class CourseList : MonoBehaviour {
 			break;
 		case SORT_TYPE.LONGEST:
 			metaDataList.Sort (delegate(MetaData m1, MetaData m2) {
-				// vs is compared as a double, so lengths that differ only by a fraction still
+				// m_courseLength is compared as a double, so lengths that differ only by a fraction still
 				// order correctly.
-				double sub = m1.vs - m2.vs; 
+				double sub = m1.m_courseLength - m2.m_courseLength; 
 				if (sub == 0) {
 					return 0;
 				} else if (sub > 0) {
@@ -285,7 +285,7 @@ public class CourseList : MonoBehaviour {
 			break;
 		case SORT_TYPE.SHORTEST:
 			metaDataList.Sort (delegate(MetaData m1, MetaData m2) {
-				double sub = m1.vs - m2.vs; 
+				double sub = m1.m_courseLength - m2.m_courseLength; 
 				if (sub == 0) {
 					return 0;
 				} else if (sub > 0) {
@@ -310,8 +310,8 @@ public class CourseList : MonoBehaviour {
 			// The index is the position after sorting, not in the save list.
 			courseListItem.SetData (i, metaDataList [i]);
 			courseListItem.SetInfo (m_sortType == SORT_TYPE.LONGEST || m_sortType == SORT_TYPE.SHORTEST);
-			// Compared by vq, the same key used for thumbnail paths and save-manager calls.
-			if (metaDataList[i].vq == uploadedName) {
+			// Compared by UniqueId, the same key used for thumbnail paths and save-manager calls.
+			if (metaDataList[i].UniqueId == uploadedName) {
 				courseListItem.SetUploaded();
 			}
 
@@ -511,7 +511,7 @@ public class CourseList : MonoBehaviour {
 			try {
 				// Placeholder values that Load is expected to replace from the file.
 				MetaData metaData = new MetaData (string.Empty, -1);
-                filestream = new FileStream(s.m_filePath, FileMode.Open, FileAccess.Read);
+                filestream = new FileStream(s.metaPath, FileMode.Open, FileAccess.Read);
 				metaData.Load (ref filestream);
 				filestream.Close ();
 				

@@ -47,10 +47,10 @@ public class CourseListItem : MonoBehaviour {
 		UILabel fileName = transform.Find ("FileName").GetComponent<UILabel> ();
 		UILabel theme = transform.Find ("Theme").GetComponent<UILabel> ();
 
-		fileName.text = data.vu;
+		fileName.text = data.m_courseName;
 		
 		// Only scenery ids 1, 2, 3 and 5 have names; other values leave the prefab's text.
-		switch (data.vr) {
+		switch (data.SceneryIndex) {
 		case 1 :
 			theme.text = StaticText.SCENERY_1;
 			break;
@@ -68,7 +68,7 @@ public class CourseListItem : MonoBehaviour {
 		}
 
 		UITexture thumb = transform.FindChild ("Upper/Thumbnail").GetComponent<UITexture> ();
-		string thumbPath = Application.persistentDataPath + "/" + data.vq + EditMain.EXTENSION_THUMB;
+		string thumbPath = Application.persistentDataPath + "/" + data.UniqueId + EditMain.EXTENSION_THUMB;
 
 		if (!File.Exists (thumbPath)) {
 			thumb.gameObject.SetActive(false);
@@ -109,15 +109,15 @@ public class CourseListItem : MonoBehaviour {
 		UILabel info = transform.Find ("Upper/Info").GetComponent<UILabel>();
 		if (isDistance) {
 			if(UnitManager.isMiles()) {
-                info.text = UnitManager.getKMeterMiles(m_data.vs);
+                info.text = UnitManager.getKMeterMiles(m_data.m_courseLength);
 			} else {
-                info.text = UnitManager.getMeterIntFt(m_data.vs);
+                info.text = UnitManager.getMeterIntFt(m_data.m_courseLength);
 			}
 		} else {
 			string dateFormat = Localization.Get("FORMAT_DATE");
 			// FORMAT_DATE is a localized pattern with placeholders {0}-{2} for year, month and
 			// day, so the date order follows the language.
-			info.text = m_data.modifiedDate.ToString (string.Format (dateFormat, "yyyy", "MM", "dd") + " HH:mm:ss");
+			info.text = m_data.m_time.ToString (string.Format (dateFormat, "yyyy", "MM", "dd") + " HH:mm:ss");
 		}
 	}
 
@@ -185,7 +185,7 @@ public class CourseListItem : MonoBehaviour {
 	}
 
 	public bool Rename (string newName) {
-		return StaticObj.m_saveDataManager.Rename (m_data.vq, newName);
+		return StaticObj.m_saveDataManager.Rename (m_data.UniqueId, newName);
 	}
 
 	public void Edit() {
@@ -196,8 +196,8 @@ public class CourseListItem : MonoBehaviour {
 
 		StaticObj.m_loadingManager.Open ();
 
-        StaticObj.m_saveDataManager.Select(m_data.vq);
-        StaticObj.m_saveDataManager.isLoad = true;
+        StaticObj.m_saveDataManager.Select(m_data.UniqueId);
+        StaticObj.m_saveDataManager.m_modePublish = true;
 		LoadScenery loadScenery = new LoadScenery();
 		
 		bool isPC = Application.platform == RuntimePlatform.OSXEditor
@@ -206,18 +206,18 @@ public class CourseListItem : MonoBehaviour {
 			|| Application.platform == RuntimePlatform.WindowsPlayer;
 
 		loadScenery.Init (isPC, false);
-		loadScenery.Load (m_data.vr);
+		loadScenery.Load (m_data.SceneryIndex);
 		
 		StaticObj.SceneLoadStart(SceneType.TRACK_EDITOR);
 	}
 
 	public bool Duplicate() {
-        bool result = StaticObj.m_saveDataManager.Duplicate(m_data.vq);
+        bool result = StaticObj.m_saveDataManager.Duplicate(m_data.UniqueId);
         return result;
 	}
 
 	public void Delete() {
-        StaticObj.m_saveDataManager.Delete(m_data.vq);
+        StaticObj.m_saveDataManager.Delete(m_data.UniqueId);
 	}
 
 	public void SetUploaded () {

@@ -22,13 +22,13 @@ public class CourseListPopup : MonoBehaviour {
 		UILabel cornersText = transform.FindChild ("Corners/Value").GetComponent<UILabel> ();
 		UILabel dateText = transform.FindChild ("ModifiedAt/Value").GetComponent<UILabel> ();
 
-		courseNameText.text = data.vq;
+		courseNameText.text = data.UniqueId;
 		// Length is cut to a whole number without conversion to the user's units.
-		courseLengthText.text = ((int) data.vs).ToString();
-		cornersText.text = data.vt.ToString();
-		dateText.text = data.modifiedDate.ToString ("yyyy/MM/dd HH:mm");
+		courseLengthText.text = ((int) data.m_courseLength).ToString();
+		cornersText.text = data.m_courseHeightNum.ToString();
+		dateText.text = data.m_time.ToString ("yyyy/MM/dd HH:mm");
 
-		string thumbPath = Application.persistentDataPath + "/" + data.vq + EditMain.EXTENSION_THUMB;
+		string thumbPath = Application.persistentDataPath + "/" + data.UniqueId + EditMain.EXTENSION_THUMB;
 		if (!File.Exists (thumbPath)) {
 			return;
 		}

@@ -154,9 +154,9 @@ public class Decorate : MonoBehaviour
 		if (obj)
 		{
 			m_buttonZoneMap = obj.GetComponent<UIButton>();
-			// The zoom toggle is disabled while s_isVitState is set, and ButtonToggleZoneMap also
+			// The zoom toggle is disabled while isConvert is set, and ButtonToggleZoneMap also
 			// refuses input in that state.
-			m_buttonZoneMap.isEnabled = !StaticObj.s_isVitState;
+			m_buttonZoneMap.isEnabled = !StaticObj.isConvert;
 		}
 		// 写真切り替えボタン初期化
 		m_buttonPhoto = GameObject.Find("UI Root Decorate/Menu_Left/Photo").GetComponent<UIButton>();
@@ -174,7 +174,7 @@ public class Decorate : MonoBehaviour
 
 	public void UpdateSlide()
 	{
-		if( ! StaticObj.s_isInputInState ) { return; }
+		if( ! StaticObj.mLoadingData ) { return; }
 		if (m_editMain == null) { return; }
 		// A finger on the course strip takes priority, so the move buttons do nothing while a drag
 		// is in progress.
@@ -187,11 +187,11 @@ public class Decorate : MonoBehaviour
 			double dis = Time.deltaTime * MapVector2.MOVE_SPEED;
 
 			// 動いた距離が入力された軌跡の距離より大きかったら制限する
-			if (dis > StaticObj.m_inputPath.Length)
+			if (dis > StaticObj.m_inputPath.CourseTotalLength)
 			{
 				// Capping the step at one path length means a single add or subtract in the loop
 				// branch is enough to bring vpos back into 0..Length.
-				dis = StaticObj.m_inputPath.Length;
+				dis = StaticObj.m_inputPath.CourseTotalLength;
 			}
 			double vpos = m_vpos;
 
@@ -205,17 +205,17 @@ public class Decorate : MonoBehaviour
 
 			vpos = vpos + vposPlus;
 
-			if ( StaticObj.s_isCourseLoop )
+			if ( StaticObj.m_isLoop )
 			{
 				// On a looped course, passing either end wraps around. For example, with Length
 				// 1000 at vpos 5, a left step of 10 gives 995.
 				if (vpos < 0)
 				{
-					vpos += StaticObj.m_inputPath.Length;
+					vpos += StaticObj.m_inputPath.CourseTotalLength;
 				}
-				else if(vpos > StaticObj.m_inputPath.Length)
+				else if(vpos > StaticObj.m_inputPath.CourseTotalLength)
 				{
-					vpos -= StaticObj.m_inputPath.Length;
+					vpos -= StaticObj.m_inputPath.CourseTotalLength;
 				}
 			}
 			else
@@ -225,9 +225,9 @@ public class Decorate : MonoBehaviour
 				{
 					vpos = 0;
 				}
-				else if (vpos > StaticObj.m_inputPath.Length)
+				else if (vpos > StaticObj.m_inputPath.CourseTotalLength)
 				{
-					vpos = StaticObj.m_inputPath.Length;
+					vpos = StaticObj.m_inputPath.CourseTotalLength;
 				}
 			}
 
@@ -256,9 +256,9 @@ public class Decorate : MonoBehaviour
 	// ズーム切替ボタンを押した
 	public void ButtonToggleZoneMap()
 	{
-		if( ! StaticObj.s_isInputInState ) { return; }
+		if( ! StaticObj.mLoadingData ) { return; }
 		if (m_editMain == null) { return; }
-		if (StaticObj.s_isVitState) { return; }
+		if (StaticObj.isConvert) { return; }
 
 		UpdateToggleZoneMap(m_editMain.ButtonToggleZoneMap());
 	}
@@ -280,7 +280,7 @@ public class Decorate : MonoBehaviour
 	// 写真ボタンを押した
 	public void ButtonTogglePhoto()
 	{
-		if( ! StaticObj.s_isInputInState ) { return; }
+		if( ! StaticObj.mLoadingData ) { return; }
 		if (m_editMain == null) { return; }
 
 		if (m_editMain.ButtonTogglePhoto())
@@ -301,7 +301,7 @@ public class Decorate : MonoBehaviour
 
 		// This divides by the path length, so a path of length 0 gives a NaN or infinite ratio and
 		// puts the cursor off the strip.
-		double per = vpos / StaticObj.m_inputPath.Length;
+		double per = vpos / StaticObj.m_inputPath.CourseTotalLength;
 		
 		// This maps the ratio linearly onto the inset strip. With startX -200 and endX 200, a
 		// ratio of 0.25 gives x = -100.
@@ -330,7 +330,7 @@ public class Decorate : MonoBehaviour
 	// コース画像に触れた
 	public void OnPress()
 	{
-		if( ! StaticObj.s_isInputInState ) { return; }
+		if( ! StaticObj.mLoadingData ) { return; }
 		if (m_editMain == null) { return; }
 
 		// This flag stays set until OnRelease, so it blocks button-driven movement in UpdateSlide
@@ -343,7 +343,7 @@ public class Decorate : MonoBehaviour
 		mapPos.SetDevicePos(posX, posY);
 
 		// ポジションの割合を求める
-		double dis = (mapPos.x - m_startX) / (m_endX - m_startX);
+		double dis = (mapPos.RootX - m_startX) / (m_endX - m_startX);
 
 		// A touch more than 3% past the right end is ignored entirely. Touches up to that margin
 		// clamp to 1, and touches past the left end clamp to 0.
@@ -362,13 +362,13 @@ public class Decorate : MonoBehaviour
 				dis = 1;
 			}
 
-			double vpos = dis * StaticObj.m_inputPath.Length;
+			double vpos = dis * StaticObj.m_inputPath.CourseTotalLength;
 
 			// VPOSを設定する
 			SetVpos(vpos);
 
 			// 編集画面に伝える
-			m_editMain.VposSlide(dis * StaticObj.m_inputPath.Length);
+			m_editMain.VposSlide(dis * StaticObj.m_inputPath.CourseTotalLength);
 
 		}
 	}

@@ -5,6 +5,47 @@ using Lorvaren;
 
 public partial class EditMain : MonoBehaviour
 {
+    GameObject mp_mainBgMask;
+    GameObject mp_bgSheBridgeWall;
+    GameObject mp_bgBridgeWall16;
+    GameObject mp_lorvarenLogo;
+    GameObject mp_gridMeter;
+    GameObject mp_gridSelectPos;
+    GameObject mp_gridSegment;
+    GameObject mp_gridDecoArrow;
+    GameObject mp_cursorLine;
+    GameObject mp_cSmallCircle;
+    GameObject mp_cubeGoal;
+    GameObject mp_cubeSlide;
+    GameObject mp_cylinderJump;
+    GameObject mp_slopeSprite_N;
+    GameObject m_splitSprite;
+    GameObject mp_fillRectMask;
+    GameObject mp_fillRectMaskBT;
+    GameObject mp_fillRectMaskUD;
+    GameObject mp_slopeSprite;
+    GameObject mp_waveSprite;
+    GameObject mp_commonBGSheBridge2F;
+    GameObject mp_guideMapSprite;
+    GameObject mp_recExp;
+    bool m_isMapGuide;
+    double l_PrevWidth;
+    GameObject m_addBar;
+    UIWidget m_AddCollisionBox;
+    GameObject m_menuItem;
+    GameObject m_menuPopup;
+    GameObject mp_menuBase;
+    GameObject m_popUpBottom;
+    int m_meun_segment_id;
+    int m_selectSegmentId;
+    float m_messageTimer = -1f;
+    bool m_isCurbEditINSegment;
+    List<double> m_beforeAngle = new List<double>();
+    List<Vector3> m_pntsItemPolyLeft = new List<Vector3>();
+    List<Vector3> m_pntsItemPolyRight = new List<Vector3>();
+    bool m_over2sec;
+    float m_over2secTimer;
+
     private void MoveBG(bool a_reDraw = false)
     {
         // Heightに合わせる
@@ -123,18 +164,18 @@ public partial class EditMain : MonoBehaviour
         }
 
         // HS編集時はここで処理を変える
-        if (m_layoutMode == AdditiveSceneType.HOME_STRAIGHT_CREATE && m_homeCreate != null)
+        if (m_additiveSceneType == AdditiveSceneType.HOME_STRAIGHT_CREATE && HomeCreateScript != null)
         {
             // While a Red or Blue edit is active in home-straight creation, the home-straight
             // sprites are left where they are.
             if (!StaticObj.IsRed && !StaticObj.IsBlue)
             {
-                m_homeCreate.MoveSprite();
+                HomeCreateScript.MoveSprite();
             }
         }
-        else if (m_layoutMode == AdditiveSceneType.HOME_STRAIGHT_SELECT && m_homeSelect != null)
+        else if (m_additiveSceneType == AdditiveSceneType.HOME_STRAIGHT_SELECT && HomeSelectScript != null)
         {
-            m_homeSelect.UpdatePos();
+            HomeSelectScript.UpdatePos();
         }
         else
         {
@@ -152,14 +193,14 @@ public partial class EditMain : MonoBehaviour
             }
         }
 
-        if ((m_layoutMode == AdditiveSceneType.DECORATE) && (m_decorate_layout != null))
+        if ((m_additiveSceneType == AdditiveSceneType.DECORATE) && (m_itemSpriteManager != null))
         {
-            m_decorate_layout.ZoomScroll();
+            m_itemSpriteManager.ZoomScroll();
         }
 
-        if ((m_layoutMode == AdditiveSceneType.LAYOUT) && (m_layout != null))
+        if ((m_additiveSceneType == AdditiveSceneType.LAYOUT) && (m_roadInfoManager != null))
         {
-            m_layout.ZoomScroll();
+            m_roadInfoManager.ZoomScroll();
         }
 
         // ラベル▼
@@ -204,7 +245,7 @@ public partial class EditMain : MonoBehaviour
         }
 
         // メーター表示
-        if (mp_bgLabelmeter)
+        if (m_measureWidget)
         {
             double _TempBG_scalebar_value = l_ScalebarArrow;
             if (_LengthUnit == 1)
@@ -218,16 +259,16 @@ public partial class EditMain : MonoBehaviour
             // allowance scaled by proportion1Px / sprRatioLineV. The result is truncated to a
             // whole pixel.
             _TempBG_scalebar_setW = (int)(MapVector2.GetRootSize(_TempBG_scalebar_setW) + 14 * MapVector2.proportion1Px / MapVector2.sprRatioLineV);
-            int _TempBG_scalebar_setH = mp_bgLabelmeter.height;
-            // The bar is right-aligned to m_LabelScaleBarPos.x and vertically centred on
-            // m_LabelScaleBarPos.y.
-            mp_bgLabelmeter.SetRect(m_LabelScaleBarPos.x - (int)_TempBG_scalebar_setW, m_LabelScaleBarPos.y - (int)_TempBG_scalebar_setH / 2, (int)_TempBG_scalebar_setW, (int)_TempBG_scalebar_setH);
+            int _TempBG_scalebar_setH = m_measureWidget.height;
+            // The bar is right-aligned to m_measureStartPos.x and vertically centred on
+            // m_measureStartPos.y.
+            m_measureWidget.SetRect(m_measureStartPos.x - (int)_TempBG_scalebar_setW, m_measureStartPos.y - (int)_TempBG_scalebar_setH / 2, (int)_TempBG_scalebar_setW, (int)_TempBG_scalebar_setH);
         }
 
         // 蛍光帯を実メーターサイズでセット
-        if (mp_bgLabel)
+        if (m_measureLabel)
         {
-            mp_bgLabel.text = (_LengthUnit == 1) ? UnitManager.convertDecimalTousands(l_ScalebarArrow.ToString()) + " ft" : UnitManager.getMeterIntFt(l_ScalebarArrow);
+            m_measureLabel.text = (_LengthUnit == 1) ? UnitManager.convertDecimalTousands(l_ScalebarArrow.ToString()) + " ft" : UnitManager.getMeterIntFt(l_ScalebarArrow);
         }
 
         // 蛍光帯を実メーターサイズでセット
@@ -238,9 +279,9 @@ public partial class EditMain : MonoBehaviour
     {
         for (int i = 0; i < 4; i++)
         {
-            if (m_WallSprite[i])
+            if (BackGroundHeightMap[i])
             {
-                m_WallSprite[i].SetActive(a_flg);
+                BackGroundHeightMap[i].SetActive(a_flg);
 
                 // Wall sprites are sized against a 4096-pixel base texture. The 200 factor was
                 // found by matching behaviour, not by derivation.
@@ -253,9 +294,9 @@ public partial class EditMain : MonoBehaviour
                 double l_PosWorldX = -2 * MapVector2.basePosXPx / MapVector2.oneMeter;
                 double l_PosWorldY = 2 * MapVector2.basePosYPx / MapVector2.oneMeter;
 
-                m_WallSprite[i].transform.localScale = new Vector3((float)l_Scale, (float)l_Scale, 0.0f);
+                BackGroundHeightMap[i].transform.localScale = new Vector3((float)l_Scale, (float)l_Scale, 0.0f);
                 // The Z value of 10 places the walls behind the layers set at Z 0 in MoveBG.
-                m_WallSprite[i].transform.localPosition = new Vector3((float)l_PosWorldX, (float)l_PosWorldY, 10);
+                BackGroundHeightMap[i].transform.localPosition = new Vector3((float)l_PosWorldX, (float)l_PosWorldY, 10);
             }
         }
 
@@ -282,64 +323,64 @@ public partial class EditMain : MonoBehaviour
     {
         // No markers are shown in these modes. The same home-straight check is repeated after the
         // start and goal have moved.
-        if (m_layoutMode == AdditiveSceneType.EMPTY)
+        if (m_additiveSceneType == AdditiveSceneType.EMPTY)
         {
             return;
         }
-        if (m_layoutMode == AdditiveSceneType.PHOTO)
+        if (m_additiveSceneType == AdditiveSceneType.PHOTO)
         {
             return;
         }
-        if (m_layoutMode == AdditiveSceneType.HOME_STRAIGHT_SELECT)
+        if (m_additiveSceneType == AdditiveSceneType.HOME_STRAIGHT_SELECT)
         {
             return;
         }
-        if (m_layoutMode == AdditiveSceneType.HOME_STRAIGHT_CREATE)
+        if (m_additiveSceneType == AdditiveSceneType.HOME_STRAIGHT_CREATE)
         {
             return;
         }
 
 
         // スタートを移動
-        if (mp_targetStart)
+        if (m_homeArrowMarker)
         {
             Point l_StartPoint = StaticObj.m_inputPath.GetMapPosOnTrack(false, Track.NULL, StaticObj.m_startPos, true, false);
-            mp_targetStart.Move(l_StartPoint.x, l_StartPoint.y, StaticObj.m_inputPath.width1Px);
+            m_homeArrowMarker.Move(l_StartPoint.x, l_StartPoint.y, StaticObj.m_inputPath.width1Px);
         }
 
         // ゴールを移動
-        if (mp_targetGoal)
+        if (m_goalArrowMarker)
         {
             Point l_GoalPoint = StaticObj.m_inputPath.GetMapPosOnTrack(false, Track.NULL, StaticObj.m_oneWayGoalPos, true, false);
-            mp_targetGoal.Move(l_GoalPoint.x, l_GoalPoint.y, StaticObj.m_inputPath.width1Px);
-            mp_targetGoal.m_oneWay = StaticObj.IsOneWay;
+            m_goalArrowMarker.Move(l_GoalPoint.x, l_GoalPoint.y, StaticObj.m_inputPath.width1Px);
+            m_goalArrowMarker.m_oneWay = StaticObj.IsOneWay;
         }
 
-        if (m_layoutMode == AdditiveSceneType.HOME_STRAIGHT_SELECT)
+        if (m_additiveSceneType == AdditiveSceneType.HOME_STRAIGHT_SELECT)
         {
             return;
         }
-        if (m_layoutMode == AdditiveSceneType.HOME_STRAIGHT_CREATE)
+        if (m_additiveSceneType == AdditiveSceneType.HOME_STRAIGHT_CREATE)
         {
             return;
         }
 
-        m_modifyCP.UpdatePos();
+        m_controlPointManager.UpdatePos();
         // UpdateAngle takes the input path by ref, so it may replace StaticObj.m_inputPath.
-        m_modifyCP.UpdateAngle(ref StaticObj.m_inputPath);
+        m_controlPointManager.UpdateAngle(ref StaticObj.m_inputPath);
 
-        if (mp_addPin != null)
+        if (m_addSprite != null)
         {
             // A closed loop cannot be extended, so the add pin is disabled. The add line is then
             // hidden by DrawAddLine.
             if (StaticObj.m_haveLoopCourse)
             {
-                mp_addPin.Disabled();
+                m_addSprite.Disabled();
             }
             else
             {
-                mp_addPin.Enabled();
-                mp_addPin.UpdatePos();
+                m_addSprite.Enabled();
+                m_addSprite.UpdatePos();
             }
         }
 
@@ -661,12 +702,12 @@ public partial class EditMain : MonoBehaviour
     {
         // The item is handed back to the path before it is deleted through undo. This mirrors the
         // cancel path.
-        StaticObj.m_inputPath.ItemActive(m_decorate_layout.editDecoArrow);
-        StaticObj.m_undoLayout.DeleteItem(m_decorate_layout.editDecoArrow);
+        StaticObj.m_inputPath.ItemActive(m_itemSpriteManager.getMainKey);
+        StaticObj.m_undoLayout.DeleteItem(m_itemSpriteManager.getMainKey);
 
         m_pntsItemPolyLeft.Clear();
         m_pntsItemPolyRight.Clear();
-        m_cursorLine.Disable();
+        m_itemCursor.Disable();
 
         m_menuItem.SetActive(false);
         StaticObj.ToNothingMode();
@@ -677,32 +718,32 @@ public partial class EditMain : MonoBehaviour
     private void callBackItemCancel(int nouse)
     {
         // 外した３Ｄアイテムを道に戻す
-        StaticObj.m_inputPath.ItemActive( m_decorate_layout.editDecoArrow );
+        StaticObj.m_inputPath.ItemActive( m_itemSpriteManager.getMainKey );
 
         // 追加アイテムとして戻す
-        DecoObj l_FieldItemTemp = m_beforeItem.Value;
+        DecoObj l_FieldItemTemp = m_decoTouchBeforeDeco.Value;
         Track l_ItemTrack = l_FieldItemTemp.m_itemTrack;
 
         // カーブか絨毯はクリアしない
         bool suppressCallClear = l_ItemTrack == Track.CURB;
         if (suppressCallClear)
         {
-            StaticObj.m_inputPath.CreateCurbMesh(ref mp_curbMesh, ref mp_curbFillMesh, ItemColor.color);
+            StaticObj.m_inputPath.CreateCurbMesh(ref gt, ref ࠊ, ItemColor.color);
         }
         else
         {
-            StaticObj.m_inputPath.CreateItemMesh(ref mp_modelItemMesh, ref mp_modelFillMesh, ItemColor.color );
+            StaticObj.m_inputPath.CreateItemMesh(ref gh, ref gk, ItemColor.color );
         }
 
         // ３Ｄアイテムを元に戻す
-        if (m_decorate_layout != null)
+        if (m_itemSpriteManager != null)
         {
-            m_decorate_layout.CreateItemSprite(suppressCallClear);
+            m_itemSpriteManager.CreateItemSprite(suppressCallClear);
         }
 
         m_pntsItemPolyLeft.Clear();
         m_pntsItemPolyRight.Clear();
-        m_cursorLine.Disable();
+        m_itemCursor.Disable();
 
         m_menuItem.SetActive(false);
         StaticObj.ToNothingMode();
@@ -834,7 +875,7 @@ public partial class EditMain : MonoBehaviour
     private void OpenMenuCP()
     {
         // Segment index 0 is excluded, so the first control point never gets a menu.
-        if (m_modifyCP.GetSegmentIndex() == 0)
+        if (m_controlPointManager.GetSegmentIndex() == 0)
         {
             return;
         }
@@ -846,8 +887,8 @@ public partial class EditMain : MonoBehaviour
             return;
         }
 
-        m_meun_segment_id = m_modifyCP.GetSegmentIndex();
-        m_modifyCP.Deselected();
+        m_meun_segment_id = m_controlPointManager.GetSegmentIndex();
+        m_controlPointManager.Deselected();
         StaticObj.m_modifyPath.Clear();
         m_beforeAngle.Clear();
 
@@ -863,7 +904,7 @@ public partial class EditMain : MonoBehaviour
     // 直線状曲線用メニュー
     private void OpenMenuSegment()
     {
-        if (m_modifyCP.GetSegmentIndex() == 0)
+        if (m_controlPointManager.GetSegmentIndex() == 0)
         {
             return;
         }
@@ -875,8 +916,8 @@ public partial class EditMain : MonoBehaviour
             return;
         }
 
-        m_meun_segment_id = m_modifyCP.GetSegmentIndex();
-        m_modifyCP.Deselected();
+        m_meun_segment_id = m_controlPointManager.GetSegmentIndex();
+        m_controlPointManager.Deselected();
         StaticObj.m_modifyPath.Clear();
         m_beforeAngle.Clear();
 
@@ -938,35 +979,243 @@ public partial class EditMain : MonoBehaviour
     }
 
 
+    // ============================
+    // レイアウトシーン 初期化
+    // ============================
+    /// <summary>
+    /// Finds the layout objects of the editor screen: the add pin and its bar, the start and goal
+    /// markers and the popup menu parts the menus check. The add pin and its bar start hidden; the
+    /// layout screen shows them.
+    /// </summary>
+    private void StartLayout()
+    {
+        // 追加ピン
+        GameObject l_AddObj = GameObject.Find("UI Root TrackEditor/RootContainer/Add");
+        if (l_AddObj)
+        {
+            m_addSprite = l_AddObj.GetComponent("AddSprite") as AddSprite;
+            if (m_addSprite)
+            {
+                // Init puts the pin in START mode, so the line tool's mode is set again after it.
+                m_addSprite.Init(0.0, 0.0, StaticObj.CONTROL_POINT_VIEW_SIZE, StaticObj.CONTROL_POINT_HIT_SIZE);
+                m_addSprite.ToCurveMode();
+            }
+            l_AddObj.SetActive(false);
+        }
+
+        // 追加バー
+        m_addBar = GameObject.Find("UI Root TrackEditor/RootContainer/AddBar");
+        if (m_addBar)
+        {
+            m_AddCollisionBox = (UIWidget)m_addBar.GetComponent("UIWidget");
+            m_addBar.SetActive(false);
+        }
+
+        // スタート、ゴール
+        m_homeArrow = GameObject.Find("UI Root TrackEditor/RootContainer/Start");
+        if (m_homeArrow)
+        {
+            m_homeArrowMarker = m_homeArrow.GetComponent("Marker") as Marker;
+        }
+        m_goalArrow = GameObject.Find("UI Root TrackEditor/RootContainer/Goal");
+        if (m_goalArrow)
+        {
+            m_goalArrowMarker = m_goalArrow.GetComponent("Marker") as Marker;
+        }
+
+        // ポップアップメニュー (StartPopupMenu hides it afterwards)
+        m_menuPopup = GameObject.Find("UI Root TrackEditor/PopupMenuPanel");
+        m_menuItem = GameObject.Find("UI Root TrackEditor/PopupMenuPanel/PopupMenu");
+        mp_menuBase = GameObject.Find("UI Root TrackEditor/PopupMenuPanel/PopupMenu/Container");
+        m_popUpBottom = GameObject.Find("UI Root TrackEditor/PopupMenuPanel/PopupMenu/HitCancel");
+
+        m_lineToolStraight = false;
+        m_messageTimer = -1.0f;
+        m_over2sec = false;
+        m_over2secTimer = 0.0f;
+    }
+
+    // ============================
+    // レイアウトシーン 開始
+    // ============================
+    private void ActiveLayout()
+    {
+        // Smooth scrolling is on in the layout screen; the decorate screen turns it off.
+        Map.SmoothScroll = true;
+
+        // The control points are rebuilt from the input path, which may have been loaded or
+        // changed elsewhere. Hidden control points stay hidden, and the road labels follow them.
+        m_controlPointManager.CreateSprite(ref StaticObj.m_inputPath);
+        if (ey)
+        {
+            m_controlPointManager.Enabled();
+        }
+        else
+        {
+            m_controlPointManager.Disabled();
+        }
+        m_roadInfoManager.SetActive(ey);
+
+        // The add pin follows the line tool; the home straight screens leave it in START mode.
+        m_addSprite.gameObject.SetActive(true);
+        if (m_lineToolStraight)
+        {
+            m_addSprite.ToStraightMode();
+        }
+        else
+        {
+            m_addSprite.ToCurveMode();
+        }
+        SetAddSprite();
+
+        if (m_homeStraightObj)
+        {
+            m_homeStraightObj.SetActive(true);
+        }
+
+        DrawCourseLength(false);
+        MoveBG(false);
+
+        // The buttons of the layout window show the current tool, course end, tight, zone map and
+        // photo state.
+        if (LayoutScript)
+        {
+            LayoutScript.ApplyLineTool();
+            LayoutScript.ApplyCourseEnd();
+            LayoutScript.ApplyTight();
+            LayoutScript.UpdateToggleZoneMap(ed);
+            LayoutScript.UpdateTogglePhoto(ࠈ != string.Empty, hj);
+        }
+    }
+
+    // ============================
+    // レイアウトシーン 終了
+    // ============================
+    private void DeactiveLayout()
+    {
+        // A selection, trial path or menu of the layout screen does not carry over to the next
+        // screen. The control points are hidden, not destroyed, because MoveSprite still updates
+        // them.
+        m_controlPointManager.Deselected();
+        m_controlPointManager.Disabled();
+        m_roadInfoManager.SetActive(false);
+
+        m_addSprite.gameObject.SetActive(false);
+        if (m_addBar)
+        {
+            m_addBar.SetActive(false);
+        }
+        if (m_homeStraightObj)
+        {
+            m_homeStraightObj.SetActive(false);
+        }
+        if (m_menuItem)
+        {
+            m_menuItem.SetActive(false);
+        }
+
+        StaticObj.m_modifyPath.Clear();
+        m_mesh2.Clear();
+        m_messageTimer = -1.0f;
+        StaticObj.ToNothingMode();
+    }
+
+    // ============================
+    // レイアウトシーン 更新
+    // ============================
+    private void UpdateLayout()
+    {
+        // 起動から２秒経過で戻るボタンを有効にする
+        if (!m_over2sec)
+        {
+            m_over2secTimer += Time.deltaTime;
+            if (m_over2secTimer >= 2.0f)
+            {
+                m_over2sec = true;
+            }
+        }
+
+        // The first press starts this timer; a second finger within 0.1 s turns the touch into a
+        // map scroll (OnPressLayout).
+        if (fTriggerResetBG >= 0.0f)
+        {
+            fTriggerResetBG += Time.deltaTime;
+        }
+
+        // Holding the first finger still for one second on a control point or a segment opens its
+        // menu; a drag or a release stops the timer at -1.
+        if (fTriggerUndoBG >= 0.0f)
+        {
+            fTriggerUndoBG += Time.deltaTime;
+            if (fTriggerUndoBG >= 1.0f)
+            {
+                fTriggerUndoBG = -1.0f;
+                // メニューはタッチ位置に開く
+                m_guideLineSenterPos.SetDevicePos(av2CenterPivot.DeviceX, av2CenterPivot.DeviceY);
+                if (StaticObj.IsSegmentMode)
+                {
+                    m_selectSegmentId = iTouchedSegmentIndex;
+                    OpenMenuSegment();
+                }
+                else if (StaticObj.IsMoveMode || StaticObj.IsRotateMode)
+                {
+                    OpenMenuCP();
+                }
+            }
+        }
+
+        // After an error is shown for as long as its notice (about one second), editing leaves the
+        // error mode. The rejected trial path stays drawn until the next edit replaces it.
+        if (m_messageTimer >= 0.0f)
+        {
+            m_messageTimer += Time.deltaTime;
+            if (m_messageTimer >= 1.0f)
+            {
+                m_messageTimer = -1.0f;
+                if (StaticObj.IsPutErrorMode)
+                {
+                    StaticObj.ToNothingMode();
+                }
+            }
+        }
+
+        // バンク変更 (Layout sets the flag; the course heights depend on the bank)
+        if (StaticObj.isBankChanged)
+        {
+            StaticObj.isBankChanged = false;
+            CalcLayout();
+        }
+    }
+
     public void SetLayoutWindowScript(Layout s)
     {
-        m_LayoutWindow = s;
+        LayoutScript = s;
 
-        // A non-empty guide map name shows the photo-map button as already on.
-        if (m_guideMapName != string.Empty)
+        // A non-empty photo name shows the photo button as already on.
+        if (ࠈ != string.Empty)
         {
-            m_LayoutWindow.mp_buttonPhotoMap.SetText(Localization.Get("HEADMENU_PHOTO_ON"));
+            LayoutScript.EditLayoutButton.SetText(Localization.Get("HEADMENU_PHOTO_ON"));
         }
     }
 
     public void SetDecorateWindowScript(Decorate s)
     {
-        m_decorateWindow = s;
+        DecorateScript = s;
     }
 
     public void SetHomeSelectScript(HomeSelect scr)
     {
-        m_homeSelect = scr;
+        HomeSelectScript = scr;
     }
 
     public void SetHomeCreateScript(HomeCreate scr)
     {
-        m_homeCreate = scr;
+        HomeCreateScript = scr;
     }
 
     public void SetPhotoScript(Photo s)
     {
-        m_photoWindow = s;
+        PhotoScript = s;
     }
 
     // コースの長さを描画
@@ -993,71 +1242,204 @@ public partial class EditMain : MonoBehaviour
             l_IsLoopLenght -= StaticObj.m_oneWayDummyLength;
         }
 
-        if (mp_bgLabelLenghtBottom)
+        if (uilabelCourseLength)
         {
             if (!UnitManager.isMiles())
             {
-                mp_bgLabelLenghtBottom.text = UnitManager.getMeterFt(l_IsOneLenght, 0);
+                uilabelCourseLength.text = UnitManager.getMeterFt(l_IsOneLenght, 0);
             }
             else
             {
-                mp_bgLabelLenghtBottom.text = UnitManager.getKMeterMiles(l_IsOneLenght);
+                uilabelCourseLength.text = UnitManager.getKMeterMiles(l_IsOneLenght);
             }
         }
 
-        if (mp_bgLabelLenghtTop)
+        if (uilabelCourseRemains)
         {
             if (!UnitManager.isMiles())
             {
-                mp_bgLabelLenghtTop.text = UnitManager.getMeterIntFt(l_IsLoopLenght - l_IsOneLenght);
+                uilabelCourseRemains.text = UnitManager.getMeterIntFt(l_IsLoopLenght - l_IsOneLenght);
             }
             else
             {
-                mp_bgLabelLenghtTop.text = UnitManager.getKMeterMiles(l_IsLoopLenght - l_IsOneLenght);
+                uilabelCourseRemains.text = UnitManager.getKMeterMiles(l_IsLoopLenght - l_IsOneLenght);
             }
         }
 
-        if (mp_bgLabelCP)
+        if (uilabelCornerCount)
         {
-            mp_bgLabelCP.text = StaticObj.m_inputPath.maxControlPointCount.ToString("D");
+            uilabelCornerCount.text = StaticObj.m_inputPath.maxControlPointCount.ToString("D");
         }
 
-        if (m_layout != null)
+        if (m_roadInfoManager != null)
         {
             if (isModify)
             {
-                m_layout.CreateModifyInfo();
+                m_roadInfoManager.CreateModifyInfo();
             }
             else
             {
-                m_layout.CreateLabel();
+                m_roadInfoManager.CreateLabel();
             }
         }
+    }
+
+    // 修正コースの描画
+    /// <summary>
+    /// Draws the trial path held in m_modifyPath on the current-road mesh: in the error colour when
+    /// the hit check failed, otherwise in the colours of the running edit (add, move, rotate, or
+    /// menu for the segment and menu modes).
+    /// </summary>
+    private void DrawModify(bool isError)
+    {
+        if (m_mesh2 == null)
+        {
+            return;
+        }
+        m_mesh2.Clear();
+
+        if (isError)
+        {
+            m_createMesh.SetColor(HitError.color, HitError.color, HitError.color, HitError.color);
+        }
+        else if (StaticObj.IsAddMode)
+        {
+            m_createMesh.SetColor(AddStraight.color, AddStraightOutline.color, AddCurve.color, AddCurveOutline.color);
+        }
+        else if (StaticObj.IsMoveMode)
+        {
+            m_createMesh.SetColor(MoveStraight.color, MoveStraightOutline.color, MoveCurve.color, MoveCurveOutline.color);
+        }
+        else if (StaticObj.IsRotateMode)
+        {
+            m_createMesh.SetColor(RotateStraight.color, RotateStraightOutline.color, RotateCurve.color, RotateCurveOutline.color);
+        }
+        else
+        {
+            m_createMesh.SetColor(MenuStraight.color, MenuStraightOutline.color, MenuCurve.color, MenuCurveOutline.color);
+        }
+
+        // The centre line is as wide on screen as the item lines at any zoom.
+        m_createMesh.SetDrawType(16, MapVector2.GetMapLength(1.0 / MapVector2.m_wayWidth));
+
+        Vector3[] l_Vertices;
+        Color[] l_Colors;
+        int[] l_Triangles;
+        m_createMesh.GetVertices(out l_Vertices, ref StaticObj.m_modifyPath);
+        // The trial path holds no home straight, so its first straight keeps its colour.
+        m_createMesh.GetColors(out l_Colors, ref StaticObj.m_modifyPath, false, true);
+        m_createMesh.GetTriangles(out l_Triangles, ref StaticObj.m_modifyPath);
+        if (l_Vertices == null || l_Colors == null || l_Triangles == null)
+        {
+            return;
+        }
+
+        m_mesh2.vertices = l_Vertices;
+        m_mesh2.colors = l_Colors;
+        m_mesh2.SetTriangles(l_Triangles, 0);
+        m_mesh2.RecalculateBounds();
+    }
+
+    // グリッドの描画
+    /// <summary>
+    /// Draws the grid mesh over the visible part of the map: a line every a_gridSize map units and a
+    /// fainter one halfway between. The lines sit on multiples of the half size, so they stay in
+    /// place while the map scrolls.
+    /// </summary>
+    private void DrawGrid(double a_gridSize)
+    {
+        if (m_mesh4 == null)
+        {
+            return;
+        }
+        m_mesh4.Clear();
+        if (a_gridSize <= 0.0)
+        {
+            return;
+        }
+
+        double l_Step = a_gridSize * 0.5;
+        double l_HalfHeight = MapVector2.ViewSize * 0.5;
+        double l_HalfWidth = l_HalfHeight * MapVector2.DeviceAspect;
+        double l_MinX = MapVector2.ViewPosX - l_HalfWidth;
+        double l_MaxX = MapVector2.ViewPosX + l_HalfWidth;
+        double l_MinY = MapVector2.ViewPosY - l_HalfHeight;
+        double l_MaxY = MapVector2.ViewPosY + l_HalfHeight;
+        int l_FirstX = (int)Math.Floor(l_MinX / l_Step);
+        int l_LastX = (int)Math.Ceiling(l_MaxX / l_Step);
+        int l_FirstY = (int)Math.Floor(l_MinY / l_Step);
+        int l_LastY = (int)Math.Ceiling(l_MaxY / l_Step);
+        // Four vertices a line must stay under the mesh vertex limit.
+        if ((l_LastX - l_FirstX) + (l_LastY - l_FirstY) > 8000)
+        {
+            return;
+        }
+        // Half a line width, 0.1% of the screen height.
+        double l_Width = MapVector2.GetMapLength(0.001);
+
+        List<Vector3> l_Vertices = new List<Vector3>();
+        List<Color> l_Colors = new List<Color>();
+        List<int> l_Triangles = new List<int>();
+        for (int i = l_FirstX; i <= l_LastX; i++)
+        {
+            double l_X = i * l_Step;
+            AddGridLine(l_Vertices, l_Colors, l_Triangles, l_X - l_Width, l_MinY, l_X + l_Width, l_MaxY, ((i & 1) == 0) ? Grid.color : GridHalf.color);
+        }
+        for (int i = l_FirstY; i <= l_LastY; i++)
+        {
+            double l_Y = i * l_Step;
+            AddGridLine(l_Vertices, l_Colors, l_Triangles, l_MinX, l_Y - l_Width, l_MaxX, l_Y + l_Width, ((i & 1) == 0) ? Grid.color : GridHalf.color);
+        }
+
+        m_mesh4.vertices = l_Vertices.ToArray();
+        m_mesh4.colors = l_Colors.ToArray();
+        m_mesh4.SetTriangles(l_Triangles.ToArray(), 0);
+        m_mesh4.RecalculateBounds();
+    }
+
+    // グリッド線を一本追加 (map rectangle; the mesh Y is the map Y turned over, as in the course meshes)
+    private void AddGridLine(List<Vector3> a_vertices, List<Color> a_colors, List<int> a_triangles, double a_x0, double a_y0, double a_x1, double a_y1, Color a_color)
+    {
+        int l_Index = a_vertices.Count;
+        a_vertices.Add(new Vector3((float)a_x0, (float)(-a_y0), 0.0f));
+        a_vertices.Add(new Vector3((float)a_x1, (float)(-a_y0), 0.0f));
+        a_vertices.Add(new Vector3((float)a_x0, (float)(-a_y1), 0.0f));
+        a_vertices.Add(new Vector3((float)a_x1, (float)(-a_y1), 0.0f));
+        for (int i = 0; i < 4; i++)
+        {
+            a_colors.Add(a_color);
+        }
+        a_triangles.Add(l_Index);
+        a_triangles.Add(l_Index + 2);
+        a_triangles.Add(l_Index + 1);
+        a_triangles.Add(l_Index + 2);
+        a_triangles.Add(l_Index + 3);
+        a_triangles.Add(l_Index + 1);
     }
 
     private void DrawHomeStraight()
     {
         Segment? l_SegBase = StaticObj.m_inputPath.GetSegment(0);
 
-        if (l_SegBase.HasValue && mp_collisionBoxHomeStraight != null)
+        if (l_SegBase.HasValue && m_homeStraightWidget != null)
         {
             // The home-straight hit box is 20 wide and as long as the first segment.
-            mp_collisionBoxHomeStraight.SetRect(0, 0, 20, (float)l_SegBase.Value.length1);
+            m_homeStraightWidget.SetRect(0, 0, 20, (float)l_SegBase.Value.length1);
 
             float l_Angle = (float)(l_SegBase.Value.beginAngle * 180.0 / Math.PI);
             // Map angles are counter-clockwise radians, while Unity's Z rotation runs the other
             // way. Negating the angle and adding 270° points the flag along the segment.
-            m_homeFlag.transform.localEulerAngles = new Vector3(0, 0, -l_Angle + 90.0f + 180.0f);
+            m_homeStraightObj.transform.localEulerAngles = new Vector3(0, 0, -l_Angle + 90.0f + 180.0f);
 
             float l_SizeX = (float)(MapVector2.proportion1Px / MapVector2.oneMeter);
-            m_homeFlag.transform.localScale = new Vector3(l_SizeX, l_SizeX, 0);
+            m_homeStraightObj.transform.localScale = new Vector3(l_SizeX, l_SizeX, 0);
 
             // The flag sits at the midpoint of the first segment.
             double l_PosWorldX = (l_SegBase.Value.beginPos.x + l_SegBase.Value.endPos.x) * 0.5;
             double l_PosWorldY = (l_SegBase.Value.beginPos.y + l_SegBase.Value.endPos.y) * 0.5;
             MapVector2 l_Point = new MapVector2();
             l_Point.SetMapPos(l_PosWorldX, l_PosWorldY);
-            m_homeFlag.transform.localPosition = new Vector3((float)l_Point.posXWorld, (float)l_Point.posYWorld, 0);
+            m_homeStraightObj.transform.localPosition = new Vector3((float)l_Point.posXWorld, (float)l_Point.posYWorld, 0);
         }
     }
 
@@ -1070,7 +1452,7 @@ public partial class EditMain : MonoBehaviour
         }
 
         // エディタモードで編集中で、かつ、ループしていない時のみ表示
-        if ((m_layoutMode == AdditiveSceneType.LAYOUT) && ((StaticObj.m_haveLoopCourse == false)) && (mp_addPin.m_enabled == false))
+        if ((m_additiveSceneType == AdditiveSceneType.LAYOUT) && ((StaticObj.m_haveLoopCourse == false)) && (m_addSprite.m_enabled == false))
         {
             // 情報取得
             m_addBar.SetActive(true);

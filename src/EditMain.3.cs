@@ -7,6 +7,18 @@ using Lorvaren;
 
 public partial class EditMain : MonoBehaviour
 {
+	// Objects, renderers and meshes of the decorate lines and items, found in StartDecorate.
+	GameObject ࢿ, gf, ࢎ, go, ࡤ, gz, ࢁ, ࢪ, hf, ࢆ, ࢨ, gi, gp, ࠨ, gu, gv, ࡗ;
+	MeshRenderer ge, ࡅ, gm, ࢍ, gl, ha, hc, hd, ࢃ, gg, ࡊ, gj, gq, gs, ࡔ, gw, gy;
+	Mesh ࢽ, ࡏ, gn, ࡄ, ࣆ, hb, ࢱ, he, ࢡ, ࣁ, gh, gk, gr, gt, ࠊ, gx, ࢮ;
+	GameObject ࠏ;
+	GameObject ࠤ;
+	GameObject ࠄ;
+	bool ed;
+	bool ey = true;
+	bool hj;
+	public bool m_lineToolStraight;
+
 	void Exit(bool flag)
 	{
 		// Callbacks are removed before the scene is unloaded, so no late events reach this object
@@ -25,13 +37,13 @@ public partial class EditMain : MonoBehaviour
 
 	public void ButtonHelp()
 	{
-		if ((ࡆ == AdditiveSceneType.LAYOUT) &&
+		if ((m_additiveSceneType == AdditiveSceneType.LAYOUT) &&
 			(bool)m_helpLayout)
 		{
 			m_helpCommon.SetActive(true);
 			m_helpLayout.SetActive(true);
 		}
-		if ((ࡆ == AdditiveSceneType.DECORATE) &&
+		if ((m_additiveSceneType == AdditiveSceneType.DECORATE) &&
 			(bool)m_helpDeco)
 		{
 			m_helpDeco.SetActive(true);
@@ -40,13 +52,13 @@ public partial class EditMain : MonoBehaviour
 
 	public void ButtonHelpClose()
 	{
-		if ((ࡆ == AdditiveSceneType.LAYOUT) &&
+		if ((m_additiveSceneType == AdditiveSceneType.LAYOUT) &&
 			(bool)m_helpLayout)
 		{
 			m_helpCommon.SetActive(false);
 			m_helpLayout.SetActive(false);
 		}
-		if ((ࡆ == AdditiveSceneType.DECORATE) &&
+		if ((m_additiveSceneType == AdditiveSceneType.DECORATE) &&
 			(bool)m_helpDeco)
 		{
 			m_helpDeco.SetActive(false);
@@ -58,16 +70,16 @@ public partial class EditMain : MonoBehaviour
 	{
 		// Undo and the other edit buttons do nothing until the editor is ready, the data has
 		// loaded and the map guide is closed.
-		if (ࣃ == false) return;
+		if (m_isEndScene2 == false) return;
 		if (StaticObj.mLoadingData == false) return;
 		if (IsMapGuideActive() == true) return; // マップガイド表示中のボタン無効化
 		StaticObj.m_undoLayout.Undo();
 		// In layout mode the undone path has changed, so the trial path and the add-sprite marker
 		// are rebuilt, and the tool goes back to curve mode because the new last segment may not
 		// be a curve.
-		if (ࡆ == AdditiveSceneType.LAYOUT)
+		if (m_additiveSceneType == AdditiveSceneType.LAYOUT)
 		{
-			fw.Clear();
+			m_mesh2.Clear();
 			StaticObj.m_modifyPath.Clear();
 			SetAddSprite();
 			ChangeCurveMode();
@@ -76,13 +88,13 @@ public partial class EditMain : MonoBehaviour
 
 	public void ButtonRedo()
 	{
-		if (ࣃ == false) return;
+		if (m_isEndScene2 == false) return;
 		if (StaticObj.mLoadingData == false) return;
 		if (IsMapGuideActive() == true) return; // マップガイド表示中のボタン無効化
 		StaticObj.m_undoLayout.Redo();
-		if (ࡆ == AdditiveSceneType.LAYOUT)
+		if (m_additiveSceneType == AdditiveSceneType.LAYOUT)
 		{
-			fw.Clear();
+			m_mesh2.Clear();
 			StaticObj.m_modifyPath.Clear();
 			SetAddSprite();
 			ChangeCurveMode();
@@ -92,7 +104,7 @@ public partial class EditMain : MonoBehaviour
 
 	public void ButtonLayout()
 	{
-		if (ࣃ == false) return;
+		if (m_isEndScene2 == false) return;
 		if (StaticObj.mLoadingData == false) return;
 		if (IsMapGuideActive() == true) return; // マップガイド表示中のボタン無効化
 		ChangeModeSprite(true, false);
@@ -101,7 +113,7 @@ public partial class EditMain : MonoBehaviour
 
 	public void ButtonItem()
 	{
-		if (ࣃ == false) return;
+		if (m_isEndScene2 == false) return;
 		if (StaticObj.mLoadingData == false) return;
 		if (IsMapGuideActive() == true) return; // マップガイド表示中のボタン無効化
 
@@ -114,14 +126,14 @@ public partial class EditMain : MonoBehaviour
 			StaticObj.SceneLoadDone();
 			ActiveMapGuide(1);
 		}
-		fk.ToItemMode(false);
+		m_selectItemManager.ToItemMode(false);
 		ChangeModeSprite(false, false);
 		ChangeScene(AdditiveSceneType.DECORATE);
 	}
 
 	public void ButtonCurb()
 	{
-		if (ࣃ == false) return;
+		if (m_isEndScene2 == false) return;
 		if (StaticObj.mLoadingData == false) return;
 		if (IsMapGuideActive() == true) return; // マップガイド表示中のボタン無効化
 
@@ -132,7 +144,7 @@ public partial class EditMain : MonoBehaviour
 			StaticObj.SceneLoadDone();
 			ActiveMapGuide(2);
 		}
-		fk.ToCurbMode();
+		m_selectItemManager.ToCurbMode();
 		ChangeModeSprite(false, false);
 		ChangeScene(AdditiveSceneType.DECORATE);
 	}
@@ -144,12 +156,12 @@ public partial class EditMain : MonoBehaviour
 	/// </summary>
 	public void ButtonSave()
 	{
-		if (ࣃ == false) return;
+		if (m_isEndScene2 == false) return;
 		if (StaticObj.mLoadingData == false) return;
 		if (IsMapGuideActive() == true) return; // マップガイド表示中のボタン無効化
 
-		if (ࡆ == AdditiveSceneType.HOME_STRAIGHT_SELECT) return;  // 自宅ストレート無視
-		if (ࡆ == AdditiveSceneType.HOME_STRAIGHT_CREATE) return;  // 自宅ストレート無視
+		if (m_additiveSceneType == AdditiveSceneType.HOME_STRAIGHT_SELECT) return;  // 自宅ストレート無視
+		if (m_additiveSceneType == AdditiveSceneType.HOME_STRAIGHT_CREATE) return;  // 自宅ストレート無視
 
 		if (StaticObj.m_dialogManager.isActive() == true) return;
 		string title = Localization.Get("SAVE");
@@ -166,7 +178,7 @@ public partial class EditMain : MonoBehaviour
 
 	public void ButtonUpload()
 	{
-		if (ࣃ == false) return;
+		if (m_isEndScene2 == false) return;
 		if (StaticObj.mLoadingData == false) return;
 		if (IsMapGuideActive() == true) return; // マップガイド表示中のボタン無効化
 
@@ -197,7 +209,7 @@ public partial class EditMain : MonoBehaviour
 		{
 			// The current scene is read before the switch, and it is kept only when the switch to
 			// the message box really happened.
-			AdditiveSceneType prevScene = ࡆ;
+			AdditiveSceneType prevScene = m_additiveSceneType;
 			if (ChangeScene(AdditiveSceneType.MESSAGE_BOX) == true)
 			{
 				StaticObj.m_prevScene = prevScene;
@@ -251,8 +263,8 @@ public partial class EditMain : MonoBehaviour
 			h *= 1.8;
 			if (h > tmpSize) h = tmpSize;
 			else if (h < straightLength) h = straightLength;
-			ex.initViewSize(h);
-			ex.AdjustPos(posX, posY);
+			m_map.initViewSize(h);
+			m_map.AdjustPos(posX, posY);
 
 			Point p = Point.fromPolar(
 				MapVector2.GetMapLength(StaticObj.AddSpriteOffset),
@@ -265,8 +277,8 @@ public partial class EditMain : MonoBehaviour
 			if (maxY < y) maxY = y;
 		}
 		// Item ライン生成
-		if (ࡆ != AdditiveSceneType.HOME_STRAIGHT_SELECT &&
-			ࡆ != AdditiveSceneType.HOME_STRAIGHT_CREATE &&
+		if (m_additiveSceneType != AdditiveSceneType.HOME_STRAIGHT_SELECT &&
+			m_additiveSceneType != AdditiveSceneType.HOME_STRAIGHT_CREATE &&
 			StaticObj.m_inputPath.mSegments > 0)
 		{
 			StaticObj.m_inputPath.CreateItemLineMesh(ref ࢽ, ref ࡏ, ref ࣆ, TrackColor.color, CenterColor.color);
@@ -278,44 +290,44 @@ public partial class EditMain : MonoBehaviour
 
 	public void ButtonCPOff()
 	{
-		if (ࣃ == false) return;
+		if (m_isEndScene2 == false) return;
 		if (StaticObj.mLoadingData == false) return;
 		if (IsMapGuideActive() == true) return; // マップガイド表示中のボタン無効化
 		if (ey == true)
 		{
 			ey = false;
-			ࢯ.Disabled();
-			ࠂ.SetActive(false);
+			m_controlPointManager.Disabled();
+			m_roadInfoManager.SetActive(false);
 		}
 	}
 
 	public void ButtonCPOn()
 	{
-		if (ࣃ == false) return;
+		if (m_isEndScene2 == false) return;
 		if (StaticObj.mLoadingData == false) return;
 		if (IsMapGuideActive() == true) return; // マップガイド表示中のボタン無効化
 		if (ey == false)
 		{
 			ey = true;
-			ࢯ.Enabled();
-			ࠂ.SetActive(true);
+			m_controlPointManager.Enabled();
+			m_roadInfoManager.SetActive(true);
 		}
 	}
 
 	public void ButtonFlipCP()
 	{
-		if (ࣃ == false) return;
+		if (m_isEndScene2 == false) return;
 		if (StaticObj.mLoadingData == false) return;
 		if (IsMapGuideActive() == true) return; // マップガイド表示中のボタン無効化
 		StaticObj.m_isFlipCP++;
 		// Masking with 3 cycles the flip state through 0, 1, 2, 3 and back to 0.
 		StaticObj.m_isFlipCP &= 3; //0～3
-		ࢯ.CreateSprite(ref StaticObj.m_inputPath);
+		m_controlPointManager.CreateSprite(ref StaticObj.m_inputPath);
 	}
 
 	public bool ButtonToggleZoneMap()
 	{
-		if (ࣃ == false)
+		if (m_isEndScene2 == false)
 		{
 			return ed;
 		}
@@ -328,12 +340,12 @@ public partial class EditMain : MonoBehaviour
 			return ed;
 		}
 		// Without the zone-map object the state is reported but not changed.
-		if (!(bool)ec)
+		if (!(bool)m_ZoneMapObject)
 		{
 			return ed;
 		}
 		ed = !ed;
-		ec.SetActive(ed);
+		m_ZoneMapObject.SetActive(ed);
 		return ed;
 	}
 
@@ -351,15 +363,15 @@ public partial class EditMain : MonoBehaviour
 	public void ButtonLayoutTight()
 	{
 		StaticObj.m_isTight = !StaticObj.m_isTight;
-		if ((bool)ࡎ)
+		if ((bool)LayoutScript)
 		{
-			ࡎ.ApplyTight();
+			LayoutScript.ApplyTight();
 		}
 	}
 
 	public void ButtonLayoutLineTool()
 	{
-		if (ࢠ == true)
+		if (m_lineToolStraight == true)
 		{
 			ChangeCurveMode();
 		}
@@ -371,24 +383,24 @@ public partial class EditMain : MonoBehaviour
 
 	public bool FlagNoCurve
 	{
-		get { return ࢠ; }
+		get { return m_lineToolStraight; }
 	}
 
 	private void ChangeCurveMode()
 	{
-		if (ࣃ == false) return;
+		if (m_isEndScene2 == false) return;
 		if (IsMapGuideActive() == true) return; // マップガイド表示中のボタン無効化
-		ࢠ = false;
-		ࠎ.ToCurveMode();
-		if ((bool)ࡎ)
+		m_lineToolStraight = false;
+		m_addSprite.ToCurveMode();
+		if ((bool)LayoutScript)
 		{
-			ࡎ.ApplyLineTool();
+			LayoutScript.ApplyLineTool();
 		}
 	}
 
 	private void ChangeStraightMode()
 	{
-		if (ࣃ == false) return;
+		if (m_isEndScene2 == false) return;
 		if (IsMapGuideActive() == true) return; // マップガイド表示中のボタン無効化
 		// A straight may only follow a curve. Otherwise the user is told and the tool stays in
 		// curve mode.
@@ -407,17 +419,17 @@ public partial class EditMain : MonoBehaviour
 	/// </summary>
 	private void ChangeStraightForce()
 	{
-		ࢠ = true;
-		ࠎ.ToStraightMode();
-		if ((bool)ࡎ)
+		m_lineToolStraight = true;
+		m_addSprite.ToStraightMode();
+		if ((bool)LayoutScript)
 		{
-			ࡎ.ApplyLineTool();
+			LayoutScript.ApplyLineTool();
 		}
 	}
 
 	public bool ButtonLayoutBank()
 	{
-		if (ࣃ == false) return false;
+		if (m_isEndScene2 == false) return false;
 		if (StaticObj.mLoadingData == false) return false;
 		if (IsMapGuideActive() == true) return false; // マップガイド表示中のボタン無効化
 
@@ -426,7 +438,7 @@ public partial class EditMain : MonoBehaviour
 
 	public void ButtonLayoutCourseEnd(bool isFinish)
 	{
-		if (ࣃ == false) return;
+		if (m_isEndScene2 == false) return;
 		if (StaticObj.mLoadingData == false) return;
 		if (IsMapGuideActive() == true) return; // マップガイド表示中のボタン無効化
 		// Pressed while the course is already closed, this button acts as a toggle: it deletes the
@@ -436,7 +448,7 @@ public partial class EditMain : MonoBehaviour
 		{
 			// ゴールを削除する
 			StaticObj.m_undoLayout.Delete(StaticObj.m_inputPath.mSegments - 1);
-			if (ࢠ == true)
+			if (m_lineToolStraight == true)
 			{
 				ChangeCurveMode();
 			}
@@ -487,7 +499,7 @@ public partial class EditMain : MonoBehaviour
 			PutMessage(ret);
 			DrawModify(true);
 			StaticObj.ToPutErrorMode();
-			ga = 0.0f;
+			m_messageTimer = 0.0f;
 			return;	// エラー表示後は、位置を修正させるためModifyPathクリア禁止
 		}
 		StaticObj.m_modifyPath.Clear();
@@ -508,9 +520,9 @@ public partial class EditMain : MonoBehaviour
 
 	public void closeMenuTop()
 	{
-		if ((bool)ࡈ)
+		if ((bool)m_getHeightMap)
 		{
-			ࡈ.SetActive(false);
+			m_getHeightMap.SetActive(false);
 		}
 	}
 
@@ -521,21 +533,21 @@ public partial class EditMain : MonoBehaviour
 		// again on the cleared path, and the tool returns to curve mode.
 		StaticObj.m_inputPath.Clear();		// 入力情報消去
 		StaticObj.m_modifyPath.Clear();		// 入力情報消去
-		if (fk != null)
+		if (m_selectItemManager != null)
 		{
-			StaticObj.m_inputPath.SetItemRandFunc( fk.GetRandomRailUnit );
+			StaticObj.m_inputPath.SetItemRandFunc( m_selectItemManager.GetRandomRailUnit );
 		}
 		StaticObj.m_isFinish = false;
-		ࡼ.DestroySprite();
-		ࠂ.DestroyLabel();
-		ex.Clear();
+		m_itemSpriteManager.DestroySprite();
+		m_roadInfoManager.DestroyLabel();
+		m_map.Clear();
 		StaticObj.m_browseView = false;
-		ࠎ.Move(0.0, 0.0);
-		ࢯ.DestroySprite();
-		ࢯ.Deselected();
+		m_addSprite.Move(0.0, 0.0);
+		m_controlPointManager.DestroySprite();
+		m_controlPointManager.Deselected();
 		StaticObj.m_undoLayout.Clear();			// Undo、Redo履歴のクリア
-		fv.Clear();
-		fw.Clear();
+		m_mesh1.Clear();
+		m_mesh2.Clear();
 		ࢽ.Clear();
 		ࡏ.Clear();
 		ࣁ.Clear();
@@ -557,12 +569,12 @@ public partial class EditMain : MonoBehaviour
 
 	public void ButtonPopupCancel()
 	{
-		if (hr != null)
+		if (m_sprCellCallBack != null)
 		{
 			// The pending popup callback is called with 0 for cancel. It is cleared afterwards so
 			// it runs at most once.
-			hr(0);
-			hr = null;
+			m_sprCellCallBack(0);
+			m_sprCellCallBack = null;
 		}
 	}
 
@@ -915,13 +927,13 @@ public partial class EditMain : MonoBehaviour
 		ࠤ = GameObject.Find("UI Root TrackEditor/RootContainer/CursorItem");
 		if ((bool)ࠤ)
 		{
-			ࢣ = ࠤ.GetComponent("ItemCursor") as ItemCursor;
-			if ((bool)ࢣ)
+			m_itemCursor = ࠤ.GetComponent("ItemCursor") as ItemCursor;
+			if ((bool)m_itemCursor)
 			{
 				// The cursor starts at the origin with the deco size and angle-fixed setting, and
 				// stays disabled until it is used.
-				ࢣ.Init(0.0, 0.0, StaticObj.m_decoCursorSize, StaticObj.IS_DECO_ANGLE_FIXED);
-				ࢣ.Disable();
+				m_itemCursor.Init(0.0, 0.0, StaticObj.m_decoCursorSize, StaticObj.IS_DECO_ANGLE_FIXED);
+				m_itemCursor.Disable();
 			}
 		}
 	}

@@ -11,7 +11,7 @@ public partial class EditMain : MonoBehaviour
         Lorvaren.Map.SmoothScroll = false;
 
         // Rail type 6 opens the scene in curb mode; any other type uses the track view.
-        if (fk.SelectedDecoRailType() == 6)
+        if (m_selectItemManager.SelectedDecoRailType() == 6)
         {
             ButtonToCurbMode();
         }
@@ -21,16 +21,16 @@ public partial class EditMain : MonoBehaviour
         }
         // The view is centred on the current target and fixed to size 500 before the meshes are
         // built, so they match the scale stored for the 10% check.
-        ࠍ.SetNewInfo(false, fk.uy, 0.0d, 0.0d, true, true);
-        dz.SetVpos(ࠍ.CalcVPos());
-        Lorvaren.MapVector2.SetViewPos(ࠍ.uq, ࠍ.ur);
+        m_decoTouchInfoBefore.SetNewInfo(false, m_selectItemManager.IsConnectiveDecoRailType, 0.0d, 0.0d, true, true);
+        DecorateScript.SetVpos(m_decoTouchInfoBefore.CalcVPos());
+        Lorvaren.MapVector2.SetViewPos(m_decoTouchInfoBefore.uq, m_decoTouchInfoBefore.ur);
         Lorvaren.MapVector2.SetViewSize(500.0);
         StaticObj.m_inputPath.CreateItemLineMesh(ref ࢽ, ref ࡏ, ref ࣆ, TrackColor.color, CenterColor.color);
         StaticObj.m_inputPath.CreateCurbLineMesh(ref gn, ref ࡄ, TrackColor.color);
         MoveBG(false);
 
-        ft.SetActive(false);
-        ࢶ.SetActive(false);
+        m_meshObject1.SetActive(false);
+        m_meshObject2.SetActive(false);
         ࢿ.SetActive(!StaticObj.m_isCurbMode);
         gf.SetActive(!StaticObj.m_isCurbMode);
         ࢆ.SetActive(!StaticObj.m_isCurbMode);
@@ -45,10 +45,10 @@ public partial class EditMain : MonoBehaviour
         gv.SetActive(true);
         ࡗ.SetActive(true);
         TrackOn();
-        ࡼ.SetActive(true);
-        ࡼ.ZoomScroll();
-        fk.SetActive(true);
-        ef.enabled = true;
+        m_itemSpriteManager.SetActive(true);
+        m_itemSpriteManager.ZoomScroll();
+        m_selectItemManager.SetActive(true);
+        m_ItemNameLabel.enabled = true;
         fq = false;
 
         ࣅ.SetActive(false);
@@ -66,10 +66,10 @@ public partial class EditMain : MonoBehaviour
 
         // The zone map and photo toggles are refreshed only when the panel exists; a non-empty
         // photo name turns the photo toggle on.
-        if (dz)
+        if (DecorateScript)
         {
-            dz.UpdateToggleZoneMap(this.ed);
-            dz.UpdateTogglePhoto(ࠈ != string.Empty, hj);
+            DecorateScript.UpdateToggleZoneMap(this.ed);
+            DecorateScript.UpdateTogglePhoto(ࠈ != string.Empty, hj);
         }
     }
 
@@ -82,14 +82,14 @@ public partial class EditMain : MonoBehaviour
         // Smooth scrolling is off while decorating so the marker stays on the touch, and it is
         // turned back on when the scene ends.
         Lorvaren.Map.SmoothScroll = true;
-        dz.Clear();
+        DecorateScript.Clear();
 
-        ࢣ.Disable();
-        ef.enabled = false;
+        m_itemCursor.Disable();
+        m_ItemNameLabel.enabled = false;
         fq = false;
 
-        ft.SetActive(true);
-        ࢶ.SetActive(true);
+        m_meshObject1.SetActive(true);
+        m_meshObject2.SetActive(true);
         ࢿ.SetActive(false);
         gf.SetActive(false);
         ࢆ.SetActive(false);
@@ -110,8 +110,8 @@ public partial class EditMain : MonoBehaviour
 
         ࣅ.SetActive(true);
 
-        ࡼ.SetActive(false);
-        fk.SetActive(false);
+        m_itemSpriteManager.SetActive(false);
+        m_selectItemManager.SetActive(false);
     }
 
     // ============================
@@ -124,33 +124,33 @@ public partial class EditMain : MonoBehaviour
         // シーン進行
         // ____________________
         //
-        if (et >= 0.0f)
+        if (m_guidelinesAlphaValue >= 0.0f)
         {
-            et += Time.deltaTime;
+            m_guidelinesAlphaValue += Time.deltaTime;
         }
 
-        if (eu >= 0.0f)
+        if (m_guidelinesAlphaMaxTime >= 0.0f)
         {
-            eu += Time.deltaTime;
-            if (StaticObj.ࠈ)
+            m_guidelinesAlphaMaxTime += Time.deltaTime;
+            if (StaticObj.IsPointDragMode)
             {
                 // Holding the press for one second on an existing decoration opens its item menu;
                 // the timer is then stopped at -1.
-                if (eu >= 1.0f)
+                if (m_guidelinesAlphaMaxTime >= 1.0f)
                 {
-                    eu = -1.0f;
+                    m_guidelinesAlphaMaxTime = -1.0f;
                     OpenMenuItem();
                 }
             }
         }
 
-        if (ࢣ)
+        if (m_itemCursor)
         {
             if (fq)
             {
                 // fq is set while the marker has no track position, so each frame it moves toward
                 // the finger.
-                ࢣ.MoveTo(Time.deltaTime, this.ࠃ.uo, this.ࠃ.up);
+                m_itemCursor.MoveTo(Time.deltaTime, this.m_decoTouchInfo.uo, this.m_decoTouchInfo.up);
             }
         }
     }
@@ -172,47 +172,47 @@ public partial class EditMain : MonoBehaviour
             // タップ押した時
             // ____________________
             //
-            if (this.ࡖ == -1000)
+            if (this.m_itemCursorBeforeX == -1000)
             {
                 if (UICamera.currentTouchID == -1 || UICamera.currentTouchID == -2 || UICamera.currentTouchID == 0)
                 {
-                    this.ࡖ = UICamera.currentTouchID;
-                    this.eu = 0.0f;
-                    this.et = 0.0f;
+                    this.m_itemCursorBeforeX = UICamera.currentTouchID;
+                    this.m_guidelinesAlphaMaxTime = 0.0f;
+                    this.m_guidelinesAlphaValue = 0.0f;
                     this.ࡥ.SetDevicePos(UICamera.currentTouch.pos.x, UICamera.currentTouch.pos.y);
-                    this.ev.SetDevicePos(UICamera.currentTouch.pos.x, UICamera.currentTouch.pos.y);
+                    this.m_guideLineStartPos.SetDevicePos(UICamera.currentTouch.pos.x, UICamera.currentTouch.pos.y);
                     // Scroll mode, zoom mode, a right mouse button or browse view turn the first
                     // press into a map scroll instead of a placement.
-                    if (StaticObj.ࠅ || StaticObj.xa || UICamera.currentTouchID == -2 || StaticObj.m_browseView)
+                    if (StaticObj.IsMapScrollMode || StaticObj.IsMapZoomMode || UICamera.currentTouchID == -2 || StaticObj.m_browseView)
                     {
-                        this.ex.Select1st();
+                        this.m_map.Select1st();
                     }
                     else
                     {
                         // 既存デコっているかチェック
-                        if (ࡼ.IsTouched())
+                        if (m_itemSpriteManager.IsTouched())
                         {
-                            fo = ࡼ.ࡴ;
-                            fp = ࡼ.uw;
-                            ࢥ = StaticObj.m_inputPath.GetDecoObj(ࡼ.ࡤ);
-                            if (ࢥ.HasValue)
+                            fo = m_itemSpriteManager.getMainX;
+                            fp = m_itemSpriteManager.getMainY;
+                            m_decoTouchBeforeDeco = StaticObj.m_inputPath.GetDecoObj(m_itemSpriteManager.getMainKey);
+                            if (m_decoTouchBeforeDeco.HasValue)
                             {
-                                Lorvaren.DecoObj value = ࢥ.Value;
+                                Lorvaren.DecoObj value = m_decoTouchBeforeDeco.Value;
                                 // The offset between the touch and the touched decoration is kept
                                 // so that dragging moves the item without it jumping under the
                                 // finger.
-                                this.ࠃ.SetNewInfo(false, this.fk.uy, fo, fp);
-                                if (this.ࠃ.un)
+                                this.m_decoTouchInfo.SetNewInfo(false, this.m_selectItemManager.IsConnectiveDecoRailType, fo, fp);
+                                if (this.m_decoTouchInfo.un)
                                 {
                                     Lorvaren.Track itemTrack = value.m_itemTrack;
                                     bool flag = (itemTrack == Lorvaren.Track.CURB);
-                                    if (value.ࠕ)
+                                    if (value.m_isCenter)
                                     {
-                                        this.ࠃ.ࡌ = true;
+                                        this.m_decoTouchInfo.ࡌ = true;
                                     }
                                     // The picked decoration is hidden from the placed meshes while
                                     // it is being moved, then the meshes are rebuilt without it.
-                                    StaticObj.m_inputPath.ItemDeactive(this.ࡼ.ࡤ);
+                                    StaticObj.m_inputPath.ItemDeactive(this.m_itemSpriteManager.getMainKey);
                                     if (flag)
                                     {
                                         StaticObj.m_inputPath.CreateCurbMesh(ref gt, ref ࠊ, ItemColor.color);
@@ -222,20 +222,20 @@ public partial class EditMain : MonoBehaviour
                                         StaticObj.m_inputPath.CreateItemMesh(ref gh, ref gk, ItemColor.color);
                                     }
 
-                                    if (this.ࡼ != null)
+                                    if (this.m_itemSpriteManager != null)
                                     {
-                                        this.ࡼ.CreateItemSprite(flag);
+                                        this.m_itemSpriteManager.CreateItemSprite(flag);
                                     }
                                     double itemLength = value.m_itemLength;
                                     double magRate;
                                     bool flag2;
-                                    if (value.ࠕ)
+                                    if (value.m_isCenter)
                                     {
-                                        flag2 = StaticObj.m_inputPath.GetSpaceGate(ref this.ࠃ, itemTrack, itemLength, out magRate);
+                                        flag2 = StaticObj.m_inputPath.GetSpaceGate(ref this.m_decoTouchInfo, itemTrack, itemLength, out magRate);
                                     }
                                     else
                                     {
-                                        flag2 = StaticObj.m_inputPath.GetSpace(ref this.ࠃ, itemTrack, itemLength, out magRate, flag);
+                                        flag2 = StaticObj.m_inputPath.GetSpace(ref this.m_decoTouchInfo, itemTrack, itemLength, out magRate, flag);
                                     }
                                     bool isSpaceOK = flag2;
                                     Color colorIndex;
@@ -250,19 +250,19 @@ public partial class EditMain : MonoBehaviour
                                     Color curItemColor = colorIndex;
                                     if (flag)
                                     {
-                                        StaticObj.m_inputPath.CreateItemCurrentMesh(ref gr, this.ࠃ.ࡌ, itemTrack, itemLength, magRate, curItemColor, flag, false);
+                                        StaticObj.m_inputPath.CreateItemCurrentMesh(ref gr, this.m_decoTouchInfo.ࡌ, itemTrack, itemLength, magRate, curItemColor, flag, false);
                                     }
                                     else
                                     {
-                                        StaticObj.m_inputPath.CreateItemCurrentMesh(ref ࣁ, this.ࠃ.ࡌ, itemTrack, itemLength, magRate, curItemColor, flag, value.ࠕ);
+                                        StaticObj.m_inputPath.CreateItemCurrentMesh(ref ࣁ, this.m_decoTouchInfo.ࡌ, itemTrack, itemLength, magRate, curItemColor, flag, value.m_isCenter);
                                     }
                                     Lorvaren.PathData inputPath = StaticObj.m_inputPath;
-                                    bool isOn = this.ࠃ.ࡌ;
+                                    bool isOn = this.m_decoTouchInfo.ࡌ;
                                     int path;
                                     // Gates are positioned on path 0 whatever their stored track,
                                     // so the marker follows the same line that the gate space
                                     // check used.
-                                    if (value.ࠕ)
+                                    if (value.m_isCenter)
                                     {
                                         path = 0;
                                     }
@@ -271,23 +271,23 @@ public partial class EditMain : MonoBehaviour
                                         path = (int)itemTrack;
                                     }
                                     Lorvaren.Point mapPosOnTrack = inputPath.GetMapPosOnTrack(isOn, (Lorvaren.Track)path, magRate, flag, false);
-                                    ࢣ.Enable();
-                                    ࢣ.SetIcon(2, value.m_decoRailType);
-                                    ࢣ.MoveMapPos(mapPosOnTrack.x, mapPosOnTrack.y);
+                                    m_itemCursor.Enable();
+                                    m_itemCursor.SetIcon(2, value.m_decoRailType);
+                                    m_itemCursor.MoveMapPos(mapPosOnTrack.x, mapPosOnTrack.y);
 
                                     StaticObj.ToPointDragMode();
                                     fq = false;
                                 }
                                 else
                                 {
-                                    this.ex.Select1st();
+                                    this.m_map.Select1st();
                                 }
                             }
                         }
                         else
                         {
-                            this.ࠃ.SetNewInfo(false, this.fk.uy, 0.0d, 0.0d);
-                            if (this.ࠃ.un)
+                            this.m_decoTouchInfo.SetNewInfo(false, this.m_selectItemManager.IsConnectiveDecoRailType, 0.0d, 0.0d);
+                            if (this.m_decoTouchInfo.un)
                             {
                                 Lorvaren.Track itemTrack = GetItemTrack();
                                 if (itemTrack == Lorvaren.Track.NULL)
@@ -295,7 +295,7 @@ public partial class EditMain : MonoBehaviour
                                     // If the current side allows no track, the other side is
                                     // tried; should that also give NULL, NULL is kept and passed
                                     // on.
-                                    this.ࠃ.ࡌ = !this.ࠃ.ࡌ;
+                                    this.m_decoTouchInfo.ࡌ = !this.m_decoTouchInfo.ࡌ;
                                     itemTrack = GetItemTrack();
                                 }
                                 if (StaticObj.m_isCurbMode)
@@ -304,20 +304,20 @@ public partial class EditMain : MonoBehaviour
                                 }
                                 // Gates always go on the left side, so the side is forced after
                                 // the track is chosen.
-                                if (this.fk.ࢽ)
+                                if (this.m_selectItemManager.IsConnectiveDecoRailType)
                                 {
-                                    this.ࠃ.ࡌ = true;
+                                    this.m_decoTouchInfo.ࡌ = true;
                                 }
-                                double itemLength = fk.GetItemLength();
+                                double itemLength = m_selectItemManager.GetItemLength();
                                 double magRate;
                                 bool flag2;
-                                if (fk.ࢽ)
+                                if (m_selectItemManager.IsConnectiveDecoRailType)
                                 {
-                                    flag2 = StaticObj.m_inputPath.GetSpaceGate(ref this.ࠃ, itemTrack, itemLength, out magRate);
+                                    flag2 = StaticObj.m_inputPath.GetSpaceGate(ref this.m_decoTouchInfo, itemTrack, itemLength, out magRate);
                                 }
                                 else
                                 {
-                                    flag2 = StaticObj.m_inputPath.GetSpace(ref this.ࠃ, itemTrack, itemLength, out magRate, StaticObj.m_isCurbMode);
+                                    flag2 = StaticObj.m_inputPath.GetSpace(ref this.m_decoTouchInfo, itemTrack, itemLength, out magRate, StaticObj.m_isCurbMode);
                                 }
                                 bool isSpaceOK = flag2;
                                 Color colorIndex;
@@ -332,16 +332,16 @@ public partial class EditMain : MonoBehaviour
                                 Color curItemColor = colorIndex;
                                 if (StaticObj.m_isCurbMode)
                                 {
-                                    StaticObj.m_inputPath.CreateItemCurrentMesh(ref gr, this.ࠃ.ࡌ, itemTrack, itemLength, magRate, curItemColor, StaticObj.m_isCurbMode, false);
+                                    StaticObj.m_inputPath.CreateItemCurrentMesh(ref gr, this.m_decoTouchInfo.ࡌ, itemTrack, itemLength, magRate, curItemColor, StaticObj.m_isCurbMode, false);
                                 }
                                 else
                                 {
-                                    StaticObj.m_inputPath.CreateItemCurrentMesh(ref ࣁ, this.ࠃ.ࡌ, itemTrack, itemLength, magRate, curItemColor, StaticObj.m_isCurbMode, fk.ࢽ);
+                                    StaticObj.m_inputPath.CreateItemCurrentMesh(ref ࣁ, this.m_decoTouchInfo.ࡌ, itemTrack, itemLength, magRate, curItemColor, StaticObj.m_isCurbMode, m_selectItemManager.IsConnectiveDecoRailType);
                                 }
                                 Lorvaren.PathData inputPath = StaticObj.m_inputPath;
-                                bool isOn = this.ࠃ.ࡌ;
+                                bool isOn = this.m_decoTouchInfo.ࡌ;
                                 int path;
-                                if (fk.ࢽ)
+                                if (m_selectItemManager.IsConnectiveDecoRailType)
                                 {
                                     path = 0;
                                 }
@@ -350,41 +350,41 @@ public partial class EditMain : MonoBehaviour
                                     path = (int)itemTrack;
                                 }
                                 Lorvaren.Point mapPosOnTrack = inputPath.GetMapPosOnTrack(isOn, (Lorvaren.Track)path, magRate, StaticObj.m_isCurbMode, false);
-                                ࢣ.Enable();
-                                ࢣ.SetIcon(2, fk.SelectedDecoRailType());
-                                ࢣ.MoveMapPos(mapPosOnTrack.x, mapPosOnTrack.y);
+                                m_itemCursor.Enable();
+                                m_itemCursor.SetIcon(2, m_selectItemManager.SelectedDecoRailType());
+                                m_itemCursor.MoveMapPos(mapPosOnTrack.x, mapPosOnTrack.y);
 
                                 StaticObj.ToPointSelectMode();
                                 fq = false;
                             }
                             else
                             {
-                                this.ex.Select1st();
+                                this.m_map.Select1st();
                             }
                         }
                     }
                 }
             }
-            else if (this.ࡦ == -1000)
+            else if (this.m_itemCursorBeforeZ == -1000)
             {
-                this.ࡦ = UICamera.currentTouchID;
-                if (StaticObj.ࠅ || StaticObj.xa)
+                this.m_itemCursorBeforeZ = UICamera.currentTouchID;
+                if (StaticObj.IsMapScrollMode || StaticObj.IsMapZoomMode)
                 {
-                    this.ex.Select2nd();
+                    this.m_map.Select2nd();
                 }
-                else if (this.et >= 0.0f && this.et <= 0.1)
+                else if (this.m_guidelinesAlphaValue >= 0.0f && this.m_guidelinesAlphaValue <= 0.1)
                 {
                     StaticObj.ToNothingMode();
                     this.ࣁ.Clear();
                     this.gr.Clear();
-                    this.ࢣ.Disable();
-                    this.ex.Select1st(ref this.ev);
-                    this.ex.Select2nd();
+                    this.m_itemCursor.Disable();
+                    this.m_map.Select1st(ref this.m_guideLineStartPos);
+                    this.m_map.Select2nd();
                 }
 
                 // Setting the timer below zero stops it, so the pinch switch can only happen once
                 // per first touch.
-                et = -1.0f;
+                m_guidelinesAlphaValue = -1.0f;
             }
             else
             {
@@ -398,12 +398,12 @@ public partial class EditMain : MonoBehaviour
             // タップはなした時
             // ____________________
             //
-            if (UICamera.currentTouchID == this.ࡖ)
+            if (UICamera.currentTouchID == this.m_itemCursorBeforeX)
             {
-                this.ࡖ = -1000;
-                eu = -1.0f;
-                et = -1.0f;
-                if (StaticObj.ࠅ || StaticObj.xa)
+                this.m_itemCursorBeforeX = -1000;
+                m_guidelinesAlphaMaxTime = -1.0f;
+                m_guidelinesAlphaValue = -1.0f;
+                if (StaticObj.IsMapScrollMode || StaticObj.IsMapZoomMode)
                 {
                     this.deselect1stInScrollMode();
                 }
@@ -412,39 +412,39 @@ public partial class EditMain : MonoBehaviour
                     // 既存デコの移動
                     if (!StaticObj.xe)
                     {
-                        if (StaticObj.ࠈ)
+                        if (StaticObj.IsPointDragMode)
                         {
                             // The moved decoration is shown again before anything else, so it
                             // stays visible whether the move is accepted or refused.
-                            StaticObj.m_inputPath.ItemActive(this.ࡼ.ࡤ);
+                            StaticObj.m_inputPath.ItemActive(this.m_itemSpriteManager.getMainKey);
                             // Releasing while the position is outside the valid area deletes the
                             // dragged decoration.
-                            if (this.ࠃ.un)
+                            if (this.m_decoTouchInfo.un)
                             {
-                                Lorvaren.DecoObj value = ࢥ.Value;
+                                Lorvaren.DecoObj value = m_decoTouchBeforeDeco.Value;
                                 Lorvaren.Track track = value.m_itemTrack;
                                 bool flag = track == Lorvaren.Track.CURB;
                                 bool flag3 = false;
                                 // The item moves only when the release point differs and has free
                                 // space; otherwise the meshes are rebuilt so the item returns to
                                 // its old place.
-                                if (this.ࠃ.uu)
+                                if (this.m_decoTouchInfo.uu)
                                 {
                                     double length = value.m_itemLength;
                                     double end;
                                     bool flag2;
-                                    if (value.ࠕ)
+                                    if (value.m_isCenter)
                                     {
-                                        flag2 = StaticObj.m_inputPath.GetSpaceGate(ref this.ࠃ, track, length, out end);
+                                        flag2 = StaticObj.m_inputPath.GetSpaceGate(ref this.m_decoTouchInfo, track, length, out end);
                                     }
                                     else
                                     {
-                                        flag2 = StaticObj.m_inputPath.GetSpace(ref this.ࠃ, track, length, out end, flag);
+                                        flag2 = StaticObj.m_inputPath.GetSpace(ref this.m_decoTouchInfo, track, length, out end, flag);
                                     }
                                     bool isSpaceOK = flag2;
                                     if (isSpaceOK)
                                     {
-                                        StaticObj.m_undoLayout.MoveItem(this.ࠃ.ࡌ, track, end, this.ࡼ.ࡤ, ref value);
+                                        StaticObj.m_undoLayout.MoveItem(this.m_decoTouchInfo.ࡌ, track, end, this.m_itemSpriteManager.getMainKey, ref value);
                                         flag3 = true;
                                     }
                                 }
@@ -459,46 +459,46 @@ public partial class EditMain : MonoBehaviour
                                     {
                                         StaticObj.m_inputPath.CreateItemMesh(ref gh, ref gk, ItemColor.color);
                                     }
-                                    if (this.ࡼ != null)
+                                    if (this.m_itemSpriteManager != null)
                                     {
-                                        this.ࡼ.CreateItemSprite(flag);
+                                        this.m_itemSpriteManager.CreateItemSprite(flag);
                                     }
                                 }
 
                             }
                             else
                             {
-                                StaticObj.m_undoLayout.DeleteItem(this.ࡼ.ࡤ);
+                                StaticObj.m_undoLayout.DeleteItem(this.m_itemSpriteManager.getMainKey);
                             }
 
                             ࣁ.Clear();
                             gr.Clear();
-                            ࢣ.Disable();
+                            m_itemCursor.Disable();
                         }
-                        else if (StaticObj.ࡂ)
+                        else if (StaticObj.IsPointSelectMode)
                         {
-                            if (ࠃ.un)
+                            if (m_decoTouchInfo.un)
                             {
                                 Lorvaren.Track itemTrack = GetItemTrack();
                                 if (itemTrack == Lorvaren.Track.NULL)
                                 {
-                                    ࠃ.ࡌ = !ࠃ.ࡌ;
+                                    m_decoTouchInfo.ࡌ = !m_decoTouchInfo.ࡌ;
                                     itemTrack = GetItemTrack();
                                 }
                                 if (StaticObj.m_isCurbMode)
                                 {
                                     itemTrack = Lorvaren.Track.CURB;
                                 }
-                                double itemLength = fk.GetItemLength();
+                                double itemLength = m_selectItemManager.GetItemLength();
                                 double magRate;
                                 bool flag2;
-                                if (fk.ࢽ)
+                                if (m_selectItemManager.IsConnectiveDecoRailType)
                                 {
-                                    flag2 = StaticObj.m_inputPath.GetSpaceGate(ref this.ࠃ, itemTrack, itemLength, out magRate);
+                                    flag2 = StaticObj.m_inputPath.GetSpaceGate(ref this.m_decoTouchInfo, itemTrack, itemLength, out magRate);
                                 }
                                 else
                                 {
-                                    flag2 = StaticObj.m_inputPath.GetSpace(ref this.ࠃ, itemTrack, itemLength, out magRate, StaticObj.m_isCurbMode);
+                                    flag2 = StaticObj.m_inputPath.GetSpace(ref this.m_decoTouchInfo, itemTrack, itemLength, out magRate, StaticObj.m_isCurbMode);
                                 }
                                 bool isSpaceOK = flag2;
                                 if (isSpaceOK)
@@ -508,12 +508,12 @@ public partial class EditMain : MonoBehaviour
                                     // enforced when the item adds people, so 1990 existing plus 20
                                     // new is refused while any number of non-crowd items still
                                     // passes.
-                                    int num = StaticObj.m_inputPath.GetManRoadCount() + this.ࢧ + fk.GetCrowdCount();
-                                    if (fk.GetCrowdCount() > 0 && num > 2000)
+                                    int num = StaticObj.m_inputPath.GetManRoadCount() + this.iCrowdCount + m_selectItemManager.GetCrowdCount();
+                                    if (m_selectItemManager.GetCrowdCount() > 0 && num > 2000)
                                     {
                                         PutMessage(Lorvaren.NoticeMessage.NoticeType.MAX_AUDIENCE);
                                     }
-                                    else if (!StaticObj.m_undoLayout.SetPointItem(ࠃ.ࡌ, itemTrack, itemLength, magRate, ࢣ.vn))
+                                    else if (!StaticObj.m_undoLayout.SetPointItem(m_decoTouchInfo.ࡌ, itemTrack, itemLength, magRate, m_itemCursor.IconNumber))
                                     {
                                         PutMessage(Lorvaren.NoticeMessage.NoticeType.MAX_ITEMS);
                                     }
@@ -522,26 +522,26 @@ public partial class EditMain : MonoBehaviour
 
                             ࣁ.Clear();
                             gr.Clear();
-                            ࢣ.Disable();
+                            m_itemCursor.Disable();
                         }
                     }
                 }
             }
-            else if (UICamera.currentTouchID == this.ࡦ)
+            else if (UICamera.currentTouchID == this.m_itemCursorBeforeZ)
             {
-                this.ࡦ = -1000;
-                if (StaticObj.ࠅ || StaticObj.xa)
+                this.m_itemCursorBeforeZ = -1000;
+                if (StaticObj.IsMapScrollMode || StaticObj.IsMapZoomMode)
                 {
                     this.deselect2ndInScrollMode();
                 }
             }
-            else if (StaticObj.ࠅ || StaticObj.xa)
+            else if (StaticObj.IsMapScrollMode || StaticObj.IsMapZoomMode)
             {
                 this.deselectInScrollMode();
             }
 
             // The mode goes back to idle only once both finger slots are free.
-            if (ࡖ == -1000 && ࡦ == -1000)
+            if (m_itemCursorBeforeX == -1000 && m_itemCursorBeforeZ == -1000)
             {
                 StaticObj.ToNothingMode();
             }
@@ -559,18 +559,18 @@ public partial class EditMain : MonoBehaviour
             return;
         }
 
-        if (UICamera.currentTouchID == this.ࡖ)
+        if (UICamera.currentTouchID == this.m_itemCursorBeforeX)
         {
-            this.ev.SetDevicePos(UICamera.currentTouch.pos.x, UICamera.currentTouch.pos.y);
+            this.m_guideLineStartPos.SetDevicePos(UICamera.currentTouch.pos.x, UICamera.currentTouch.pos.y);
             // Any drag cancels the long-press timer, so the item menu opens only on a still press.
-            eu = -1.0f;
-            if (StaticObj.ࠅ || StaticObj.xa)
+            m_guidelinesAlphaMaxTime = -1.0f;
+            if (StaticObj.IsMapScrollMode || StaticObj.IsMapZoomMode)
             {
-                this.ex.Drag1st();
-                ࠍ.SetNewInfo(false, fk.uy, 0.0d, 0.0d, true);
-                dz.SetVpos(ࠍ.CalcVPos());
-                Lorvaren.MapVector2.SetViewPos(ࠍ.uq, ࠍ.ur);
-                if (StaticObj.xa)
+                this.m_map.Drag1st();
+                m_decoTouchInfoBefore.SetNewInfo(false, m_selectItemManager.IsConnectiveDecoRailType, 0.0d, 0.0d, true);
+                DecorateScript.SetVpos(m_decoTouchInfoBefore.CalcVPos());
+                Lorvaren.MapVector2.SetViewPos(m_decoTouchInfoBefore.uq, m_decoTouchInfoBefore.ur);
+                if (StaticObj.IsMapZoomMode)
                 {
                     // Zoom is only possible in this mode, so the 10% scale check is needed here
                     // and not during a plain scroll.
@@ -584,28 +584,28 @@ public partial class EditMain : MonoBehaviour
                 }
                 MoveBG(false);
             }
-            else if (StaticObj.ࠈ)
+            else if (StaticObj.IsPointDragMode)
             {
-                ࠃ.SetNewInfo(true, fk.uy, fo, fp);
-                Lorvaren.DecoObj value = ࢥ.Value;
+                m_decoTouchInfo.SetNewInfo(true, m_selectItemManager.IsConnectiveDecoRailType, fo, fp);
+                Lorvaren.DecoObj value = m_decoTouchBeforeDeco.Value;
                 // A moved decoration keeps its own side; its stored track and length decide the
                 // space check, not the current button.
-                ࠃ.ࡌ = value.m_isLeft;
+                m_decoTouchInfo.ࡌ = value.m_isLeft;
                 Lorvaren.Track itemTrack = value.m_itemTrack;
                 bool flag = (itemTrack == Lorvaren.Track.CURB);
                 double itemLength = value.m_itemLength;
                 double magRate;
                 bool flag2;
-                if (value.ࠕ)
+                if (value.m_isCenter)
                 {
-                    flag2 = StaticObj.m_inputPath.GetSpaceGate(ref this.ࠃ, itemTrack, itemLength, out magRate);
+                    flag2 = StaticObj.m_inputPath.GetSpaceGate(ref this.m_decoTouchInfo, itemTrack, itemLength, out magRate);
                 }
                 else
                 {
-                    flag2 = StaticObj.m_inputPath.GetSpace(ref this.ࠃ, itemTrack, itemLength, out magRate, flag);
+                    flag2 = StaticObj.m_inputPath.GetSpace(ref this.m_decoTouchInfo, itemTrack, itemLength, out magRate, flag);
                 }
                 bool isSpaceOK = flag2;
-                if (ࠃ.un)
+                if (m_decoTouchInfo.un)
                 {
                     Color colorIndex;
                     if (isSpaceOK)
@@ -619,17 +619,17 @@ public partial class EditMain : MonoBehaviour
                     Color curItemColor = colorIndex;
                     if (flag)
                     {
-                        StaticObj.m_inputPath.CreateItemCurrentMesh(ref gr, this.ࠃ.ࡌ, itemTrack, itemLength, magRate, curItemColor, flag, false);
+                        StaticObj.m_inputPath.CreateItemCurrentMesh(ref gr, this.m_decoTouchInfo.ࡌ, itemTrack, itemLength, magRate, curItemColor, flag, false);
                     }
                     else
                     {
-                        StaticObj.m_inputPath.CreateItemCurrentMesh(ref ࣁ, this.ࠃ.ࡌ, itemTrack, itemLength, magRate, curItemColor, flag, value.ࠕ);
+                        StaticObj.m_inputPath.CreateItemCurrentMesh(ref ࣁ, this.m_decoTouchInfo.ࡌ, itemTrack, itemLength, magRate, curItemColor, flag, value.m_isCenter);
                     }
 
                     Lorvaren.PathData inputPath = StaticObj.m_inputPath;
-                    bool isOn = this.ࠃ.ࡌ;
+                    bool isOn = this.m_decoTouchInfo.ࡌ;
                     int path;
-                    if (value.ࠕ)
+                    if (value.m_isCenter)
                     {
                         path = 0;
                     }
@@ -640,8 +640,8 @@ public partial class EditMain : MonoBehaviour
                     Lorvaren.Point mapPosOnTrack = inputPath.GetMapPosOnTrack(isOn, (Lorvaren.Track)path, magRate, flag);
 
 
-                    this.ࢣ.Enable();
-                    this.ࢣ.MoveMapPos(mapPosOnTrack.x, mapPosOnTrack.y);
+                    this.m_itemCursor.Enable();
+                    this.m_itemCursor.MoveMapPos(mapPosOnTrack.x, mapPosOnTrack.y);
 
                     fq = false;
                 }
@@ -654,35 +654,35 @@ public partial class EditMain : MonoBehaviour
                     fq = true;
                 }
             }
-            else if (StaticObj.ࡂ)
+            else if (StaticObj.IsPointSelectMode)
             {
-                ࠃ.SetNewInfo(true, fk.uy, 0.0d, 0.0d);
-                if (ࠃ.un)
+                m_decoTouchInfo.SetNewInfo(true, m_selectItemManager.IsConnectiveDecoRailType, 0.0d, 0.0d);
+                if (m_decoTouchInfo.un)
                 {
                     Lorvaren.Track itemTrack = GetItemTrack();
                     if (itemTrack == Lorvaren.Track.NULL)
                     {
-                        ࠃ.ࡌ = !ࠃ.ࡌ;
+                        m_decoTouchInfo.ࡌ = !m_decoTouchInfo.ࡌ;
                         itemTrack = GetItemTrack();
                     }
                     if (StaticObj.m_isCurbMode)
                     {
                         itemTrack = Lorvaren.Track.CURB;
                     }
-                    if (fk.ࢽ)
+                    if (m_selectItemManager.IsConnectiveDecoRailType)
                     {
-                        ࠃ.ࡌ = true;
+                        m_decoTouchInfo.ࡌ = true;
                     }
-                    double itemLength = fk.GetItemLength();
+                    double itemLength = m_selectItemManager.GetItemLength();
                     double magRate;
                     bool flag;
-                    if (fk.ࢽ)
+                    if (m_selectItemManager.IsConnectiveDecoRailType)
                     {
-                        flag = StaticObj.m_inputPath.GetSpaceGate(ref this.ࠃ, itemTrack, itemLength, out magRate);
+                        flag = StaticObj.m_inputPath.GetSpaceGate(ref this.m_decoTouchInfo, itemTrack, itemLength, out magRate);
                     }
                     else
                     {
-                        flag = StaticObj.m_inputPath.GetSpace(ref this.ࠃ, itemTrack, itemLength, out magRate, StaticObj.m_isCurbMode);
+                        flag = StaticObj.m_inputPath.GetSpace(ref this.m_decoTouchInfo, itemTrack, itemLength, out magRate, StaticObj.m_isCurbMode);
                     }
                     bool isSpaceOK = flag;
                     Color colorIndex;
@@ -697,16 +697,16 @@ public partial class EditMain : MonoBehaviour
                     Color curItemColor = colorIndex;
                     if (StaticObj.m_isCurbMode)
                     {
-                        StaticObj.m_inputPath.CreateItemCurrentMesh(ref gr, this.ࠃ.ࡌ, itemTrack, itemLength, magRate, curItemColor, StaticObj.m_isCurbMode, false);
+                        StaticObj.m_inputPath.CreateItemCurrentMesh(ref gr, this.m_decoTouchInfo.ࡌ, itemTrack, itemLength, magRate, curItemColor, StaticObj.m_isCurbMode, false);
                     }
                     else
                     {
-                        StaticObj.m_inputPath.CreateItemCurrentMesh(ref ࣁ, this.ࠃ.ࡌ, itemTrack, itemLength, magRate, curItemColor, StaticObj.m_isCurbMode, fk.ࢽ);
+                        StaticObj.m_inputPath.CreateItemCurrentMesh(ref ࣁ, this.m_decoTouchInfo.ࡌ, itemTrack, itemLength, magRate, curItemColor, StaticObj.m_isCurbMode, m_selectItemManager.IsConnectiveDecoRailType);
                     }
                     Lorvaren.PathData inputPath = StaticObj.m_inputPath;
-                    bool isOn = this.ࠃ.ࡌ;
+                    bool isOn = this.m_decoTouchInfo.ࡌ;
                     int path;
-                    if (fk.ࢽ)
+                    if (m_selectItemManager.IsConnectiveDecoRailType)
                     {
                         path = 0;
                     }
@@ -717,8 +717,8 @@ public partial class EditMain : MonoBehaviour
                     Lorvaren.Point mapPosOnTrack = inputPath.GetMapPosOnTrack(isOn, (Lorvaren.Track)path, magRate, StaticObj.m_isCurbMode);
 
 
-                    this.ࢣ.Enable();
-                    this.ࢣ.MoveMapPos(mapPosOnTrack.x, mapPosOnTrack.y);
+                    this.m_itemCursor.Enable();
+                    this.m_itemCursor.MoveMapPos(mapPosOnTrack.x, mapPosOnTrack.y);
 
                     fq = false;
                 }
@@ -730,15 +730,15 @@ public partial class EditMain : MonoBehaviour
                 }
             }
         }
-        else if (UICamera.currentTouchID == this.ࡦ)
+        else if (UICamera.currentTouchID == this.m_itemCursorBeforeZ)
         {
-            if (StaticObj.ࠅ || StaticObj.xa)
+            if (StaticObj.IsMapScrollMode || StaticObj.IsMapZoomMode)
             {
-                this.ex.Drag2nd();
-                this.ࠍ.SetNewInfo(false, this.fk.uy, 0.0d, 0.0d, true);
-                this.dz.SetVpos(this.ࠍ.CalcVPos());
-                Lorvaren.MapVector2.SetViewPos(this.ࠍ.uq, this.ࠍ.ur);
-                if (StaticObj.xa)
+                this.m_map.Drag2nd();
+                this.m_decoTouchInfoBefore.SetNewInfo(false, this.m_selectItemManager.IsConnectiveDecoRailType, 0.0d, 0.0d, true);
+                this.DecorateScript.SetVpos(this.m_decoTouchInfoBefore.CalcVPos());
+                Lorvaren.MapVector2.SetViewPos(this.m_decoTouchInfoBefore.uq, this.m_decoTouchInfoBefore.ur);
+                if (StaticObj.IsMapZoomMode)
                 {
                     double num = this.ࠌ / Lorvaren.MapVector2.ࢮ;
                     if (num > 1.1d || num < 0.9d)
@@ -764,10 +764,10 @@ public partial class EditMain : MonoBehaviour
 
         // The first drag frame from the item frame starts the marker at the touch; fr records that
         // a valid track position has been reached once.
-        this.ࠃ.SetNewInfoDrag(false, fk.uy);
-        this.ࢣ.Enable();
-        ࢣ.SetIcon(2, fk.SelectedDecoRailType());
-        this.ࢣ.Move(this.ࠃ.uo, this.ࠃ.up);
+        this.m_decoTouchInfo.SetNewInfoDrag(false, m_selectItemManager.IsConnectiveDecoRailType);
+        this.m_itemCursor.Enable();
+        m_itemCursor.SetIcon(2, m_selectItemManager.SelectedDecoRailType());
+        this.m_itemCursor.Move(this.m_decoTouchInfo.uo, this.m_decoTouchInfo.up);
 
         fq = false;
     }
@@ -778,14 +778,14 @@ public partial class EditMain : MonoBehaviour
     public void OnReleaseItemDrag()
     {
         // A release over the item frame places nothing; the previews are cleared either way.
-        if (!fk.ࣀ)
+        if (!m_selectItemManager.IsEnableRelease)
         {
-            if (ࠃ.un)
+            if (m_decoTouchInfo.un)
             {
                 Lorvaren.Track itemTrack = GetItemTrack();
                 if (itemTrack == Lorvaren.Track.NULL)
                 {
-                    ࠃ.ࡌ = !ࠃ.ࡌ;
+                    m_decoTouchInfo.ࡌ = !m_decoTouchInfo.ࡌ;
                     itemTrack = GetItemTrack();
                 }
                 if (StaticObj.m_isCurbMode)
@@ -793,16 +793,16 @@ public partial class EditMain : MonoBehaviour
                     itemTrack = Lorvaren.Track.CURB;
                 }
 
-                double itemLength = fk.GetItemLength();
+                double itemLength = m_selectItemManager.GetItemLength();
                 double magRate;
                 bool flag;
-                if (fk.ࢽ)
+                if (m_selectItemManager.IsConnectiveDecoRailType)
                 {
-                    flag = StaticObj.m_inputPath.GetSpaceGate(ref this.ࠃ, itemTrack, itemLength, out magRate);
+                    flag = StaticObj.m_inputPath.GetSpaceGate(ref this.m_decoTouchInfo, itemTrack, itemLength, out magRate);
                 }
                 else
                 {
-                    flag = StaticObj.m_inputPath.GetSpace(ref this.ࠃ, itemTrack, itemLength, out magRate, StaticObj.m_isCurbMode);
+                    flag = StaticObj.m_inputPath.GetSpace(ref this.m_decoTouchInfo, itemTrack, itemLength, out magRate, StaticObj.m_isCurbMode);
 
                 }
                 bool isSpaceOK = flag;
@@ -810,12 +810,12 @@ public partial class EditMain : MonoBehaviour
                 {
                     // Same audience check as a tap placement: only items that add crowd are held
                     // to the 2000 total.
-                    int num = StaticObj.m_inputPath.GetManRoadCount() + this.ࢧ + fk.GetCrowdCount();
-                    if (fk.GetCrowdCount() > 0 && num > 2000)
+                    int num = StaticObj.m_inputPath.GetManRoadCount() + this.iCrowdCount + m_selectItemManager.GetCrowdCount();
+                    if (m_selectItemManager.GetCrowdCount() > 0 && num > 2000)
                     {
                         PutMessage(Lorvaren.NoticeMessage.NoticeType.MAX_AUDIENCE);
                     }
-                    else if (!StaticObj.m_undoLayout.SetPointItem(ࠃ.ࡌ, itemTrack, itemLength, magRate, ࢣ.vn))
+                    else if (!StaticObj.m_undoLayout.SetPointItem(m_decoTouchInfo.ࡌ, itemTrack, itemLength, magRate, m_itemCursor.IconNumber))
                     {
                         PutMessage(Lorvaren.NoticeMessage.NoticeType.MAX_ITEMS);
                     }
@@ -825,7 +825,7 @@ public partial class EditMain : MonoBehaviour
 
         ࣁ.Clear();
         gr.Clear();
-        ࢣ.Disable();
+        m_itemCursor.Disable();
         StaticObj.ToNothingMode();
 
     }
@@ -835,35 +835,35 @@ public partial class EditMain : MonoBehaviour
     // ============================
     public void OnDragItemDrag()
     {
-        ࠃ.SetNewInfoDrag(fr, fk.uy);
+        m_decoTouchInfo.SetNewInfoDrag(fr, m_selectItemManager.IsConnectiveDecoRailType);
 
-        if (!fk.ࣀ && ࠃ.un)
+        if (!m_selectItemManager.IsEnableRelease && m_decoTouchInfo.un)
         {
             this.fr = true;
             Lorvaren.Track itemTrack = GetItemTrack();
             if (itemTrack == Lorvaren.Track.NULL)
             {
-                this.ࠃ.ࡌ = !this.ࠃ.ࡌ;
+                this.m_decoTouchInfo.ࡌ = !this.m_decoTouchInfo.ࡌ;
                 itemTrack = GetItemTrack();
             }
             if (StaticObj.m_isCurbMode)
             {
                 itemTrack = Lorvaren.Track.CURB;
             }
-            if (this.fk.ࢽ)
+            if (this.m_selectItemManager.IsConnectiveDecoRailType)
             {
-                this.ࠃ.ࡌ = true;
+                this.m_decoTouchInfo.ࡌ = true;
             }
-            double itemLength = fk.GetItemLength();
+            double itemLength = m_selectItemManager.GetItemLength();
             double magRate;
             bool flag;
-            if (fk.ࢽ)
+            if (m_selectItemManager.IsConnectiveDecoRailType)
             {
-                flag = StaticObj.m_inputPath.GetSpaceGate(ref this.ࠃ, itemTrack, itemLength, out magRate);
+                flag = StaticObj.m_inputPath.GetSpaceGate(ref this.m_decoTouchInfo, itemTrack, itemLength, out magRate);
             }
             else
             {
-                flag = StaticObj.m_inputPath.GetSpace(ref this.ࠃ, itemTrack, itemLength, out magRate, StaticObj.m_isCurbMode);
+                flag = StaticObj.m_inputPath.GetSpace(ref this.m_decoTouchInfo, itemTrack, itemLength, out magRate, StaticObj.m_isCurbMode);
             }
 
             bool isSpaceOK = flag;
@@ -879,16 +879,16 @@ public partial class EditMain : MonoBehaviour
             Color curItemColor = colorIndex;
             if (StaticObj.m_isCurbMode)
             {
-                StaticObj.m_inputPath.CreateItemCurrentMesh(ref gr, this.ࠃ.ࡌ, itemTrack, itemLength, magRate, curItemColor, StaticObj.m_isCurbMode, false);
+                StaticObj.m_inputPath.CreateItemCurrentMesh(ref gr, this.m_decoTouchInfo.ࡌ, itemTrack, itemLength, magRate, curItemColor, StaticObj.m_isCurbMode, false);
             }
             else
             {
-                StaticObj.m_inputPath.CreateItemCurrentMesh(ref ࣁ, this.ࠃ.ࡌ, itemTrack, itemLength, magRate, curItemColor, StaticObj.m_isCurbMode, fk.ࢽ);
+                StaticObj.m_inputPath.CreateItemCurrentMesh(ref ࣁ, this.m_decoTouchInfo.ࡌ, itemTrack, itemLength, magRate, curItemColor, StaticObj.m_isCurbMode, m_selectItemManager.IsConnectiveDecoRailType);
             }
             Lorvaren.PathData inputPath = StaticObj.m_inputPath;
-            bool isOn = this.ࠃ.ࡌ;
+            bool isOn = this.m_decoTouchInfo.ࡌ;
             int path;
-            if (fk.ࢽ)
+            if (m_selectItemManager.IsConnectiveDecoRailType)
             {
                 path = 0;
             }
@@ -898,7 +898,7 @@ public partial class EditMain : MonoBehaviour
             }
             Lorvaren.Point mapPosOnTrack = inputPath.GetMapPosOnTrack(isOn, (Lorvaren.Track)path, magRate, StaticObj.m_isCurbMode);
 
-            this.ࢣ.MoveMapPos(mapPosOnTrack.x, mapPosOnTrack.y);
+            this.m_itemCursor.MoveMapPos(mapPosOnTrack.x, mapPosOnTrack.y);
             fq = false;
         }
         else
@@ -914,7 +914,7 @@ public partial class EditMain : MonoBehaviour
             }
             else
             {
-                this.ࢣ.Move(this.ࠃ.uo, this.ࠃ.up);
+                this.m_itemCursor.Move(this.m_decoTouchInfo.uo, this.m_decoTouchInfo.up);
             }
         }
     }
@@ -941,9 +941,9 @@ public partial class EditMain : MonoBehaviour
 
             StaticObj.m_inputPath.CreateHitMesh(ref gx, ref ࢮ, OccupiedColor.color, StaticObj.m_isCurbMode);
         }
-        if (ࡼ != null)
+        if (m_itemSpriteManager != null)
         {
-            ࡼ.CreateItemSprite(StaticObj.m_isCurbMode);
+            m_itemSpriteManager.CreateItemSprite(StaticObj.m_isCurbMode);
         }
     }
 
@@ -961,7 +961,7 @@ public partial class EditMain : MonoBehaviour
     // ============================
     private Lorvaren.Track GetItemTrack()
     {
-        return _GetItemTrack(this.fk.GetTrack());
+        return _GetItemTrack(this.m_selectItemManager.GetTrack());
     }
 
     // ============================
@@ -969,7 +969,7 @@ public partial class EditMain : MonoBehaviour
     // ============================
     private Lorvaren.Track GetItemTrack(int index)
     {
-        return _GetItemTrack(this.fk.GetTrack(index));
+        return _GetItemTrack(this.m_selectItemManager.GetTrack(index));
     }
 
     /// <summary>
@@ -979,16 +979,16 @@ public partial class EditMain : MonoBehaviour
     {
         // Bit 64 flags a curb on the left side and bit 128 on the right; either one, matching the
         // current side, wins over every track bit below.
-        if (ࠃ.ࡌ && ((trackBits & 64) != 0))
+        if (m_decoTouchInfo.ࡌ && ((trackBits & 64) != 0))
         {
             return Lorvaren.Track.CURB;
         }
-        else if (!ࠃ.ࡌ && ((trackBits & 128) != 0))
+        else if (!m_decoTouchInfo.ࡌ && ((trackBits & 128) != 0))
         {
             return Lorvaren.Track.CURB;
         }
 
-        if (!ࠃ.ࡌ)
+        if (!m_decoTouchInfo.ࡌ)
         {
             // Left-side track bits sit in 0..2 and right-side bits in 3..5, so shifting by 3 moves
             // the right side into the same low three bits before masking.
@@ -1027,7 +1027,7 @@ public partial class EditMain : MonoBehaviour
         {
             // When two tracks are allowed, the position value picks between them with a cut at
             // 10.0: at or below 10 gives the first track, above 10 gives the second.
-            if (ࠃ.ࠉ <= 10.0d)
+            if (m_decoTouchInfo.ࠉ <= 10.0d)
             {
                 return Lorvaren.Track.A;
             }
@@ -1038,7 +1038,7 @@ public partial class EditMain : MonoBehaviour
         }
         else if (trackBits == onlyAX)
         {
-            if (ࠃ.ࠉ <= 10.0d)
+            if (m_decoTouchInfo.ࠉ <= 10.0d)
             {
                 return Lorvaren.Track.A;
             }
@@ -1049,7 +1049,7 @@ public partial class EditMain : MonoBehaviour
         }
         else if (trackBits == onlyXB)
         {
-            if (ࠃ.ࠉ <= 10.0d)
+            if (m_decoTouchInfo.ࠉ <= 10.0d)
             {
                 return Lorvaren.Track.AB;
             }
@@ -1061,11 +1061,11 @@ public partial class EditMain : MonoBehaviour
         else
         {
             // 3つ指定は無いので、今の画面を考慮した結果のもので返すようにする
-            if (ࠃ.ࠉ <= 6.0d)
+            if (m_decoTouchInfo.ࠉ <= 6.0d)
             {
                 return Lorvaren.Track.A;
             }
-            else if (ࠃ.ࠉ >= 13.0d)
+            else if (m_decoTouchInfo.ࠉ >= 13.0d)
             {
                 return Lorvaren.Track.B;
             }
@@ -1086,7 +1086,7 @@ public partial class EditMain : MonoBehaviour
         Lorvaren.Point mapPosOnTrack = StaticObj.m_inputPath.GetMapPosOnTrack(false, Lorvaren.Track.NULL, vpos, true, false);
         Lorvaren.MapVector2.SetViewPos(mapPosOnTrack.x, mapPosOnTrack.y);
         MoveBG(false);
-        ࠍ.InitSlide();
+        m_decoTouchInfoBefore.InitSlide();
     }
 
     // ============================
@@ -1094,7 +1094,7 @@ public partial class EditMain : MonoBehaviour
     // ============================
     public void TrackOn()
     {
-        uint num = fk.GetTrack();
+        uint num = m_selectItemManager.GetTrack();
 
         gz.SetActive(false);
         ࢁ.SetActive(false);
@@ -1102,7 +1102,7 @@ public partial class EditMain : MonoBehaviour
         hf.SetActive(false);
 
         // All track buttons are turned off first, so outside the decorate scene none are lit.
-        if (this.ࡆ != AdditiveSceneType.DECORATE)
+        if (this.m_additiveSceneType != AdditiveSceneType.DECORATE)
         {
             return;
         }
@@ -1154,7 +1154,7 @@ public partial class EditMain : MonoBehaviour
     {
 
         // Button names are looked up by scenery first, then by item index.
-        this.ef.text = this.fs[StaticObj.m_sceneryIndex][idx];
+        this.m_ItemNameLabel.text = this.m_pointItemNameTexts[StaticObj.m_sceneryIndex][idx];
     }
 
     // ============================
@@ -1162,69 +1162,69 @@ public partial class EditMain : MonoBehaviour
     // ============================
     private void StartDrawCourseLayout()
     {
-        ft = gameObject.transform.FindChild("AllRoad").gameObject;
-        if (ft)
+        m_meshObject1 = gameObject.transform.FindChild("AllRoad").gameObject;
+        if (m_meshObject1)
         {
-            fu = ft.GetComponent<MeshRenderer>();
-            if (fu)
+            m_meshRenderer1 = m_meshObject1.GetComponent<MeshRenderer>();
+            if (m_meshRenderer1)
             {
-                fu.material = new Material(Shader.Find("Custom/VColorTransparent"));
+                m_meshRenderer1.material = new Material(Shader.Find("Custom/VColorTransparent"));
             }
-            fv = ft.GetComponent<MeshFilter>().mesh;
-            if (fv)
+            m_mesh1 = m_meshObject1.GetComponent<MeshFilter>().mesh;
+            if (m_mesh1)
             {
-                fv.Clear();
+                m_mesh1.Clear();
             }
         }
 
-        ࢶ = gameObject.transform.FindChild("CurrentRoad").gameObject;
-        if (ࢶ)
+        m_meshObject2 = gameObject.transform.FindChild("CurrentRoad").gameObject;
+        if (m_meshObject2)
         {
-            ࢼ = ࢶ.GetComponent<MeshRenderer>();
-            if (ࢼ)
+            m_meshRenderer2 = m_meshObject2.GetComponent<MeshRenderer>();
+            if (m_meshRenderer2)
             {
-                ࢼ.material = new Material(Shader.Find("Custom/VColorTransparent"));
+                m_meshRenderer2.material = new Material(Shader.Find("Custom/VColorTransparent"));
             }
-            fw = ࢶ.GetComponent<MeshFilter>().mesh;
-            if (fw)
+            m_mesh2 = m_meshObject2.GetComponent<MeshFilter>().mesh;
+            if (m_mesh2)
             {
-                fw.Clear();
+                m_mesh2.Clear();
             }
         }
 
-        ࡃ = gameObject.transform.FindChild("NoEntry").gameObject;
-        if (ࡃ)
+        m_meshObject3 = gameObject.transform.FindChild("NoEntry").gameObject;
+        if (m_meshObject3)
         {
-            // The no-entry mesh is shown only when ࡱ is false, and drawn once at start.
-            ࡃ.SetActive(!ࡱ);
-            ࡍ = ࡃ.GetComponent<MeshRenderer>();
-            if (ࡍ)
+            // The no-entry mesh is shown only when m_modePublish is false, and drawn once at start.
+            m_meshObject3.SetActive(!m_modePublish);
+            m_meshRenderer3 = m_meshObject3.GetComponent<MeshRenderer>();
+            if (m_meshRenderer3)
             {
-                ࡍ.material = new Material(Shader.Find("Custom/VColorTransparent"));
+                m_meshRenderer3.material = new Material(Shader.Find("Custom/VColorTransparent"));
             }
-            ࠓ = ࡃ.GetComponent<MeshFilter>().mesh;
-            if (ࠓ)
+            m_mesh3 = m_meshObject3.GetComponent<MeshFilter>().mesh;
+            if (m_mesh3)
             {
-                ࠓ.Clear();
+                m_mesh3.Clear();
                 DrawNoEntry();
             }
         }
 
-        fx = gameObject.transform.FindChild("Grid").gameObject;
-        if (fx)
+        m_meshObject4 = gameObject.transform.FindChild("Grid").gameObject;
+        if (m_meshObject4)
         {
             // A zero z scale flattens the grid onto the map plane.
-            fx.transform.localScale = new Vector3(1.0f, 1.0f, 0.0f);
-            fx.transform.localPosition = new Vector3(0.0f, 0.0f, 0.0f);
-            ࣀ = fx.GetComponent<MeshRenderer>();
-            if (ࣀ)
+            m_meshObject4.transform.localScale = new Vector3(1.0f, 1.0f, 0.0f);
+            m_meshObject4.transform.localPosition = new Vector3(0.0f, 0.0f, 0.0f);
+            m_meshRenderer4 = m_meshObject4.GetComponent<MeshRenderer>();
+            if (m_meshRenderer4)
             {
-                ࣀ.material = new Material(Shader.Find("Custom/VColorTransparent"));
+                m_meshRenderer4.material = new Material(Shader.Find("Custom/VColorTransparent"));
             }
-            ࡐ = fx.GetComponent<MeshFilter>().mesh;
-            if (ࡐ)
+            m_mesh4 = m_meshObject4.GetComponent<MeshFilter>().mesh;
+            if (m_mesh4)
             {
-                ࡐ.Clear();
+                m_mesh4.Clear();
             }
         }
 

@@ -954,18 +954,9 @@ public partial class EditMain : MonoBehaviour
 		}
 	}
 
-	void Awake()
-	{
-		ht();
-	}
 	void Start()
 	{
-		hu();
-	}
-
-	public void Update()
-	{
-		hv();
+		DebugMenuOff();
 	}
 
 	/// <summary>
@@ -973,7 +964,7 @@ public partial class EditMain : MonoBehaviour
 	/// </summary>
 	void OnEnable()
 	{
-		ࡡ();
+		TouchEventOn();
 	}
 
 	/// <summary>
@@ -981,17 +972,7 @@ public partial class EditMain : MonoBehaviour
 	/// </summary>
 	void OnDisable()
 	{
-		hw();
-	}
-
-	private void OnPress( bool isDown )
-	{
-		hx( isDown );
-	}
-
-	private void OnDrag( Vector2 delta )
-	{
-		ࡂ( delta );
+		TouchEventOff();
 	}
 
 	void OnApplicationPause( bool flag )

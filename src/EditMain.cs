@@ -345,9 +345,9 @@ public partial class EditMain : MonoBehaviour
 
         foreach (KeyValuePair<AdditiveSceneType, AsyncOperation> kvp in m_additiveSceneLoadAsyncRequest)
         {
-            // isLoadingDone makes sure each scene is finished only once. The count includes only
+            // isLoaded makes sure each scene is finished only once. The count includes only
             // requests that are still loading.
-            if (!m_additiveSceneDict[kvp.Key].isLoadingDone)
+            if (!m_additiveSceneDict[kvp.Key].isLoaded)
             {
                 if (kvp.Value.isDone)
                 {
@@ -389,7 +389,7 @@ public partial class EditMain : MonoBehaviour
         {
             return false;
         }
-        if (!m_additiveSceneDict[type].isLoadingDone)
+        if (!m_additiveSceneDict[type].isLoaded)
         {
             return false;
         }
@@ -404,7 +404,7 @@ public partial class EditMain : MonoBehaviour
         {
             return false;
         }
-        if (!m_additiveSceneDict[type].isLoadingDone)
+        if (!m_additiveSceneDict[type].isLoaded)
         {
             return false;
         }
@@ -424,12 +424,34 @@ public partial class EditMain : MonoBehaviour
         {
             return false;
         }
-        if (!m_additiveSceneDict[type].isLoadingDone)
+        if (!m_additiveSceneDict[type].isLoaded)
         {
             return false;
         }
-        return m_additiveSceneDict[type].m_isActive;
+        return m_additiveSceneDict[type].isActivated;
     }
+    /// <summary>
+    /// Marks the current edit mode, layout or decorate, on the mode buttons. The first call finds
+    /// the buttons' selected marks.
+    /// </summary>
+    private void ChangeModeSprite(bool isLayout, bool isInit)
+    {
+        if (isInit)
+        {
+            m_ModeLSprite = GameObject.Find("UI Root TrackEditor/RootContainer/Mode/Layout/Selected");
+            m_ModeDSprite = GameObject.Find("UI Root TrackEditor/RootContainer/Mode/Decorate/Selected");
+        }
+
+        if (m_ModeLSprite)
+        {
+            m_ModeLSprite.SetActive(isLayout);
+        }
+        if (m_ModeDSprite)
+        {
+            m_ModeDSprite.SetActive(!isLayout);
+        }
+    }
+
     public bool ChangeScene(AdditiveSceneType changeAdditiveSceneType)
     {
         // Asking for the screen that is already current does nothing and returns false. No screen
@@ -628,8 +650,8 @@ public partial class EditMain : MonoBehaviour
                 date = new PDIDATETIME32();
                 date.SetDateTime(System.DateTime.Now);
 
-                // The edit mode value holds the packed current time from PDIDATETIME32.
-                StaticObj.m_editMode = (int)date.GetRawData();
+                // A new course takes the packed current time from PDIDATETIME32 as its random seed.
+                StaticObj.m_randSeed = (int)date.GetRawData();
 
                 if (StaticObj.m_isCourseCreate)
                 {

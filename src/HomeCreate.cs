@@ -83,7 +83,7 @@ public class HomeCreate : MonoBehaviour
         var obj = GameObject.Find("UI Root HomeStraight Create/RootContainer/WidthWindow/Control - Colored Slider");
         m_widthSlider = obj.GetComponent<UISliderColors>();
         // The slider starts from the last confirmed road width, not from the rail minimum.
-        m_width = StaticObj.m_roadWidth;
+        m_width = StaticObj.TrackWidth_AB;
         // Labelにテキストを設定。
         if (m_widthText)
         {
@@ -124,7 +124,7 @@ public class HomeCreate : MonoBehaviour
                 MapVector2 mv2 = new MapVector2();
                 mv2.SetMapPos(m_mapX, m_mapY);
                 // The third size argument is 72% of the square size, e.g. a size of 100 gives 72.
-                m_chScriptControlPoint.Init(0, mv2.wg, mv2.wh, StaticObj.m_controlPointSqrSize, StaticObj.m_controlPointSqrLong, StaticObj.m_controlPointSqrSize * 72d / 100d, true, m_angle);
+                m_chScriptControlPoint.Init(0, mv2.RootX, mv2.RootY, StaticObj.CONTROL_POINT_VIEW_SIZE, StaticObj.CONTROL_POINT_HIT_SIZE, StaticObj.CONTROL_POINT_VIEW_SIZE * 72d / 100d, true, m_angle);
             }
         }
     }
@@ -135,8 +135,8 @@ public class HomeCreate : MonoBehaviour
 
         MapVector2 mv2 = new MapVector2();
         mv2.SetMapPos(m_mapX, m_mapY);
-        m_chScriptControlPoint.Move(mv2.wg, mv2.wh);
-        m_chScriptControlPoint.SetAngle(m_angle);
+        m_chScriptControlPoint.Move(mv2.RootX, mv2.RootY);
+        m_chScriptControlPoint.UpdateAngle(m_angle);
     }
 
     public bool IsTouched()
@@ -198,18 +198,18 @@ public class HomeCreate : MonoBehaviour
 
         // A virtual control point rotates the straight instead of moving it, so the drag delta is
         // subtracted from a copy of the angle.
-        if (m_chScriptControlPoint.IsVirtual)
+        if (m_chScriptControlPoint.GetIsRotate)
         {
             var diffAngle = m_chScriptControlPoint.GetDiffAngle();
             tmpAngle -= diffAngle;
-            m_chScriptControlPoint.SetAngle(tmpAngle);
+            m_chScriptControlPoint.UpdateAngle(tmpAngle);
         }
         m_chScriptHomeStraight.Move(x, y, tmpAngle);
         MapVector2 mv2 = new MapVector2();
         mv2.SetMapPos(x, y);
         // The control point is snapped back to the clamped position so it never shows outside the
         // allowed area.
-        m_chControlPointObj.transform.localPosition = new Vector3((float)(mv2.wg), (float)(mv2.wh), 0);
+        m_chControlPointObj.transform.localPosition = new Vector3((float)(mv2.RootX), (float)(mv2.RootY), 0);
 
         // Callers read this through IsSpriteMoved; Selected and Deselected clear it.
         m_dragFlg = true;
@@ -272,12 +272,12 @@ public class HomeCreate : MonoBehaviour
         {
             // Rotation and translation are exclusive: a virtual point changes only the angle, a
             // real point changes only the position.
-            if (m_chScriptControlPoint.IsVirtual)
+            if (m_chScriptControlPoint.GetIsRotate)
             {
                 // 角度を修正
                 var diffAngle = m_chScriptControlPoint.GetDiffAngle();
                 m_angle -= diffAngle;
-                m_chScriptControlPoint.m_angle = m_angle;
+                m_chScriptControlPoint.SetRotate = m_angle;
             }
             else
             {
@@ -363,7 +363,7 @@ public class HomeCreate : MonoBehaviour
         }
 
         // 道幅Out
-        StaticObj.m_roadWidth = m_width;
+        StaticObj.TrackWidth_AB = m_width;
 
         // HomeStraightを編集
         if (m_chScript)

@@ -73,7 +73,7 @@ public class HomeSelect : MonoBehaviour
         m_widthText = label.GetComponent<UILabel>();
         var obj = this.gameObject.transform.FindChild("WidthWindow/Slider").gameObject;
         m_widthSlider = obj.GetComponent<UISliderColors>();
-        m_width = StaticObj.m_roadWidth;
+        m_width = StaticObj.TrackWidth_AB;
         // Labelにテキストを設定。
         if (m_widthText)
         {
@@ -179,7 +179,7 @@ public class HomeSelect : MonoBehaviour
         }
 
         // 道幅Out
-        StaticObj.m_roadWidth = m_width;
+        StaticObj.TrackWidth_AB = m_width;
 
         // HomeStraightを編集
         if (m_chScript)
@@ -239,7 +239,7 @@ public class HomeSelect : MonoBehaviour
             {
                 MapVector2 mv2 = new MapVector2();
                 mv2.SetMapPos(pos.x, pos.y);
-                script.Init(id, number, mv2.wg, mv2.wh, angle, this);
+                script.Init(id, number, mv2.RootX, mv2.RootY, angle, this);
                 m_cpSprites.Add(id, script);
             }
         }

@@ -151,7 +151,7 @@ public class Layout : MonoBehaviour
 		ApplyLineTool();
 
         // Bank
-		m_nCurrentBank = StaticObj.m_inputPath.bank;
+		m_nCurrentBank = StaticObj.m_inputPath.m_cornerSpeedLevel;
 		// The bank value indexes the five level labels, so it must be in 0..4.
 		if(m_buttonBank) m_buttonBank.SetText(m_arrBankLevel[m_nCurrentBank]);
 		if(m_labelBank)  m_labelBank.text = m_arrBankLevel[m_nCurrentBank];
@@ -161,7 +161,7 @@ public class Layout : MonoBehaviour
 		if(m_buttonPhoto) 
 		{
 			m_buttonPhoto.SetText( Lorvaren.StaticText.PHOTO_OFF );
-			if(StaticObj.isConvert==false) m_buttonPhoto.SetInactiveBg();
+			if(StaticObj.isConvert==false) m_buttonPhoto.Off();
 		}
 		
 		ApplyTight();
@@ -170,7 +170,7 @@ public class Layout : MonoBehaviour
 	// LineTool
 	public void ButtonLayoutLineTool()
 	{
-        if(StaticObj.isUIReady==false) return;
+        if(StaticObj.mLoadingData==false) return;
         if(m_editMainClass==null) return;
         if(StaticObj.m_dialogManager.isActive())
         {
@@ -190,7 +190,7 @@ public class Layout : MonoBehaviour
     // Tight
 	public void ButtonLayoutTight()
 	{
-        if(StaticObj.isUIReady==false) return;
+        if(StaticObj.mLoadingData==false) return;
         if(m_editMainClass==null) return;
         
 		m_editMainClass.ButtonLayoutTight();
@@ -199,14 +199,14 @@ public class Layout : MonoBehaviour
 	{
 		if(m_buttonTight) 
         {
-			m_buttonTight.SetText( StaticObj.isTight? "On" : "Off" );
+			m_buttonTight.SetText( StaticObj.m_isTight? "On" : "Off" );
 		}
     }
     
     // Bank
 	public void ButtonLayoutBank()
 	{
-        if(StaticObj.isUIReady==false) return;
+        if(StaticObj.mLoadingData==false) return;
         if(m_editMainClass==null) return;
         if(StaticObj.m_dialogManager.isActive())
         {
@@ -216,8 +216,8 @@ public class Layout : MonoBehaviour
         
         if(m_bankWindowUI && m_touchMaskUI)
         {
-			m_nBankBackup = StaticObj.m_inputPath.bank;
-			m_nCurrentBank = StaticObj.m_inputPath.bank;
+			m_nBankBackup = StaticObj.m_inputPath.m_cornerSpeedLevel;
+			m_nCurrentBank = StaticObj.m_inputPath.m_cornerSpeedLevel;
 			m_bankWindowUI.SetActive(true);
 			m_touchMaskUI.SetActive(true);
 			// Slider range 0..1 maps to bank 0..4, for example bank 2 gives 0.5.
@@ -249,7 +249,7 @@ public class Layout : MonoBehaviour
 			if(m_editMainClass && m_editMainClass.ButtonLayoutBank())
 			{
 				if(m_buttonBank) m_buttonBank.SetText(m_arrBankLevel[m_nCurrentBank]);
-				StaticObj.m_inputPath.bank = m_nCurrentBank;
+				StaticObj.m_inputPath.m_cornerSpeedLevel = m_nCurrentBank;
 				StaticObj.isBankChanged = true;
 	        }
 		}
@@ -258,7 +258,7 @@ public class Layout : MonoBehaviour
     // Course Loop
 	public void ButtonLayoutCourseEnd()
 	{
-        if(StaticObj.isUIReady==false) return;
+        if(StaticObj.mLoadingData==false) return;
         if(m_editMainClass==null) return;
         if(StaticObj.m_dialogManager.isActive())
         {
@@ -271,14 +271,14 @@ public class Layout : MonoBehaviour
 	{
 		if(m_buttonCourseEnd) 
         {
-			m_buttonCourseEnd.SetText( StaticObj.isLoop? Lorvaren.StaticText.COURSEEND_LOOP : Lorvaren.StaticText.COURSEEND_ONEWAY );
+			m_buttonCourseEnd.SetText( StaticObj.m_isLoop? Lorvaren.StaticText.COURSEEND_LOOP : Lorvaren.StaticText.COURSEEND_ONEWAY );
 		}
     }
 
     // Photo
 	public void ButtonLayoutPhoto()
 	{
-        if(StaticObj.isUIReady==false) return;
+        if(StaticObj.mLoadingData==false) return;
         if(m_editMainClass==null) return;
         if(StaticObj.m_dialogManager.isActive())
         {
@@ -312,7 +312,7 @@ public class Layout : MonoBehaviour
 	}
 	public void ButtonFit()
 	{
-        if(StaticObj.isUIReady==false) return;
+        if(StaticObj.mLoadingData==false) return;
         if(m_editMainClass==null) return;
 		m_editMainClass.ButtonFit();
 	}
@@ -322,14 +322,14 @@ public class Layout : MonoBehaviour
     /// </summary>
     public void OnPressHideCP()
 	{
-        if(StaticObj.isUIReady==false) return;
+        if(StaticObj.mLoadingData==false) return;
         if(m_editMainClass==null) return;
 		m_editMainClass.ButtonCPOff();
     }
     
     public void OnReleaseHideCP()
 	{
-        if(StaticObj.isUIReady==false) return;
+        if(StaticObj.mLoadingData==false) return;
         if(m_editMainClass==null) return;
         m_editMainClass.ButtonCPOn();
     }
@@ -337,7 +337,7 @@ public class Layout : MonoBehaviour
     // 制御点の回転を切り替えるボタン
     public void ButtonFlipCP()
     {
-        if(StaticObj.isUIReady==false) return;
+        if(StaticObj.mLoadingData==false) return;
         if(m_editMainClass==null) return;
         
         m_editMainClass.ButtonFlipCP();
@@ -361,7 +361,7 @@ public class Layout : MonoBehaviour
     }
     public void ButtonToggleZoneMap()
     {
-        if(StaticObj.isUIReady==false) return;
+        if(StaticObj.mLoadingData==false) return;
         if(m_editMainClass==null) return;
         if(StaticObj.isConvert) return;
         
@@ -386,7 +386,7 @@ public class Layout : MonoBehaviour
     }
     public void ButtonTogglePhoto()
     {
-        if(StaticObj.isUIReady==false) return;
+        if(StaticObj.mLoadingData==false) return;
         if(m_editMainClass==null) return;
         
         if(m_editMainClass.ButtonTogglePhoto())

@@ -127,6 +127,15 @@ public partial class LoadScenery
 
 
 	/// <summary>
+	/// Loads a Resources asset as T; null when it is missing or of another type.
+	/// </summary>
+	private T ResourceLoad<T>(string path) where T : UnityEngine.Object
+	{
+		return Resources.Load(path, typeof(T)) as T;
+	}
+
+
+	/// <summary>
 	/// rail_def.xmlをロード
 	/// </summary>
 	private void LoadRailXML()
@@ -185,7 +194,7 @@ public partial class LoadScenery
 			
 			// Read before the group check, so a layout with no rail groups still sets the rail
 			// width.
-			StaticObj.RAILWIDTH = StaticObj.m_rail.railDetail.defaultWidth;
+			StaticObj.TrackWidth_AB = StaticObj.m_rail.railDetail.defaultWidth;
 
 
 			// ストレートの長さを計算する
@@ -294,6 +303,9 @@ public partial class LoadScenery
 						}
 					}
 				}
+				// A one-way course starts where the one-way start units end on the home straight;
+				// the part before them is the dummy that the saved course leaves out.
+				StaticObj.m_oneWayDummyLength = StaticObj.m_homeStraightLength - StaticObj.m_oneWayStartLength;
 
                 if(m_bSceneryJpegOpen)
                 {

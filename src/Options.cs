@@ -194,7 +194,7 @@ public class Options : MonoBehaviour {
 	
 	public void SigninSuccessCallback() {
 		// Clears the callbacks so later sign-in events do not reach this scene.
-		CompanionPlugin.m_instance.SetCallBackSignin( null, null, null );
+		CompanionPlugin.Instance.SetCallBackSignin( null, null, null );
 		ApplySigninStatus();
 		StaticObj.m_dialogManager.Close();
 	}

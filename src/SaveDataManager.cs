@@ -42,6 +42,11 @@ public class SaveDataManager
     /// </summary>
     private const int saveDataListMax = 30;
 
+    // Set when a saved course is opened for editing; EditMain reads it when it starts.
+    public bool m_modePublish = false;
+    // Cleared once a saved course has been loaded into the editor.
+    public bool m_isNew = true;
+
 	public SaveDataManager()
 	{
 		Refresh();
@@ -112,6 +117,8 @@ public class SaveDataManager
 	public void Select(string uniqueID)
 	{
 		saveDataSelected = Find(uniqueID);
+		// A new selection is not opened for editing until the caller asks for it again.
+		m_modePublish = false;
 		return;
 	}
 	
@@ -140,7 +147,7 @@ public class SaveDataManager
 			
 			// フォーマットが合わなければ、ここでExceptionが発生
 			meta.Load(ref metaStream);
-			meta.courseName = newName;
+			meta.m_courseName = newName;
 			meta.Save(ref metaStream, false);
 		} catch (IOException ioe) {
 			NGUIDebug.Log(ioe.Message);
@@ -200,14 +207,14 @@ public class SaveDataManager
 			meta.Load(ref metaStream);
 			
 			destMetaStream = new FileStream(destMetaPath, FileMode.Create, FileAccess.Write);		
-			meta.uniqueID = newUniqueID;
+			meta.UniqueId = newUniqueID;
 			// The appended suffix can push a name past 30 characters, so it is cut back to the
 			// first 30.
-			meta.courseName = meta.courseName + add;
+			meta.m_courseName = meta.m_courseName + add;
 			
 			// 文字列が30文字を超えてしまったら、切り捨てて名前を小さく保つ
-			if (meta.courseName.Length > saveDataListMax)
-				meta.courseName = meta.courseName.Substring(0, saveDataListMax);
+			if (meta.m_courseName.Length > saveDataListMax)
+				meta.m_courseName = meta.m_courseName.Substring(0, saveDataListMax);
 			
 			meta.Save(ref destMetaStream);
 		} catch (IOException ioeMeta) {

@@ -24,7 +24,7 @@ public class ScenerySelectMain : MonoBehaviour
 		m_popup = GameObject.Find("/UI Root ScenerySelect/Popup");
 		CloseDescription();
 
-		if (StaticObj.m_isTutorial) {
+		if (StaticObj.IS_INITIAL_CREATE) {
 			PlayerPrefs.SetInt("InitialCreate", 0);
 			StaticObj.Initialize();
 			StaticObj.SceneLoadDone();

@@ -46,6 +46,17 @@ public static class StaticObj
 	/// </summary>
 	static double			m_TrackWidth_AB = 10.0f;
     public static bool      m_isTight = false;
+    public static bool      m_isLoop = false;       // コースが閉じている(CmdFinishで閉じ、CmdDeleteで開く)
+    public static bool      IsOneWay { get { return !m_isLoop; } }
+    public static double    m_minSegmentLength = 10.0;
+    public static double    WHEEL_WIDTH = 1.0;
+    public static int       m_startTimeOfDay = 0;   // RawDataに32bitで保存
+    public static int       m_randSeed = 0;         // レイアウト計算の乱数種
+    public static bool      m_saloonMode = false;   // レイアウト固定(追加不可)
+    /// <summary>
+    /// The home straight is kept this far inside the map: half the road plus both track widths.
+    /// </summary>
+    public static double    m_railSideLength { get { return TrackWidth_AB * 0.5 + m_TrackWidth_A + m_TrackWidth_B; } }
 // ※条件を満たしたら配置（１回以上操作したので　リセットしない）
 	public static double	m_homeStraightLength = 0.0f;
 	public static double	m_oneWayStartLength = 0.0f;
@@ -130,8 +141,8 @@ public static class StaticObj
 		set
 		{
 			m_TrackWidth_AB = value;
-            if( m_inputPath != null ) m_inputPath.vc = value;
-            if( m_modifyPath != null ) m_modifyPath.vc = value;
+            if( m_inputPath != null ) m_inputPath.Width = value;
+            if( m_modifyPath != null ) m_modifyPath.Width = value;
             // This is raised on every assignment, even when the width is unchanged.
             ResetRailCP = true;
 
@@ -206,6 +217,10 @@ public static class StaticObj
 	public static double	DecoSpaceWidth = 10.0f;
 	public static double	DecoTouchWidth = 0.07;
 	public static double	AddSpriteOffset = 0.15;
+	public static double	AddSpriteWidth = 20.0;
+	public static double	DECO_ADDSPR_RANGE = 20.0;
+	public static double	m_decoSideSize = 10.0;
+	public static double	ZOOM_RATIO = 1.0;
 	
 //--- 流れきったフリックを押した時に、座標入れ替えをする為に使用する ---
 	public static int		m_isFlipCP = 0;		// (0:保存、1:逆さま)
@@ -327,6 +342,16 @@ public static class StaticObj
 	}
 
 	public static bool		m_isCurbMode = false;
+	public static bool		mLoadingData = false;		// 編集ボタンを受け付ける
+	public static bool		isConvert = false;			// ゾーンマップ切替不可
+	public static bool		m_needSave = false;			// 未保存の変更あり
+	public static bool		m_isCourseCreate = false;	// ホームストレートを作成する(false:選択)
+	public static bool		m_isLaunch = false;
+	public static bool		m_bEnablePhotoScene = false;
+	public static bool		tightwinding_add_flag = false;	// ホームストレート画面のExit/Completeを受け付ける
+	public static bool		isBankChanged = false;		// Layoutでバンクを変えた(EditMainが再計算する)
+	public static bool		xe = false;
+	public static bool		xf = false;
 	public static NoticeMessage		m_noticeMessage = new NoticeMessage();
 
 //--- Scene位置　Enum ---

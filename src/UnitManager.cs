@@ -104,9 +104,9 @@ public class UnitManager
     lock (language)
     {
       language = languageCode;
-      milesText = Lorvaren.Localization.Get("UNIT_MILES");
+      milesText = Localization.Get("UNIT_MILES");
       //""(AssetsBundle)からUNIT_MILES取得
-      feetText = Lorvaren.Localization.Get("UNIT_FT");
+      feetText = Localization.Get("UNIT_FT");
       //""(AssetsBundle)からUNIT_FT取得
       if ((language.Equals("JP")) || (language.Equals("KR")) || (language.Equals("TW")))
       {
@@ -258,8 +258,8 @@ public class UnitManager
     lengthUnit = PlayerPrefs.GetInt("LengthUnit");
     if (lengthUnit == 1)
     {
-      milesText = Lorvaren.Localization.Get("UNIT_MILES"); //""(AssetsBundle)からUNIT_MILES取得
-      feetText = Lorvaren.Localization.Get("UNIT_FT"); //""(AssetsBundle)からUNIT_FT取得
+      milesText = Localization.Get("UNIT_MILES"); //""(AssetsBundle)からUNIT_MILES取得
+      feetText = Localization.Get("UNIT_FT"); //""(AssetsBundle)からUNIT_FT取得
       // Only the km and m texts switch here; the cm and mm texts keep what setLanguage gave them.
       uh = milesText;
       ࡶ = feetText;

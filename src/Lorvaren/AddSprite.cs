@@ -21,7 +21,7 @@ namespace Lorvaren
 		private AddType			m_addType;
 		private bool			m_isCreated;			//描画情報を作ったかどうか.
 		private bool			m_IsLoop;
-		private bool			m_enabled = true;		//有効か無効化の状態.Addが現れるかどうかのFLAG.
+		public bool			m_enabled = true;		//有効か無効化の状態.Addが現れるかどうかのFLAG.
 
 		private bool			m_roadEnabled;			//作っている途中かどうか
 		private double			m_restrictPosX;			//制限後のPos記憶用
@@ -111,7 +111,7 @@ namespace Lorvaren
          *	Restrict.
          */
 		private void RestrictPos(double localPosX, double localPosY) {
-			if (StaticObj.m_inputPath.SegmentCount > 0) {
+			if (StaticObj.m_inputPath.m_numSegment > 0) {
 				double angle, lastX, lastY;
 				StaticObj.m_inputPath.GetLastPos(out lastX, out lastY);
 				StaticObj.m_inputPath.GetLastAngle(out angle);
@@ -244,7 +244,7 @@ namespace Lorvaren
 				
 				// 2点のスクリーン位置の補正
       			double mapWidthhalf  = MapVector2.RootWidth * 0.5;
-      			double mapHeighthalf = MapVector2.RootHeight * 0.5;
+      			double mapHeighthalf = MapVector2.RootSize * 0.5;
 				// X is clamped by half the height and Y by half the width, the reverse of the
 				// variable names. Keep this pairing unless the root axes are known to be swapped.
 				if (m_dragRootX > mapHeighthalf) {
@@ -325,13 +325,13 @@ namespace Lorvaren
  				m_isCreated = StaticObj.m_modifyPath.SetCurve(lastX, lastY, lastAngle, GetMapX(), GetMapY());
 			} else if (m_addType == AddType.STRAIGHT) {
 				System.Nullable<Segment> last;
-				last = StaticObj.m_inputPath.GetSegment(StaticObj.m_inputPath.SegmentCount - 1);
+				last = StaticObj.m_inputPath.GetSegment(StaticObj.m_inputPath.m_numSegment - 1);
 				if (last.HasValue) {
 					// A straight is built by first copying the last segment and then appending a
 					// straight to the touch point. The append is skipped if the copy fails.
 					m_isCreated = StaticObj.m_modifyPath.SetCurve(last.Value.beginPos.x, last.Value.beginPos.y, last.Value.beginAngle, last.Value.endPos.x, last.Value.endPos.y, last.Value.endAngle);
 					StaticObj.m_idList = new List<int>();
-					StaticObj.m_idList.Add(StaticObj.m_inputPath.SegmentCount - 1);
+					StaticObj.m_idList.Add(StaticObj.m_inputPath.m_numSegment - 1);
 				  
 					if (m_isCreated) {
 						m_isCreated = StaticObj.m_modifyPath.SetStraight(GetMapX(), GetMapY());
@@ -374,7 +374,7 @@ namespace Lorvaren
          */
 		public override void UpdatePos() {
 			//入力パスにSegmentがないときは UpdatePos()を処理を終了する
-			if (StaticObj.m_inputPath.SegmentCount == 0) {
+			if (StaticObj.m_inputPath.m_numSegment == 0) {
 				return;
 			}
 

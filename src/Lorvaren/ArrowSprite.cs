@@ -34,7 +34,7 @@ namespace Lorvaren
 			MapVector2 v = new MapVector2();
 			v.SetMapPos(_pos.x - p.x , _pos.y - p.y);
 			
-			base.Move(v.rootX , v.rootY);
+			base.Move(v.RootX , v.RootY);
 			ApplyRotation(_degree);
 		}
 

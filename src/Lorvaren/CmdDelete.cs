@@ -23,7 +23,7 @@ public class CmdDelete : Relocation, ICommand
         m_seg0      = StaticObj.m_inputPath.GetSegment(index);
         m_seg1      = StaticObj.m_inputPath.GetSegment(index + 1);
         // Deleting the final segment of a closed course reopens it, and undo must close it again.
-        m_isLast    = ((m_seg1 == null) && StaticObj.m_courseClosed);
+        m_isLast    = ((m_seg1 == null) && StaticObj.m_isLoop);
     }
 
     public bool invoke()
@@ -50,7 +50,7 @@ public class CmdDelete : Relocation, ICommand
         }
         else 
         {
-            if(m_isLast) StaticObj.m_courseClosed = false; // Last segment deleted.
+            if(m_isLast) StaticObj.m_isLoop = false; // Last segment deleted.
         }
         return result;
     }
@@ -59,14 +59,14 @@ public class CmdDelete : Relocation, ICommand
     {
         StaticObj.m_inputPath.InsertSegment(m_index, m_seg0, m_seg1);
         StaticObj.m_inputPath.UndoItems(ref m_relocatedItems);
-        if (m_isLast) StaticObj.m_courseClosed = true; // Last segment revived.
+        if (m_isLast) StaticObj.m_isLoop = true; // Last segment revived.
     }
 
     public void redo()
     {
         StaticObj.m_inputPath.DeleteSegment(m_index, ref m_newseg);
         StaticObj.m_inputPath.RedoItems(ref m_relocatedItems);
-        if (m_isLast) StaticObj.m_courseClosed = false; // Last segment deleted again.
+        if (m_isLast) StaticObj.m_isLoop = false; // Last segment deleted again.
     }
 
     public void GetRelocatedItems()
@@ -134,7 +134,7 @@ public class CmdFinish : Relocation, ICommand
         var seg = StaticObj.m_inputPath.SetCurve(m_newseg.beginPos.x, m_newseg.beginPos.y, m_newseg.beginAngle, m_newseg.endPos.x, m_newseg.endPos.y, m_newseg.endAngle, m_isTight);
         if (seg)
         {
-            StaticObj.m_courseClosed = true;
+            StaticObj.m_isLoop = true;
         }
         return seg;
     }
@@ -143,14 +143,14 @@ public class CmdFinish : Relocation, ICommand
     {
         StaticObj.m_inputPath.RemoveCurve();
         StaticObj.m_inputPath.UndoItems(ref m_relocatedItems);
-        StaticObj.m_courseClosed = false;
+        StaticObj.m_isLoop = false;
     }
 
     public void redo()
     {
         StaticObj.m_inputPath.SetCurve(m_newseg.beginPos.x, m_newseg.beginPos.y, m_newseg.beginAngle, m_newseg.endPos.x, m_newseg.endPos.y, m_newseg.endAngle, m_isTight);
         StaticObj.m_inputPath.RedoItems(ref m_relocatedItems);
-        StaticObj.m_courseClosed = true;
+        StaticObj.m_isLoop = true;
     }
 
     public void GetRelocatedItems()

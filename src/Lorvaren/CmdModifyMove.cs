@@ -48,7 +48,7 @@ namespace Lorvaren
 					// 位置変更
 					newSegment.endPos.Set( m_end_x, m_end_y );
 					// 直線なら連動して角度の計算をする
-					if ( ! newSegment.buildOnly ) {
+					if ( ! newSegment.IsCurve ) {
 						double newAngle = System.Math.Atan2( newSegment.endPos.y - newSegment.beginPos.y, newSegment.endPos.x - newSegment.beginPos.x );
 						newSegment.beginAngle = newAngle;
 						newSegment.endAngle = newAngle;
@@ -59,7 +59,7 @@ namespace Lorvaren
 					// 位置変更
 					newSegment.beginPos.Set( m_end_x, m_end_y );
 					// 直線なら連動して角度の計算をする
-					if ( ! newSegment.buildOnly ) {
+					if ( ! newSegment.IsCurve ) {
 						double newAngle = System.Math.Atan2( newSegment.endPos.y - newSegment.beginPos.y, newSegment.endPos.x - newSegment.beginPos.x );
 						newSegment.beginAngle = newAngle;
 						newSegment.endAngle = newAngle;
@@ -70,7 +70,7 @@ namespace Lorvaren
 
 			// 直線と曲線のジョイントがずれないように方向を補正する
 			for ( int ix = 0; ix < m_newSegments.Count; ix++ ) {
-				if ( m_newSegments[ix].buildOnly ) {
+				if ( m_newSegments[ix].IsCurve ) {
 					continue;
 				}
 				int prevIx = ix - 1;

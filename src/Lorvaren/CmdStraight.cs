@@ -21,7 +21,7 @@ namespace Lorvaren
 		public bool invoke()
 		{
 			// ストレートを引いて処理対象区間を決める
-			m_index = StaticObj.m_inputPath.SegmentCount - 1;
+			m_index = StaticObj.m_inputPath.m_numSegment - 1;
 			GetOldVpos( m_index, m_index );
 
 			// 元の終了角度を取得しておく

@@ -55,12 +55,12 @@ namespace Lorvaren
             int index;
             // Example: a loop with count 5 gives markers 0..3, a one-way path with count 5 gives
             // markers 0..4.
-            if(StaticObj.isLoop)
+            if(StaticObj.m_isLoop)
             {
-            	index = pathData.count-1;
+            	index = pathData.m_numSegment-1;
             }else
             {
-            	index = pathData.count;
+            	index = pathData.m_numSegment;
             }
             int max = index;
             
@@ -133,12 +133,12 @@ namespace Lorvaren
     		int index;
             // Must use the same count rule as CreateSprite, because the loop below indexes the
             // dictionary directly and throws on a missing key.
-            if(StaticObj.isLoop)
+            if(StaticObj.m_isLoop)
             {
-            	index = pathData.count-1;
+            	index = pathData.m_numSegment-1;
             }else
             {
-            	index = pathData.count;
+            	index = pathData.m_numSegment;
             }
             int max = index;
             
@@ -198,7 +198,7 @@ namespace Lorvaren
                 if(controlPointSprite)
                 {
                     // 初期化
-                    controlPointSprite.Init(no, pos.x, pos.y, StaticObj.minTapSizeMap, StaticObj.minMapTapSize, StaticObj.minTapSizeMap * 72d / 100d, isRotateSprite, segment.endAngle);
+                    controlPointSprite.Init(no, pos.RootX, pos.RootY, StaticObj.CONTROL_POINT_VIEW_SIZE, StaticObj.CONTROL_POINT_HIT_SIZE, StaticObj.CONTROL_POINT_VIEW_SIZE * 72d / 100d, isRotateSprite, segment.endAngle);
                     // Marker 0 is the fixed start point and is always created disabled; IsTouched
                     // and Enabled skip it as well.
                     if(no==0)
@@ -235,9 +235,9 @@ namespace Lorvaren
                 
                 if(sprite.Value.IsTouched()==true)
                 {
-                    if(fDataMin > sprite.Value.m_fTouchLength)
+                    if(fDataMin > sprite.Value.TouchLength)
                     {
-                        fDataMin = sprite.Value.m_fTouchLength;
+                        fDataMin = sprite.Value.TouchLength;
                         m_nTouchIndex = sprite.Key;
                     }
                 }
@@ -278,7 +278,7 @@ namespace Lorvaren
             {
                 // Tells the marker whether it is the last point of the input path, which may count
                 // one more point than the markers on a loop.
-                bool targetEnd = (m_nTouchIndex == StaticObj.m_inputPath.count-1);
+                bool targetEnd = (m_nTouchIndex == StaticObj.m_inputPath.m_numSegment-1);
                 m_controlPointSprites[m_nTouchIndex].Drag(targetEnd);
                 
                 // ドラッグ中
@@ -336,7 +336,7 @@ namespace Lorvaren
         {
             if(m_controlPointSprites.ContainsKey(m_nTouchIndex))
             {
-                return m_controlPointSprites[m_nTouchIndex].m_isTouchRotate;
+                return m_controlPointSprites[m_nTouchIndex].GetIsRotate;
             }
             return false;
         }

@@ -41,6 +41,14 @@ namespace Lorvaren
 		}
 
 		/// <summary>
+		/// 回転位置をセットしてSpriteの向きも更新する.
+		/// </summary>
+		public void UpdateAngle(double angle) {
+			m_angle = angle;
+			Rotate(m_angle);
+		}
+
+		/// <summary>
 		/// ループになっているかを知らせる
 		/// </summary>
 		public bool IsLoop() {
@@ -280,7 +288,7 @@ namespace Lorvaren
 						StaticObj.m_modifyPath.SetCurve(lastX, lastY, lastAngle, first.Value.beginPos.x, first.Value.beginPos.y, first.Value.beginAngle, StaticObj.m_inputPath.GetLastTight());
 
 						StaticObj.m_idList      = new List<int>();
-						StaticObj.m_idList.Add(StaticObj.m_inputPath.SegmentCount - 1);
+						StaticObj.m_idList.Add(StaticObj.m_inputPath.m_numSegment - 1);
 						MapVector2 pos = new MapVector2();
 						pos.SetMapPos(first.Value.beginPos.x, first.Value.beginPos.y);
 						this.gameObject.transform.localPosition = new Vector3((float)pos.RootX, (float)pos.RootY, 0);
@@ -386,7 +394,7 @@ namespace Lorvaren
 					if (id == m_pathSegmentIndex) {	// 自制御点が終点になる場合
 						changedSegment.endPos.Set(GetMapX(), GetMapY());
 						// 直線でなかったら傾きを変える
-						if (!changedSegment.tight) {
+						if (!changedSegment.IsCurve) {
 							double newEndAngle = System.Math.Atan2(changedSegment.endPos.y - changedSegment.beginPos.y, changedSegment.endPos.x - changedSegment.beginPos.x);
 							changedSegment.beginAngle = newEndAngle;
 							changedSegment.endAngle   = newEndAngle;
@@ -395,7 +403,7 @@ namespace Lorvaren
 					} else if (id == m_pathSegmentIndex + 1) {	// 自制御点が始点になる場合
 						changedSegment.beginPos.Set(GetMapX(), GetMapY());
 						// 直線でなかったら傾きを変える
-						if (!changedSegment.tight) {
+						if (!changedSegment.IsCurve) {
 							double newBeginAngle = System.Math.Atan2(changedSegment.endPos.y - changedSegment.beginPos.y, changedSegment.endPos.x - changedSegment.beginPos.x);
 							changedSegment.beginAngle = newBeginAngle;
 							changedSegment.endAngle   = newBeginAngle;
@@ -410,7 +418,7 @@ namespace Lorvaren
 			for (int i = 0; i < segments.Count; ++i) {
 				// A straightened segment passes its angles to its neighbours so the joints keep a
 				// single tangent.
-				if (!segments[i].tight) {
+				if (!segments[i].IsCurve) {
 					// avoid wrong gap.
 					int before = i - 1;
 					if (before >= 0) {

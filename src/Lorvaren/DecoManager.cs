@@ -151,7 +151,7 @@ namespace Lorvaren
 			AllocatedRail apr;
 
 			// 片道線路でなければ、ホームストレートの残り分を先に割り当てておく
-			if( StaticObj.useOneWayroad == false )
+			if( StaticObj.m_isLoop == false )
 			{
 				// In round-trip mode, the rest of the home straight past the one-way start is
 				// reserved first as a plain rail, so fixed start units begin after it.
@@ -377,12 +377,217 @@ namespace Lorvaren
 		}
 
 		/// <summary>
+		/// 線路を割り当てる（コース全体）
+		/// Lays rail units along the course: the start units (the home straight on a loop, the
+		/// dummy and the one-way start units otherwise), the goal units of a one-way course, and
+		/// between them the groups of each stretch (corners, straights split into scenery zones),
+		/// stretched to fill it exactly. Then collects where each side's tracks leave no room for
+		/// items.
+		/// </summary>
+		public void SetRail( ref Segment[] segments, int num, Dictionary<int, StraightData> stMap, Dictionary<int, CurveData> cpMap )
+		{
+			XmlRail.Rail rail = StaticObj.m_rail;
+
+			m_allocatedRails.Clear();
+			crowdCount = 0;
+			m_allocatedLength = 0.0;
+			m_allocatedStartLength = 0.0;
+
+			// uuid → rail unit index
+			m_assetDictionary = new Dictionary<ulong, int>();
+			for( int i=0; i<rail.railDictionary.uuid.Length; i++ )
+			{
+				m_assetDictionary[ rail.railDictionary.uuid[i] ] = rail.railDictionary.slot[i];
+			}
+
+			// Groups with road units are laid on the course; the others only place decorations
+			// (the cliff groups give the automatic cliffs).
+			m_railGroupDecoBook = new MultiDictionary<RAILGROUP_ATTR, int>();
+			m_inactiveRailGroupDecoBook = new MultiDictionary<RAILGROUP_ATTR, int>();
+			for( int i=0; i<rail.railGroups.Length; i++ )
+			{
+				XmlRail.RailGroup group = rail.railGroups[i];
+				RAILGROUP_ATTR attr = (RAILGROUP_ATTR)group.attr;
+				if( group.itemTransition.Length > 0 || group.itemLoop.Length > 0 || group.itemRandom.Length > 0 )
+				{
+					m_railGroupDecoBook.Add( attr, i );
+				}
+				else
+				{
+					if( attr == RAILGROUP_ATTR.CliffLeft ) attr = RAILGROUP_ATTR.AutoCliffLeft;
+					else if( attr == RAILGROUP_ATTR.CliffRight ) attr = RAILGROUP_ATTR.AutoCliffRight;
+					m_inactiveRailGroupDecoBook.Add( attr, i );
+				}
+			}
+
+			double courseLength = 0.0;
+			for( int i=0; i<num; i++ )
+			{
+				courseLength += segments[i].length1 + segments[i].length2;
+			}
+
+			// スタートとゴール
+			m_nextStartVpos = 0.0;
+			m_nextGoalVpos = courseLength;
+			bool isOneWay = ( StaticObj.m_isLoop == false );
+			int groupIndex = PickRailGroup( isOneWay ? RAILGROUP_ATTR.Start : RAILGROUP_ATTR.HomeStraight );
+			if( groupIndex >= 0 )
+			{
+				AllocateFixedRailStart( (RAILGROUP_ATTR)rail.railGroups[ groupIndex ].attr, ref rail.railGroups[ groupIndex ] );
+			}
+			if( isOneWay )
+			{
+				groupIndex = PickRailGroup( RAILGROUP_ATTR.Goal );
+				if( groupIndex >= 0 )
+				{
+					AllocateFixedRailGoal( RAILGROUP_ATTR.Goal, ref rail.railGroups[ groupIndex ] );
+				}
+			}
+
+			double middleBegin = m_nextStartVpos;
+			double middleEnd = m_nextGoalVpos;
+
+			// 区間ごとのグループ（直線・コーナー）
+			LinkedList<GroupInfo> pureList = new LinkedList<GroupInfo>();
+			double vpos = 0.0;
+			for( int i=0; i<num; i++ )
+			{
+				if( i == 0 )
+				{
+					AddGroupInfo( pureList, RAILGROUP_ATTR.HomeStraight, vpos, vpos + segments[i].length1 + segments[i].length2, middleBegin, middleEnd );
+				}
+				else if( segments[i].IsCurve && cpMap.ContainsKey( segments[i].id ) && !cpMap[ segments[i].id ].isStraight )
+				{
+					CurveData cd = cpMap[ segments[i].id ];
+					AddGroupInfo( pureList, GetCornerAttr( cd.GetRadius1st(), cd.GetDiffAngle1st(), segments[i].isTight ), vpos, vpos + segments[i].length1, middleBegin, middleEnd );
+					AddGroupInfo( pureList, GetCornerAttr( cd.GetRadius2nd(), cd.GetDiffAngle2nd(), segments[i].isTight ), vpos + segments[i].length1, vpos + segments[i].length1 + segments[i].length2, middleBegin, middleEnd );
+				}
+				else
+				{
+					AddGroupInfo( pureList, RAILGROUP_ATTR.Normal, vpos, vpos + segments[i].length1 + segments[i].length2, middleBegin, middleEnd );
+				}
+				vpos += segments[i].length1 + segments[i].length2;
+			}
+
+			// 直線区間をシーナリーのゾーンに分ける
+			m_list = new ZoneSearch( pureList, segments, middleEnd, num ).search();
+
+			// 通常区間の割り当て
+			double startVpos = middleBegin;
+			for( LinkedListNode<GroupInfo> node = m_list.First; node != null; node = node.Next )
+			{
+				RAILGROUP_ATTR attr = node.Value.group;
+				groupIndex = PickRailGroup( attr );
+				if( groupIndex < 0 )
+				{
+					attr = RAILGROUP_ATTR.Normal;
+					groupIndex = PickRailGroup( attr );
+				}
+				if( groupIndex < 0 ) continue;
+
+				// The last stretch keeps room for its closing transition before the goal.
+				bool isLast = ( node.Next == null );
+				double goalVpos = isLast ? middleEnd : node.Value.vEnd;
+				if( startVpos >= goalVpos && !isLast ) continue;
+				startVpos = AllocateRail( startVpos, goalVpos, attr, ref rail.railGroups[ groupIndex ], !isLast, false );
+			}
+
+			// 通常区間をスタートとゴールの間に合わせて伸縮する
+			if( m_allocatedStartLength > 0.0 && middleEnd > middleBegin )
+			{
+				double rate = ( middleEnd - middleBegin ) / m_allocatedStartLength;
+				double v = middleBegin;
+				foreach( AllocatedRail apr in m_allocatedRails )
+				{
+					if( apr.isFixWidth || apr.group == RAILGROUP_ATTR.None ) continue;
+					apr.ModifyDisposition( rate );
+					apr.vBegin = v;
+					v += apr.length;
+				}
+				m_allocatedStartLength = middleEnd - middleBegin;
+			}
+
+			m_allocatedRails.Sort( comparer_AllocatedRail );
+
+			// 線路が塞いでいる範囲（各側のトラック位置）
+			LinkedList<HitArea> leftA = new LinkedList<HitArea>();
+			LinkedList<HitArea> leftB = new LinkedList<HitArea>();
+			LinkedList<HitArea> rightA = new LinkedList<HitArea>();
+			LinkedList<HitArea> rightB = new LinkedList<HitArea>();
+			foreach( AllocatedRail apr in m_allocatedRails )
+			{
+				apr.AddOccupiedListLeftA( ref leftA );
+				apr.AddOccupiedListLeftB( ref leftB );
+				apr.AddOccupiedListRightA( ref rightA );
+				apr.AddOccupiedListRightB( ref rightB );
+			}
+			m_occupiedAreaLeftA = ToTrackArea( leftA, true );
+			m_occupiedAreaLeftB = ToTrackArea( leftB, true );
+			m_occupiedAreaRightA = ToTrackArea( rightA, false );
+			m_occupiedAreaRightB = ToTrackArea( rightB, false );
+		}
+
+		/// <summary>
+		/// Index of a random road group with this attribute in the rail data, -1 when there is none.
+		/// </summary>
+		private int PickRailGroup( RAILGROUP_ATTR attr )
+		{
+			if( !m_railGroupDecoBook.ContainsKey( attr ) ) return -1;
+			List<int> list = m_railGroupDecoBook[ attr ];
+			return list[ Random.Range( 0, list.Count ) ];
+		}
+
+		/// <summary>
+		/// An arc whose curvature reaches the rail data's corner limit is a corner (tight on a
+		/// tight segment); a gentler one counts as straight.
+		/// </summary>
+		private RAILGROUP_ATTR GetCornerAttr( double radius, double diffAngle, bool isTight )
+		{
+			if( radius <= 0.0 || 1.0 / radius < StaticObj.m_rail.railDetail.limitCurvature ) return RAILGROUP_ATTR.Normal;
+			if( isTight && m_railGroupDecoBook.ContainsKey( RAILGROUP_ATTR.TightCorner ) ) return RAILGROUP_ATTR.TightCorner;
+			return ( diffAngle > 0.0 ) ? RAILGROUP_ATTR.CornerRight : RAILGROUP_ATTR.CornerLeft;
+		}
+
+		/// <summary>
+		/// Adds the part of begin..end that lies in min..max, joined to the previous entry when
+		/// both have the same group.
+		/// </summary>
+		private void AddGroupInfo( LinkedList<GroupInfo> list, RAILGROUP_ATTR attr, double begin, double end, double min, double max )
+		{
+			if( begin < min ) begin = min;
+			if( end > max ) end = max;
+			if( end <= begin ) return;
+
+			if( list.Last != null && list.Last.Value.group == attr )
+			{
+				GroupInfo last = list.Last.Value;
+				last.vEnd = end;
+				list.Last.Value = last;
+				return;
+			}
+			GroupInfo info = new GroupInfo();
+			info.group = attr;
+			info.vBegin = begin;
+			info.vEnd = end;
+			list.AddLast( info );
+		}
+
+		private HitArea[] ToTrackArea( LinkedList<HitArea> list, bool isLeft )
+		{
+			HitArea[] areas = new HitArea[ list.Count ];
+			list.CopyTo( areas, 0 );
+			System.Array.Sort( areas, HitArea.Comparer );
+			StaticObj.m_inputPath.ConvertToTrackPos( ref areas, isLeft, false );
+			return areas;
+		}
+
+		/// <summary>
 		/// ロードゲート情報を書き込む
 		/// </summary>
 		/// <param name="wr"></param>
 		public uint SaveRoad( ref MemoryStream bs, ref EndianBinWriter wr )
 		{
-			double dummyLength = (StaticObj.useOneWayroad == true) ? 0.0 : StaticObj.m_oneWayDummyLength;
+			double dummyLength = (StaticObj.m_isLoop == true) ? 0.0 : StaticObj.m_oneWayDummyLength;
 
 			double st_height = 0.0;
 			double ed_height = 0.0;
@@ -492,7 +697,7 @@ namespace Lorvaren
 
 			uint ui = 0;
 
-			double dummyLength = (StaticObj.useOneWayroad == true) ? 0.0 : StaticObj.m_oneWayDummyLength;
+			double dummyLength = (StaticObj.m_isLoop == true) ? 0.0 : StaticObj.m_oneWayDummyLength;
 
 			// Objects whose unit index is negative or past the unit table are skipped. That
 			// includes items the random function rejected.
@@ -650,12 +855,12 @@ namespace Lorvaren
 			var railUnit_deco = StaticObj.m_rail.railUnits[ item_deco_index ];						// 配置アイテム（直列）
 			var railUnit_transition_ed = StaticObj.m_rail.railUnits[ item_transition_ed_index ];	// トランジション（エンド
 
-			var length_transition_st = railUnit_transition_st.unitLength;	// ユニット分の長さ
-			var length_deco = railUnit_deco.unitLength;
-			var length_transition_ed = railUnit_transition_ed.unitLength;
+			double length_transition_st = railUnit_transition_st.unitLength;	// ユニット分の長さ
+			double length_deco = railUnit_deco.unitLength;
+			double length_transition_ed = railUnit_transition_ed.unitLength;
 
 
-			double limit_v = isLeft ? StaticObj.m_inputPath.m_limitCliff : StaticObj.m_inputPath.m_limitCliffRight;
+			double limit_v = isLeft ? StaticObj.m_inputPath.LeftCourseLength : StaticObj.m_inputPath.RightCourseLength;
 			// The span is clipped to the path's cliff limit for this side before any lengths are
 			// fitted.
 			if( vEnd > limit_v ) vEnd = limit_v;
@@ -724,7 +929,7 @@ namespace Lorvaren
 			}
 
 			double length = segments_[touchInfo.us].length1;
-			if( touchInfo.isLength2 )
+			if( touchInfo.ࠌ )
 			{
 				vpos += length;
 				length = segments_[touchInfo.us].length2;

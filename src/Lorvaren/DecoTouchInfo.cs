@@ -69,9 +69,9 @@ namespace Lorvaren
           m_dragStartToDeltaX = evX - m_dragStartX;
           m_dragStartToDeltaY = evY - m_dragStartY;
 
-          // The offset is clamped per axis to plus or minus MapVector2.wd / 20: with wd at 800 the
-          // limit is 40, so an offset of 55 becomes 40.
-          double gridSize = MapVector2.wd / 20d;
+          // The offset is clamped per axis to plus or minus MapVector2.DeviceHeight / 20: with a
+          // height of 800 the limit is 40, so an offset of 55 becomes 40.
+          double gridSize = MapVector2.DeviceHeight / 20d;
 
           if ( m_dragStartToDeltaX > gridSize) m_dragStartToDeltaX = gridSize;
           if ( m_dragStartToDeltaX < -gridSize) m_dragStartToDeltaX = -gridSize;
@@ -118,8 +118,8 @@ namespace Lorvaren
       0,
       true,
       beanSlide,
-      m_mv.wi,
-      m_mv.ࠃ,
+      m_mv.DeviceX,
+      m_mv.DeviceY,
       ref m_distanceFromCenter,
       reqSegment,
       isPointSearch,
@@ -127,11 +127,11 @@ namespace Lorvaren
       );
 
     // These are read after GetTouchedSegment because they hold the results of that call.
-    m_isTouch           = StaticObj.m_inputPath.vd;
-    m_isPointInner      = StaticObj.m_inputPath.ࢇ;
-    m_minCurveNoLoop    = StaticObj.m_inputPath.ࡾ;
-    m_cent              = StaticObj.m_inputPath.ve;
-    m_RoadPos           = StaticObj.m_inputPath.ࢊ;
+    m_isTouch           = StaticObj.m_inputPath.IsTouchedRight;
+    m_isPointInner      = StaticObj.m_inputPath.IsTouchedArc2nd;
+    m_minCurveNoLoop    = StaticObj.m_inputPath.TouchedRatio;
+    m_cent              = StaticObj.m_inputPath.TouchedAngle;
+    m_RoadPos           = StaticObj.m_inputPath.TouchedPos;
     }
 
     /// <summary> 
@@ -154,19 +154,19 @@ namespace Lorvaren
         0,     // 装飾アイテムをカーソルに持っているとき（ドラッグ時以外）は最初のカーブを渡せば良い
         true,
         beanSlide,
-        m_mv.wi,
-        m_mv.ࠃ,
+        m_mv.DeviceX,
+        m_mv.DeviceY,
         ref m_distanceFromCenter,
         -1,
         false,
         canSnap
       );
 
-      m_isTouch           = StaticObj.m_inputPath.vd;
-      m_isPointInner      = StaticObj.m_inputPath.ࢇ;
-      m_minCurveNoLoop    = StaticObj.m_inputPath.ࡾ;
-      m_cent              = StaticObj.m_inputPath.ve;
-      m_RoadPos           = StaticObj.m_inputPath.ࢊ;
+      m_isTouch           = StaticObj.m_inputPath.IsTouchedRight;
+      m_isPointInner      = StaticObj.m_inputPath.IsTouchedArc2nd;
+      m_minCurveNoLoop    = StaticObj.m_inputPath.TouchedRatio;
+      m_cent              = StaticObj.m_inputPath.TouchedAngle;
+      m_RoadPos           = StaticObj.m_inputPath.TouchedPos;
     }
 
     // 取ってきた情報を元に、オブジェクトの位置indexを算出し、返す
@@ -187,10 +187,10 @@ namespace Lorvaren
       get{ return m_touchedSegment >= 0;}
     }
     public double uo{
-      get{ return m_mv.wg;}
+      get{ return m_mv.RootX;}
     }
     public double up{
-      get{ return m_mv.wh;}
+      get{ return m_mv.RootY;}
     }
 
     /// <summary> 

@@ -152,7 +152,7 @@ namespace Lorvaren
         {
             // Builds paths end to end, each starting where the previous one ended. Curves with
             // data become two arcs. Curves missing from curveData are skipped, and the next
-            // straight bridges the gap. Curves marked m_bStraight are drawn as a straight to
+            // straight bridges the gap. Curves marked isStraight are drawn as a straight to
             // endPos.
             Point currentPos = new Point(0, 0);
 
@@ -160,7 +160,7 @@ namespace Lorvaren
                 if (pSegments[i].IsCurve) {
                     if (curveData == null) continue;
                     if (!curveData.ContainsKey(pSegments[i].id)) continue;
-                    if (!curveData[pSegments[i].id].m_bStraight) {
+                    if (!curveData[pSegments[i].id].isStraight) {
                         StoreArc(pathList, ref currentPos, curveData[pSegments[i].id].m_arc_1st);
                         StoreArc(pathList, ref currentPos, curveData[pSegments[i].id].m_arc_2nd);
                         continue;

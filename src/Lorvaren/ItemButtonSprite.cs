@@ -61,7 +61,7 @@ namespace Lorvaren
 			
 			// Buttons are spaced by one sprite width plus 7% of it, and inset by 15% from the
 			// edge. With spriteSize 100, column 2 sits at x = 107*2 + 50 + 15 = 279 and y = -65.
-			double spriteSize = MapVector2.GetSpriteRectSize(StaticObj.ItemButtonSizeX);
+			double spriteSize = MapVector2.GetSpriteRectSize(StaticObj.ITEM_BUTTON_VIEW_SIZE);
 			double colOffset = spriteSize * 0.15;
 			double rowOffset = spriteSize * 0.07;
 			double ofsPosX = spriteSize + rowOffset;
@@ -71,7 +71,7 @@ namespace Lorvaren
 			} else {
 				columnValue = columnNum;
 			}
-			Init(ofsPosX * columnValue + spriteSize * 0.5 + colOffset, -spriteSize * 0.5 - colOffset, StaticObj.ItemButtonSizeX, StaticObj.ItemButtonSizeY);
+			Init(ofsPosX * columnValue + spriteSize * 0.5 + colOffset, -spriteSize * 0.5 - colOffset, StaticObj.ITEM_BUTTON_VIEW_SIZE, StaticObj.ITEM_BUTTON_HIT_SIZE);
 
           	//Sprite name change.
  			if (m_UISprite) {

@@ -47,9 +47,9 @@ namespace Lorvaren
 		{
 			m_viewPos.SetMapPos (mx, my);
 			// MoveTo eases from this stored point.
-			m_posX = m_viewPos.wg;
-			m_posY = m_viewPos.wh;
-			Move (m_viewPos.wg, m_viewPos.wh);
+			m_posX = m_viewPos.RootX;
+			m_posY = m_viewPos.RootY;
+			Move (m_viewPos.RootX, m_viewPos.RootY);
 		}
 
 		public void MoveTo (double ratio, double tx, double ty)

@@ -27,7 +27,7 @@ namespace Lorvaren
 			m_id = id;
 
 			//Preview の大きさは ItemPreviewSize を利用する.ワールド座標O固定
-			Init(0, 0, StaticObj.ItemPreviewSizeX, StaticObj.ItemPreviewSizeY);
+			Init(0, 0, StaticObj.ITEM_VIEW_SIZE, StaticObj.ITEM_HIT_SIZE);
 		}
 	}
 }

@@ -184,13 +184,13 @@ namespace Lorvaren
 					// The strict comparison keeps the first item iterated when touch distances
 					// tie, so overlapping icons resolve to one item every time rather than at
 					// random.
-					if (min > pair.Value.m_touchDistance)
+					if (min > pair.Value.TouchLength)
 					{
-						min = pair.Value.m_touchDistance;
+						min = pair.Value.TouchLength;
 
 						m_touchItemKey = pair.Key;
-						m_itemX = pair.Value.m_itemX;
-						m_itemY = pair.Value.m_itemY;
+						m_itemX = pair.Value.DiffX;
+						m_itemY = pair.Value.DiffY;
 					}
 				}
 			}

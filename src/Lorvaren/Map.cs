@@ -109,7 +109,7 @@ namespace Lorvaren
 		}
 		public void Select1st(ref MapVector2 drag1st)
 		{
-			m_touchPos.SetDevicePos(drag1st.x, drag1st.y);
+			m_touchPos.SetDevicePos(drag1st.DeviceX, drag1st.DeviceY);
 			
 			b_tap1st = true;
 			b_drag1st = false;
@@ -164,7 +164,7 @@ namespace Lorvaren
 		// -----------------------------------------------------------------
 		public void CopyFrom2ndTo1st()
 		{
-			m_touchPos.SetDevicePos(m_touch2Pos.x, m_touch2Pos.y);
+			m_touchPos.SetDevicePos(m_touch2Pos.DeviceX, m_touch2Pos.DeviceY);
 		}
 
 		// -----------------------------------------------------------------
@@ -250,7 +250,7 @@ namespace Lorvaren
 			double max = StaticObj.m_mapHeight * StaticObj.ZOOM_RATIO / StaticObj.ZOOM_RATIO;
 			double min = 200;
 			
-			double size = MapVector2.view_s * 0.8;
+			double size = MapVector2.ViewSize * 0.8;
 			if(size > max)
 				size = max;
 			else
@@ -268,7 +268,7 @@ namespace Lorvaren
 			double max = StaticObj.m_mapHeight * StaticObj.ZOOM_RATIO / StaticObj.ZOOM_RATIO;
 			double min = 200;
 			
-			double size = MapVector2.view_s * 1.25;
+			double size = MapVector2.ViewSize * 1.25;
 			if(size > max)
 				size = max;
 			else
@@ -287,8 +287,8 @@ namespace Lorvaren
 			// update adds no motion.
 			if(b_tap1st == true && b_tap2nd == true)
 			{
-				double ww = (m_touchPos.x + m_touch2Pos.x) * 0.5f;
-				double wh = (m_touchPos.y + m_touch2Pos.y) * 0.5f;
+				double ww = (m_touchPos.DeviceX + m_touch2Pos.DeviceX) * 0.5f;
+				double wh = (m_touchPos.DeviceY + m_touch2Pos.DeviceY) * 0.5f;
 				initOrgDevicePos(ww, wh);
 			}
 			else
@@ -297,21 +297,21 @@ namespace Lorvaren
 				double tx; 
 				if(b_tap1st == true)
 				{
-					tx = m_touchPos.x;
+					tx = m_touchPos.DeviceX;
 				}
 				else
 				{
-					tx = m_touch2Pos.x;
+					tx = m_touch2Pos.DeviceX;
 				}
 				
 				double ty; 
 				if(b_tap1st == true)
 				{
-					ty = m_touchPos.y;
+					ty = m_touchPos.DeviceY;
 				}
 				else
 				{
-					ty = m_touch2Pos.y;
+					ty = m_touch2Pos.DeviceY;
 				}
 				
 				initOrgDevicePos(tx, ty);
@@ -325,8 +325,8 @@ namespace Lorvaren
 		{
 			if(b_tap1st == true && b_tap2nd == true)
 			{
-				double ww = (m_touchPos.x + m_touch2Pos.x) * 0.5f;
-				double wh = (m_touchPos.y + m_touch2Pos.y) * 0.5f;
+				double ww = (m_touchPos.DeviceX + m_touch2Pos.DeviceX) * 0.5f;
+				double wh = (m_touchPos.DeviceY + m_touch2Pos.DeviceY) * 0.5f;
 				
 				changeOrgDevicePos(ww, wh);
 			}
@@ -336,21 +336,21 @@ namespace Lorvaren
 				double tx; 
 				if(b_tap1st == true)
 				{
-					tx = m_touchPos.x;
+					tx = m_touchPos.DeviceX;
 				}
 				else
 				{
-					tx = m_touch2Pos.x;
+					tx = m_touch2Pos.DeviceX;
 				}
 				
 				double ty; 
 				if(b_tap1st == true)
 				{
-					ty = m_touchPos.y;
+					ty = m_touchPos.DeviceY;
 				}
 				else
 				{
-					ty = m_touch2Pos.y;
+					ty = m_touch2Pos.DeviceY;
 				}
 				
 				changeOrgDevicePos(tx, ty);
@@ -368,14 +368,14 @@ namespace Lorvaren
 				
 				// Anchor the world point under the finger midpoint; SetDeviceToViewPostion keeps
 				// that point under the midpoint as the fingers move.
-				var wx = (m_touchPos.world_x + m_touch2Pos.world_x) * 0.5f;
-				var wy = (m_touchPos.world_y + m_touch2Pos.world_y) * 0.5f;
+				var wx = (m_touchPos.MapX + m_touch2Pos.MapX) * 0.5f;
+				var wy = (m_touchPos.MapY + m_touch2Pos.MapY) * 0.5f;
 				
 				view_center_x = wx;
 				view_center_y = wy;
 				
-				double ww = m_touchPos.x - m_touch2Pos.x;
-				double wh = m_touchPos.y - m_touch2Pos.y;
+				double ww = m_touchPos.DeviceX - m_touch2Pos.DeviceX;
+				double wh = m_touchPos.DeviceY - m_touch2Pos.DeviceY;
 				double tx = Math.Sqrt(ww * ww + wh * wh);
 				// Floored at 1 because Update divides by this distance.
 				if(tx < 1)
@@ -387,7 +387,7 @@ namespace Lorvaren
 				{
 					pre_len = tx;
 					is_update = false;				// ズーム開始で初期化
-					pre_view_s = MapVector2.view_s;
+					pre_view_s = MapVector2.ViewSize;
 				}
 			}
 			else
@@ -398,8 +398,8 @@ namespace Lorvaren
 				// 1本指タッチになった最初で拡大・スクロール状態から1本指スクロール状態に切り替える
 				// 2本指スクロールの中で1本他の指が離れた場合にも2回こちらの処理が通るので
 				// 1本指モードでの中ではis_updateフラグは基本的にtrueであることに注意
-				view_center_x = (b_tap1st == true) ? m_touchPos.world_x : m_touch2Pos.world_x;
-				view_center_y = (b_tap1st == true) ? m_touchPos.world_y : m_touch2Pos.world_y;
+				view_center_x = (b_tap1st == true) ? m_touchPos.MapX : m_touch2Pos.MapX;
+				view_center_y = (b_tap1st == true) ? m_touchPos.MapY : m_touch2Pos.MapY;
 				
 				is_update = false;
 			}
@@ -416,8 +416,8 @@ namespace Lorvaren
 				double max = StaticObj.m_mapHeight * StaticObj.ZOOM_RATIO / StaticObj.ZOOM_RATIO;
 				double min = 100;
 				// カメラズーム
-				double ww = (+ m_touchPos.x - m_touch2Pos.x);
-				double wh = (+ m_touchPos.y - m_touch2Pos.y);
+				double ww = (+ m_touchPos.DeviceX - m_touch2Pos.DeviceX);
+				double wh = (+ m_touchPos.DeviceY - m_touch2Pos.DeviceY);
 				double tx = Math.Sqrt(ww * ww + wh * wh);
 				
 				// Raw distance before flooring, kept only for debugPrintGUI.
@@ -459,8 +459,8 @@ namespace Lorvaren
 				
 				// スクロール(カメラ平行移動)
 				{
-					double wx = (m_touchPos.x + m_touch2Pos.x) * 0.5f;
-					double wy = (m_touchPos.y + m_touch2Pos.y) * 0.5f;
+					double wx = (m_touchPos.DeviceX + m_touch2Pos.DeviceX) * 0.5f;
+					double wy = (m_touchPos.DeviceY + m_touch2Pos.DeviceY) * 0.5f;
 					
 					setOrgDevicePos(wx, wy);
 					
@@ -484,21 +484,21 @@ namespace Lorvaren
 				double tx; 
 				if(b_tap1st == true)
 				{
-					tx = m_touchPos.x;
+					tx = m_touchPos.DeviceX;
 				}
 				else
 				{
-					tx = m_touch2Pos.x;
+					tx = m_touch2Pos.DeviceX;
 				}
 				
 				double ty; 
 				if(b_tap1st == true)
 				{
-					ty = m_touchPos.y;
+					ty = m_touchPos.DeviceY;
 				}
 				else
 				{
-					ty = m_touch2Pos.y;
+					ty = m_touch2Pos.DeviceY;
 				}
 				
 				setOrgDevicePos(tx, ty);
@@ -578,8 +578,8 @@ namespace Lorvaren
 			
 			mTmp2.SetDevicePos(inputx, inputy);
 			
-			ret_view.x = view_center_x - mTmp2.world_x;
-			ret_view.y = view_center_y - mTmp2.world_y;
+			ret_view.x = view_center_x - mTmp2.MapX;
+			ret_view.y = view_center_y - mTmp2.MapY;
 			
 			return ret_view;
 		}
@@ -713,7 +713,7 @@ namespace Lorvaren
 		{
 			// 入力
 			// マップ表示
-			double minViewY = -(StaticObj.m_mapHeight - MapVector2.view_s) * 0.5f;
+			double minViewY = -(StaticObj.m_mapHeight - MapVector2.ViewSize) * 0.5f;
 			double maxViewY = -minViewY;
 			
 			double minViewX = (maxViewY - minViewY) * 0.5f;
@@ -741,7 +741,7 @@ namespace Lorvaren
 			
 			if(b_tap1st == true)
 			{
-				UnityEngine.Vector2 touch = new UnityEngine.Vector2((float)m_touchPos.x, (float)m_touchPos.y);
+				UnityEngine.Vector2 touch = new UnityEngine.Vector2((float)m_touchPos.DeviceX, (float)m_touchPos.DeviceY);
 				size = pos - touch;
 			}
 			
@@ -753,7 +753,7 @@ namespace Lorvaren
 			UnityEngine.Vector2 size = UnityEngine.Vector2.zero;
 			if(b_tap2nd == true)
 			{
-				UnityEngine.Vector2 touch = new UnityEngine.Vector2((float)m_touch2Pos.x, (float)m_touch2Pos.y);
+				UnityEngine.Vector2 touch = new UnityEngine.Vector2((float)m_touch2Pos.DeviceX, (float)m_touch2Pos.DeviceY);
 				size = pos - touch;
 			}
 			return size.magnitude;
@@ -768,8 +768,8 @@ namespace Lorvaren
 			
 			if(b_tap1st == true && b_tap2nd == true)
 			{
-				size.x = (float)(m_touch2Pos.x - m_touchPos.x);
-				size.y = (float)(m_touch2Pos.y - m_touchPos.y);
+				size.x = (float)(m_touch2Pos.DeviceX - m_touchPos.DeviceX);
+				size.y = (float)(m_touch2Pos.DeviceY - m_touchPos.DeviceY);
 			}
 			
 			return size.magnitude;

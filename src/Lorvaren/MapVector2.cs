@@ -34,6 +34,14 @@ namespace Lorvaren
 			get { return m_rootSize * m_deviceWidth / m_deviceHeight; }
 		}
 		
+		//基準レイアウト(960x720)でのRootの幅
+		static public double DefaultRootWidth = 960.0;
+		//デコ画面のスライダー端の余白(基準レイアウトの高さとその表示の高さ)
+		static public double MAP_BASE_SIZE = 720.0;
+		static public double MAP_SCALE_SIZE = 720.0;
+		//デコ画面の移動ボタンでのVpos移動量(毎秒)
+		static public float MOVE_SPEED = 100.0f;
+
 		///	ルートサイズの設定
 		static public void SetRootSize(double rootSize)
 		{

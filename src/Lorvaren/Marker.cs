@@ -23,7 +23,7 @@ namespace Lorvaren
 			// SetMapPos converts course coordinates (x, z) into map-local X/Y; only X and Y are
 			// used, with depth fixed at 0.
 			v.SetMapPos(cax, caz);
-			gameObject.transform.localPosition = new UnityEngine.Vector3((float)v.X, (float)v.Y, 0);
+			gameObject.transform.localPosition = new UnityEngine.Vector3((float)v.RootX, (float)v.RootY, 0);
 	  	}
 
 		/// <summary>

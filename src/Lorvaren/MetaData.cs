@@ -54,8 +54,8 @@ namespace Lorvaren
         /// </summary>
         public void SetInfo(ref PathData path)
         {
-            m_length = path.m_pathLength;
-            m_pointNum = path.m_pathPointNum;
+            m_length = path.CourseTotalLength;
+            m_pointNum = path.CornerNum;
         }
 
 

@@ -46,5 +46,21 @@ namespace Lorvaren
 		{
 			get { return m_decoRailType == (int)eRailType.FlexibleTrack || m_decoRailType == (int)eRailType.AntiGravity ; }
 		}
+
+		/// <summary>
+		/// Gates span the road: drawn on the centre line whatever their stored track.
+		/// </summary>
+		public bool m_isCenter
+		{
+			get { return m_decoRailType == (int)SelectItemManager.DECO_RAIL_TYPE.CIRCUIT_GATE || m_decoRailType == (int)SelectItemManager.DECO_RAIL_TYPE.RALLY_GATE ; }
+		}
+
+		/// <summary>
+		/// A gate is stored on the left side and also takes the same place on the right side.
+		/// </summary>
+		public bool m_isRightMove
+		{
+			get { return m_isCenter ; }
+		}
 	}
 }

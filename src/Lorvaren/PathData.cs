@@ -203,6 +203,11 @@ namespace Lorvaren
 		private int							m_targetSpeedLevel = 2;
 		private List<HeightPos>				m_posHeightList = new List<HeightPos>();
 		public double						m_TotalLength;
+		public double						Width;				// 道幅(StaticObj.TrackWidth_ABが設定)
+		public double						PassingWidth;
+		public double						m_curbWidth;
+		public int							Cost;				// 道路提供費用
+		public bool							m_GrabDrawCourse;
 		private double						m_CoursePointLength;
 		private ImageGenerator				m_imageGenerator = new ImageGenerator();
 		
@@ -224,6 +229,8 @@ namespace Lorvaren
 		// for CourseBuilder
 		public int						m_numSegment
 		{	get{ return m_num; }	}
+		public int						maxControlPointCount
+		{	get{ return GetSegmentRemains(); }	}
 		
 		public bool		IsTouchedRight	{	get{ return m_touchedRight; } set{ m_touchedRight = value; } }
 		public bool		IsTouchedArc2nd	{	get{ return m_touchedArc2nd; } }
@@ -600,7 +607,7 @@ namespace Lorvaren
 		private int _GetTouchedSegment(double p_spriteSize, bool p_isDeco, bool p_isWide, int p_target,
 			ref MapVector2 p_touchPos, ref double p_distance, bool p_withNeighbor = false, bool p_isNarrow = false)
 		{
-			Point touch = new Point(p_touchPos.mapX, p_touchPos.mapY);
+			Point touch = new Point(p_touchPos.MapX, p_touchPos.MapY);
 			double minDist = double.PositiveInfinity;
 			int minIdx = -1;
 			m_touchedSegment = -1;
@@ -791,7 +798,7 @@ namespace Lorvaren
 				// Deco picking accepts distances from 0 up to 10 or 20 map units, plus a
 				// device-scaled margin for wide touches. Neighbour mode accepts any distance.
 				double range = (p_isNarrow)? 10: 20;
-				double extra = (p_isWide)? MapVector2.m_deviceScale * 0.15: 0.0;
+				double extra = (p_isWide)? MapVector2.ViewSize * 0.15: 0.0;
 				double maxRange = MapVector2.GetRootSize(range + extra);
 				if(p_withNeighbor)
 				{
@@ -1786,9 +1793,9 @@ namespace Lorvaren
 		public void GetStraightVertices(ref Vector3[] p_vertices, double p_width, bool p_isNarrow = false)
 		{
 			int idx = 0;
-			double nontightWidth = StaticObj.m_nontightWidth;
-			double tightWidth = StaticObj.m_tightWidth;
-			double track2 = StaticObj.m_trackWidth * 0.5;
+			double nontightWidth = StaticObj.HIT_TEST_CURVATURE;
+			double tightWidth = StaticObj.LIMIT_CURVATURE_TIGHT;
+			double track2 = StaticObj.TrackWidth_AB * 0.5;
 			foreach(StraightData sd in m_stMap.Values)
 			{
 				Segment seg = m_p[sd.GetSegmentIndex()];
@@ -1817,8 +1824,8 @@ namespace Lorvaren
 		public void GetCurveVertices(ref Vector3[] p_vertices, double p_width, double p_divNum)
 		{
 			int idx = GetStraightCount() * 8;
-			double nontightWidth = StaticObj.m_nontightWidth;
-			double tightWidth = StaticObj.m_tightWidth;
+			double nontightWidth = StaticObj.HIT_TEST_CURVATURE;
+			double tightWidth = StaticObj.LIMIT_CURVATURE_TIGHT;
 			foreach(CurveData cd in m_cpMap.Values)
 			{
 				Segment seg = m_p[cd.GetSegmentIndex()];
@@ -2057,7 +2064,7 @@ namespace Lorvaren
 				
 				// The roadside sample line lies outside the road half-width plus both track
 				// widths.
-				double offset = StaticObj.m_roadWidth * 0.5 + StaticObj.m_TrackWidth_A + StaticObj.m_TrackWidth_B;
+				double offset = StaticObj.TrackWidth_AB * 0.5 + StaticObj.m_TrackWidth_A + StaticObj.m_TrackWidth_B;
 				if((bhd.m_arcType == ArcType.ARC_1ST)||(bhd.m_arcType == ArcType.ARC_2ND))
 				{
 					int id = m_p[idx].id;
@@ -2305,10 +2312,10 @@ namespace Lorvaren
 		/// </summary>
 		private void GetTouchVerticesStraight(ref int p_idx, ref Vector3[] p_vertices, Side p_side, bool p_isWide, ref Segment p_seg)
 		{
-			double width = (p_isWide)? (MapVector2.m_deviceScale * StaticObj.DecoTouchWidth + StaticObj.DecoSpaceWidth): StaticObj.DecoSpaceWidth;
+			double width = (p_isWide)? (MapVector2.ViewSize * StaticObj.DecoTouchWidth + StaticObj.DecoSpaceWidth): StaticObj.DecoSpaceWidth;
 			double dir = (p_side == Side.LEFT)? (p_seg.beginAngle - 1.5707963267948965579989817342720925807952880859375): (p_seg.beginAngle + 1.5707963267948965579989817342720925807952880859375);
-			Point offsetIn = Point.fromPolar(StaticObj.m_roadWidth * 0.5, dir);
-			Point offsetOut = Point.fromPolar(StaticObj.m_roadWidth * 0.5 + width, dir);
+			Point offsetIn = Point.fromPolar(StaticObj.TrackWidth_AB * 0.5, dir);
+			Point offsetOut = Point.fromPolar(StaticObj.TrackWidth_AB * 0.5 + width, dir);
 			if(p_side == Side.LEFT)
 			{
 				p_vertices[p_idx + 1].Set((float)(p_seg.beginPos.x + offsetIn.x), (float)(-(p_seg.beginPos.y + offsetIn.y)), 0.0f);
@@ -2332,7 +2339,7 @@ namespace Lorvaren
 		/// </summary>
 		private void GetTouchVerticesCurve(ref int p_idx, ref Vector3[] p_vertices, Side p_side, bool p_isWide, ref ArcPath p_arc)
 		{
-			double width = (p_isWide)? (MapVector2.m_deviceScale * StaticObj.DecoTouchWidth + StaticObj.DecoSpaceWidth): StaticObj.DecoSpaceWidth;
+			double width = (p_isWide)? (MapVector2.ViewSize * StaticObj.DecoTouchWidth + StaticObj.DecoSpaceWidth): StaticObj.DecoSpaceWidth;
 			double radius = p_arc.GetRadius();
 			double beginDir = p_arc.GetBeginAngle();
 			double diffAngle = p_arc.diffAngle();
@@ -2344,24 +2351,24 @@ namespace Lorvaren
 			{
 				if(diffAngle > 0.0)
 				{
-					length0 = radius + StaticObj.m_roadWidth * 0.5 + width;
-					length1 = radius + StaticObj.m_roadWidth * 0.5;
+					length0 = radius + StaticObj.TrackWidth_AB * 0.5 + width;
+					length1 = radius + StaticObj.TrackWidth_AB * 0.5;
 				}
 				else
 				{
-					length0 = radius - StaticObj.m_roadWidth * 0.5 - width;
-					length1 = radius - StaticObj.m_roadWidth * 0.5;
+					length0 = radius - StaticObj.TrackWidth_AB * 0.5 - width;
+					length1 = radius - StaticObj.TrackWidth_AB * 0.5;
 				}
 			}
 			else if(diffAngle > 0.0)
 			{
-				length0 = radius - StaticObj.m_roadWidth * 0.5;
-				length1 = radius - StaticObj.m_roadWidth * 0.5 - width;
+				length0 = radius - StaticObj.TrackWidth_AB * 0.5;
+				length1 = radius - StaticObj.TrackWidth_AB * 0.5 - width;
 			}
 			else
 			{
-				length0 = radius + StaticObj.m_roadWidth * 0.5;
-				length1 = radius + StaticObj.m_roadWidth * 0.5 + width;
+				length0 = radius + StaticObj.TrackWidth_AB * 0.5;
+				length1 = radius + StaticObj.TrackWidth_AB * 0.5 + width;
 			}
 			
 			if(length0 < 0.0)
@@ -2496,7 +2503,7 @@ namespace Lorvaren
 		/// </summary>
 		double getRoadWidth()
 		{
-			double width = StaticObj.m_roadWidth;
+			double width = StaticObj.TrackWidth_AB;
 			if(width < 6.0)
 				width = 6.0;
 			if(width > 15.0)
@@ -3045,7 +3052,7 @@ namespace Lorvaren
 		{
 			p_bank = p_bank * 0.01745329251994329576923690768489;	// degree to radian
 			
-			double threshold = (StaticObj.m_roadWidth + 5.0) * 0.5;
+			double threshold = (StaticObj.TrackWidth_AB + 5.0) * 0.5;
 			double cosVal = threshold * Math.Cos( p_bank );		// h1 = w0 * cos θ
 			double sinVal = threshold * Math.Sin( p_bank );		// h2 = w0 * sin θ
 			
@@ -3615,13 +3622,15 @@ namespace Lorvaren
 			
 			return (bhd.m_vpos + bhd.m_vlen*pos);
 		}
+		public double GetVposIncludeHeight()
+		{	return m_courseHeightLength;	}
 		
 		#region LineMesh
 		public void CreateItemLineMesh(ref Mesh mesh, ref Mesh mesh_1P, ref Mesh mesh_2P, Color colorItem, Color colorHit)
 		{
 			// Line widths are given in device units and converted to map units. The deco hit line
 			// is capped at 5.
-			double width = MapVector2.GetMapLength(1.0 / MapVector2.m_wayWidth);
+			double width = MapVector2.GetMapLength(1.0 / MapVector2.DeviceHeight);
 			double decoLineWidth = MapVector2.GetMapLength(0.012); // 12mm
 			if(decoLineWidth > 5.0)
 			{
@@ -3679,7 +3688,7 @@ namespace Lorvaren
 		
 		public void CreateCurbLineMesh(ref Mesh mesh_1P, ref Mesh mesh_2P, Color colorHit)
 		{
-			double width = MapVector2.GetMapLength(1.0 / MapVector2.m_wayWidth);
+			double width = MapVector2.GetMapLength(1.0 / MapVector2.DeviceHeight);
 			
 			ItemLineInfo[] arrItemLineInfo_1P = new ItemLineInfo[] {
 				new ItemLineInfo(){ width = width, distance = 10.0, color = colorHit },
@@ -4688,8 +4697,8 @@ namespace Lorvaren
 			if(m_CoursePointLength > 10000.0)
 			{	return NoticeMessage.NoticeType.COURSE_LENGTH; }
 			
-			double nonTightRadius = StaticObj.m_nontightWidth;
-			double tightRadius = StaticObj.m_tightWidth;
+			double nonTightRadius = StaticObj.HIT_TEST_CURVATURE;
+			double tightRadius = StaticObj.LIMIT_CURVATURE_TIGHT;
 			double minSegment = StaticObj.m_minSegmentLength;
 			
 			// check min segment
@@ -4741,8 +4750,8 @@ namespace Lorvaren
 			}
 			
 			// (1) check hit itself
-			nonTightRadius = StaticObj.m_nontightWidth;
-			tightRadius = StaticObj.m_tightWidth;
+			nonTightRadius = StaticObj.HIT_TEST_CURVATURE;
+			tightRadius = StaticObj.LIMIT_CURVATURE_TIGHT;
 			
 			NoticeMessage.NoticeType n_type = NoticeMessage.NoticeType.EMPTY;
 			for(int i = 0;i < m_num;i++)
@@ -4995,9 +5004,9 @@ namespace Lorvaren
 			// hit check to segment
 			n_type = NoticeMessage.NoticeType.HIT_WALL;
 			
-			double nontightWidth = StaticObj.m_nontightWidth;
-			double tightWidth = StaticObj.m_tightWidth;
-			double track2 = StaticObj.m_trackWidth * 0.5;
+			double nontightWidth = StaticObj.HIT_TEST_CURVATURE;
+			double tightWidth = StaticObj.LIMIT_CURVATURE_TIGHT;
+			double track2 = StaticObj.TrackWidth_AB * 0.5;
 			
 			for(int i = 0;i < m_num;i++)
 			{

@@ -279,11 +279,11 @@ namespace Lorvaren
         {
             // 保存
             writer.Write((uint)StaticObj.m_sceneryIndex);
-            writer.Write(StaticObj.sc_stageSize);
+            writer.Write(StaticObj.m_mapHeight);
             ((BinaryWriter)writer).Write((byte)(StaticObj.m_isLoop ? 1 : 0));
             // Must be 32 bits to match ReadInt32 in LoadInfo.
             writer.Write(StaticObj.m_startTimeOfDay);
-            ((BinaryWriter)writer).Write((byte)StaticObj.m_inputPath.m_bank);
+            ((BinaryWriter)writer).Write((byte)StaticObj.m_inputPath.m_cornerSpeedLevel);
 
             return (uint)RAWDATA_TYPE.RAWDATA_INFO;
         }

@@ -125,7 +125,7 @@ namespace Lorvaren
 							double length = m_roadInfoList[i].vEnd - m_roadInfoList[i].vBegin;
 							// Outside loop mode, the first segment's label leaves out
 							// m_oneWayDummyLength.
-							if(i == 0 && StaticObj.IsOnewayModeLoop == false)
+							if(i == 0 && StaticObj.m_isLoop == false)
 							{	// ワンウェイ制覇モードの場合は、折り返し区間までの長さにする
 								length -= StaticObj.m_oneWayDummyLength;
 							}
@@ -354,7 +354,7 @@ namespace Lorvaren
 					Point adjust1 = StaticObj.m_modifyPath.GetMapPosOnTrack(isRight == false, Track.AB, rangeCenter, true, true);
 					mapPos.SetMapPos(adjust1.x, adjust1.y);
 					
-					obj.transform.localPosition = new Vector3((float)mapPos.ui_x, (float)mapPos.ui_y, 0);
+					obj.transform.localPosition = new Vector3((float)mapPos.RootX, (float)mapPos.RootY, 0);
 				}
 			}
 		}
@@ -379,7 +379,7 @@ namespace Lorvaren
 				// 指定位置にコースラベルを設置
 				Point adjust1 = StaticObj.m_inputPath.GetMapPosOnTrack(isRight == false, Track.AB, rangeCenter, true, true);
 				mapPos.SetMapPos(adjust1.x, adjust1.y);
-				pair.Value.transform.localPosition = new Vector3((float)mapPos.ui_x, (float)mapPos.ui_y, 0);
+				pair.Value.transform.localPosition = new Vector3((float)mapPos.RootX, (float)mapPos.RootY, 0);
 			}
 		}
 

@@ -142,7 +142,7 @@ namespace Lorvaren
 			KeyValuePair<int,ItemButtonSprite> first = m_button_items.First() ;
 			// The first button is selected without switching the editor mode; the curb flag is
 			// then raised only so ToItemMode(true) runs and disables the curb buttons.
-			Selected( 0, first.Value.decoRailType, true ) ;
+			Selected( 0, first.Value.ObjectID, true ) ;
 			m_curb_mode = true ;
 			ToItemMode( true ) ;
 		}
@@ -681,7 +681,7 @@ namespace Lorvaren
 				}
 				foreach( KeyValuePair<int,ItemButtonSprite> button in m_button_items )
 				{
-					if( button.Value.decoRailType == (int)DECO_RAIL_TYPE.CURB )
+					if( button.Value.ObjectID == (int)DECO_RAIL_TYPE.CURB )
 					{
 						button.Value.Disable() ;
 					}
@@ -708,10 +708,10 @@ namespace Lorvaren
 				m_sel_itemno2 = m_sel_itemno ;	// こちらでいいのだ
 				foreach( KeyValuePair<int,ItemButtonSprite> button in m_button_items )
 				{
-					if( button.Value.decoRailType == (int)DECO_RAIL_TYPE.CURB )
+					if( button.Value.ObjectID == (int)DECO_RAIL_TYPE.CURB )
 					{
 						button.Value.Enable() ;
-						Selected( button.Value.itemNo, button.Value.decoRailType ) ;
+						Selected( button.Value.ObjectType, button.Value.ObjectID ) ;
 					}
 					else
 					{

@@ -118,7 +118,7 @@ namespace Lorvaren
 			
 			m_viewPos.SetRootPos(m_rootX,m_rootY);
 			
-			gameObject.transform.localPosition = new Vector3((float)m_viewPos.rootX,(float)m_viewPos.rootY,0.0f);
+			gameObject.transform.localPosition = new Vector3((float)m_viewPos.RootX,(float)m_viewPos.RootY,0.0f);
 		}
 		
 		public virtual void ApplyRotation(double _degree)
@@ -141,13 +141,13 @@ namespace Lorvaren
 			// view position.
 			m_viewPos.ReCalc();
 			
-			m_rootX = m_viewPos.rootX;
-			m_rootY = m_viewPos.rootY;
+			m_rootX = m_viewPos.RootX;
+			m_rootY = m_viewPos.RootY;
 			
 			m_dragRootX = m_rootX;
 			m_dragRootY = m_rootY;
 			
-			gameObject.transform.localPosition = new Vector3((float)m_viewPos.rootX,(float)m_viewPos.rootY,0.0f);
+			gameObject.transform.localPosition = new Vector3((float)m_viewPos.RootX,(float)m_viewPos.RootY,0.0f);
 			
 		}
 		
@@ -155,8 +155,8 @@ namespace Lorvaren
 		{
 			// Uses UICamera.currentTouch, so this is valid only while a touch is being handled.
 			// The offset and distance are kept even on a miss.
-			m_diffX = m_viewPos.deviceX - UICamera.currentTouch.pos.x;
-			m_diffY = m_viewPos.deviceY - UICamera.currentTouch.pos.y;
+			m_diffX = m_viewPos.DeviceX - UICamera.currentTouch.pos.x;
+			m_diffY = m_viewPos.DeviceY - UICamera.currentTouch.pos.y;
 			
 			double hyp = System.Math.Sqrt( m_diffX * m_diffX + m_diffY * m_diffY );
 
@@ -210,8 +210,8 @@ namespace Lorvaren
 				m_dragRootX = m_rootX + rootx;
 				m_dragRootY = m_rootY + rooty;
 				
-				double offset_y = MapVector2.mapHeight * 0.5;
-				double offset_x = MapVector2.mapWidth * 0.5;
+				double offset_y = MapVector2.RootSize * 0.5;
+				double offset_x = MapVector2.RootWidth * 0.5;
 				
 				// Keeps the sprite within half the map size on each side of the center.
 				if( m_dragRootX > offset_x)
@@ -236,7 +236,7 @@ namespace Lorvaren
 
 				m_viewPos.SetRootPos(m_dragRootX,m_dragRootY);
 
-				gameObject.transform.localPosition = new Vector3((float)m_viewPos.rootX,(float)m_viewPos.rootY,0.0f);
+				gameObject.transform.localPosition = new Vector3((float)m_viewPos.RootX,(float)m_viewPos.RootY,0.0f);
 			}
 		} 
 		
@@ -248,7 +248,7 @@ namespace Lorvaren
 			MapVector2 _v = new MapVector2();
 			_v.SetRootPos(m_dragRootX , m_dragRootY);	
 		
-			return _v.deviceX;
+			return _v.DeviceX;
 		}
 		
 		public double GetDeviceY()
@@ -256,7 +256,7 @@ namespace Lorvaren
 			MapVector2 _v = new MapVector2();
 			_v.SetRootPos(m_dragRootX , m_dragRootY);	
 			
-			return _v.deviceY;	
+			return _v.DeviceY;	
 		}
 		
 		public double GetMapX()
@@ -264,7 +264,7 @@ namespace Lorvaren
 			MapVector2 _v = new MapVector2();
 			_v.SetRootPos(m_dragRootX , m_dragRootY);	
 			
-			return _v.mapX;	
+			return _v.MapX;	
 		}
 		
 		public double GetMapY()
@@ -272,7 +272,7 @@ namespace Lorvaren
 			MapVector2 _v = new MapVector2();
 			_v.SetRootPos(m_dragRootX , m_dragRootY);	
 			
-			return _v.mapY;	
+			return _v.MapY;	
 		}
 				
 

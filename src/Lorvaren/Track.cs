@@ -10,5 +10,7 @@ namespace Lorvaren
 		A = 2,
 		B = 3,
 		AB = 4,
+		// The centre line of the road (no side offset); used to draw gates.
+		kCenter = 5,
 	};
 }

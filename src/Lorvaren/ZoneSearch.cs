@@ -112,10 +112,10 @@ namespace Lorvaren
 			int						val = 0 ;
 
 			// コース長が3kmを超える場合は、コース長に応じて呼出し間隔を広げる
-			if ( StaticObj.m_inputPath.m_pureTrackDist>3000.0 ) {
+			if ( StaticObj.m_inputPath.CourseTotalLength>3000.0 ) {
 				// Spreads about 60 samples over long courses, e.g. 4200 m gives a 70 m interval;
 				// courses up to 3 km keep 50 m.
-				int vAccCalc = (int)(StaticObj.m_inputPath.m_pureTrackDist)/60;
+				int vAccCalc = (int)(StaticObj.m_inputPath.CourseTotalLength)/60;
 				m_sceneryCallInterval = vAccCalc;
 			}
 

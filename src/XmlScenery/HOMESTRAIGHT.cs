@@ -8,7 +8,7 @@ namespace XmlScenery
 	{
 		
 		[XmlElementAttribute("position")]
-		public	List<float[]> Positions;
+		public	List<FloatList> Positions;
 		
 		[XmlElementAttribute("rotation")]
 		public	List<float>	Rotation;
@@ -21,7 +21,7 @@ namespace XmlScenery
 
 		public HOMESTRAIGHT()
 		{
-			this.Positions = new List<float[]>();
+			this.Positions = new List<FloatList>();
 			this.Rotation = new List<float>();
 			this.Width = new List<float>();
 			this.Length = new List<float>();

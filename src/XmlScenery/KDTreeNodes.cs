@@ -7,7 +7,7 @@ namespace XmlScenery
 	public class KDTreeNodes
 	{
 		[XmlElementAttribute("position")]
-		public	List<float[]> position;
+		public	List<FloatList> position;
 		
 		[XmlElementAttribute("axis")]
 		public	List<int> axis;
@@ -23,7 +23,7 @@ namespace XmlScenery
 		
 		public KDTreeNodes()
 		{
-			position = new List<float[]>();
+			position = new List<FloatList>();
 			axis = new List<int>();
 			left = new List<int>();
 			right = new List<int>();

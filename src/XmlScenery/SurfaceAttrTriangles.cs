@@ -9,14 +9,14 @@ namespace XmlScenery
 		
 		
 		[XmlElementAttribute("vertexIndices")]
-		public List<int[]> vertexIndices;
+		public List<IntList> vertexIndices;
 		
 		[XmlElementAttribute("attributes")]
 		public List<int> attributes;
 
 		public SurfaceAttrTriangles()
 		{
-			vertexIndices = new List<int[]>();
+			vertexIndices = new List<IntList>();
 			attributes = new List<int>();
 		}
 		

@@ -7,11 +7,11 @@ namespace XmlScenery
 	public class Vertices
 	{
 		[XmlElementAttribute("data")]
-		public List<float[]> data;    
+		public List<FloatList> data;    
 
 		public Vertices()
 		{
-			data = new List<float[]>();
+			data = new List<FloatList>();
 		}
 		/// <summary>
 		/// An out-of-range index gives a new zeroed Vertex. An index in range wraps the stored

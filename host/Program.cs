@@ -1,0 +1,160 @@
+// The start: plays the Unity player's part for the game's scripts (see README). It fills the scene
+// table, boots 400_CourseList, runs frames and reads commands, one a line, from standard input.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+
+public static class Host
+{
+    // Each scene: the objects Unity's scene file would hold, with the scripts that run on their own.
+    public static readonly Dictionary<string, Action> SceneTable = new Dictionary<string, Action>
+    {
+        { "400_CourseList", () => Add<CourseList>("UI Root CourseList") },
+        { "110_ScenerySelect", () => Add<ScenerySelectMain>("UI Root ScenerySelect") },
+        { "120_ScenerySelectTest", () => Add<ScenerySelectTestMain>("UI Root ScenerySelect") },
+        { "130_Welcome", () => Add<Welcome>("UI Root Welcome") },
+        { "131_Tutorial", () => Add<Tutorial>("UI Root Tutorial") },
+        { "201_TrackEditor", () => { Add<EditMain>("EditMain"); Add<PrintNotice>("UI Root TrackEditor"); } },
+        { "203_Layout", () => Add<Layout>("UI Root Layout") },
+        { "204_Decorate", () => Add<Decorate>("UI Root Decorate") },
+        { "206_HomeStraightSelect", () => Add<HomeSelect>("UI Root HomeStraight Select/HomeSelect") },
+        { "207_HomeStraightCreate", () => Add<HomeCreate>("UI Root HomeStraight Create") },
+        { "208_Photo", () => Add<Photo>("UI Root Photo") },
+        { "231_MessageBox", () => Add<MessageBox>("UI Root MessageBox") },
+        { "220_MapGuide", () => GameObject.Find("/UI Root MapGuide") },
+        { "300_Options", () => Add<Options>("UI Root Options") },
+        { "301_License", () => Add<License>("UI Root License") },
+    };
+
+    static T Add<T>(string path) where T : Component
+    {
+        return GameObject.Find(path).GetComponent<T>();
+    }
+
+    // Makes the scene table, the persistent plug-in object, and loads the boot scene.
+    public static void Boot(string dataFolder)
+    {
+        Directory.CreateDirectory(dataFolder);
+        Application.persistentDataPath = Path.GetFullPath(dataFolder);
+        Player.Reset();
+        Player.Scenes = new Dictionary<string, Action>(SceneTable);
+        for (int n = 1; n <= 6; n++)
+        {
+            int i = n;
+            Player.Scenes["21" + i + "_BG" + i] = () => GameObject.Find("/BG/Panel");
+        }
+        GameObject plugin = GameObject.Find("/Companion Plugin");
+        plugin.tag = "CompanionPlugin";
+        plugin.GetComponent<CompanionPlugin>();
+        Player.LoadScene("400_CourseList");
+        Player.Frame();
+    }
+
+    static Vector2 s_touch;
+    static GameObject s_target;
+
+    // Runs one command; returns false on quit.
+    public static bool Command(string line, TextWriter output)
+    {
+        string[] w = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        if (w.Length == 0) return true;
+        switch (w[0])
+        {
+            case "quit": return false;
+            case "frames": for (int i = int.Parse(w[1]); i > 0 && !Player.QuitRequested; i--) Player.Frame(); break;
+            case "back": Input.SetBackKey(); Player.Frame(); break;
+            case "click": Click(w[1], w[2], w.Length > 3 ? string.Join(" ", w.Skip(3)) : null); Player.Frame(); break;
+            case "tap": UIEventListener.Click(GameObject.Find(string.Join(" ", w.Skip(1)))); Player.Frame(); break;
+            case "press":
+                s_touch = new Vector2(float.Parse(w[1]), float.Parse(w[2]));
+                s_target = w.Length > 3 ? GameObject.Find(string.Join(" ", w.Skip(3))) : UICamera.fallThrough;
+                Touch(true);
+                if (s_target != null) s_target.SendMessage("OnPress", true);
+                Player.Frame();
+                break;
+            case "drag":
+                Vector2 to = new Vector2(float.Parse(w[1]), float.Parse(w[2]));
+                Vector2 delta = to - s_touch;
+                s_touch = to;
+                Touch(true);
+                if (s_target != null) s_target.SendMessage("OnDrag", delta);
+                Player.Frame();
+                break;
+            case "release":
+                Touch(true);
+                if (s_target != null) s_target.SendMessage("OnPress", false);
+                Touch(false);
+                s_target = null;
+                Player.Frame();
+                break;
+            case "show": Show(output); break;
+            case "ls":
+                foreach (string f in Directory.GetFiles(Application.persistentDataPath).OrderBy(f => f))
+                    output.WriteLine(Path.GetFileName(f) + " " + new FileInfo(f).Length);
+                break;
+            default: output.WriteLine("unknown command: " + w[0]); break;
+        }
+        return !Player.QuitRequested;
+    }
+
+    static void Touch(bool down)
+    {
+        UICamera.SetTouch(0, s_touch, down);
+        if (down) Input.SetTouches(new Touch { fingerId = 0, position = s_touch });
+        else Input.SetTouches();
+    }
+
+    // `click Script[#n] Method [arg]`: calls a method of the n-th live script of that type, as an
+    // NGUI button's notify target does.
+    public static object Click(string script, string method, string arg)
+    {
+        string[] s = script.Split('#');
+        MonoBehaviour target = Scripts(s[0]).ElementAt(s.Length > 1 ? int.Parse(s[1]) : 0);
+        MethodInfo m = target.GetType().GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static)
+            .First(x => x.Name == method && x.GetParameters().Length == (arg == null ? 0 : 1));
+        object[] args = arg == null ? new object[0] : new[] { Convert(arg, m.GetParameters()[0].ParameterType) };
+        return m.Invoke(m.IsStatic ? null : target, args);
+    }
+
+    static object Convert(string arg, Type type)
+    {
+        if (type == typeof(GameObject)) return GameObject.Find(arg);
+        if (type.IsEnum) return Enum.Parse(type, arg);
+        return System.Convert.ChangeType(arg, type, System.Globalization.CultureInfo.InvariantCulture);
+    }
+
+    public static IEnumerable<MonoBehaviour> Scripts(string typeName)
+    {
+        return Player.AllObjects().Where(o => o.activeInHierarchy)
+            .SelectMany(o => o.GetComponents<MonoBehaviour>()).Where(c => c.GetType().Name == typeName);
+    }
+
+    static string PathOf(Transform t)
+    {
+        return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+    }
+
+    static void Show(TextWriter output)
+    {
+        output.WriteLine("scene " + Player.CurrentScene);
+        foreach (GameObject o in Player.AllObjects().Where(o => o.activeInHierarchy && o.transform.parent == null))
+            output.WriteLine("root " + o.name);
+        foreach (UILabel l in Player.AllObjects().Where(o => o.activeInHierarchy).SelectMany(o => o.GetComponents<UILabel>()))
+            if (!string.IsNullOrEmpty(l.text)) output.WriteLine(PathOf(l.transform) + ": " + l.text);
+    }
+
+    public static int Main(string[] args)
+    {
+        Boot(args.Length > 0 ? args[0] : "data");
+        string line;
+        while (!Player.QuitRequested && (line = Console.ReadLine()) != null)
+        {
+            if (!Command(line, Console.Out)) break;
+        }
+        Console.WriteLine("quit");
+        return 0;
+    }
+}

@@ -1,0 +1,424 @@
+using System;
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+using Lorvaren;
+
+public partial class EditMain : MonoBehaviour
+{
+    // ホームストレート選択・作成画面のタッチ(-1000:空き)
+    int m_homeTouchFirst = -1000;
+    int m_homeTouchSecond = -1000;
+    // 1本目の指がホームストレートの制御点をつかんでいる
+    bool m_homeCreateGrab;
+
+    // ============================
+    // セーブデータ読み込み 開始
+    // ============================
+    private void StartLoading()
+    {
+        // 読み込んだコースはすぐに編集できる
+        StaticObj.mLoadingData = true;
+        StaticObj.m_isHomeStraight = true;
+
+        // .Binからコース、デコレーション、写真の情報を読み込む
+        if (Load())
+        {
+            // The road width saved with the course is the one the track is laid out with; the
+            // redraw in UpdateLoading recalculates the layout with it.
+            StaticObj.m_roadWidth = StaticObj.m_roadWidthT;
+            StaticObj.TrackWidth_AB = StaticObj.m_roadWidthT;
+        }
+    }
+
+    // ============================
+    // セーブデータ読み込み 更新(ロード完了後に1回)
+    // ============================
+    private void UpdateLoading()
+    {
+        // 保存されていた写真を背景に戻す
+        if (strPhotoName != string.Empty && ReadTexture(strPhotoName, true))
+        {
+            // ReadTexture resets the photo's transform; the saved placement is put back and kept
+            // as the values the next Save writes.
+            hk = vLoadPath_Pos;
+            ࡉ = vLaodPath_Angle;
+            hl = vLoadPath_Scale;
+            ApplyPhotoInfo();
+        }
+
+        // レイアウト画面へ
+        TouchEventOn();
+        ChangeModeSprite(true, false);
+        ChangeScene(AdditiveSceneType.LAYOUT);
+
+        // The course was built while the undo callback was off, so it is drawn here the way every
+        // layout change is drawn. Drawing marks the course as changed, which loading is not.
+        callBackUndo(UndoSys.CommandType.NULL, null);
+        StaticObj.m_saved = false;
+        ButtonFit();
+    }
+
+    // ============================
+    // ホームストレート選択シーン 開始
+    // ============================
+    private void StartHomeStraightSelect()
+    {
+        // ホームストレートが決まるまでは編集ボタンを受け付けない
+        StaticObj.mLoadingData = false;
+        ActiveHomeStraightSelect();
+    }
+
+    // ============================
+    // ホームストレート選択シーン 初期化
+    // ============================
+    private void ActiveHomeStraightSelect()
+    {
+        // HomeSelect.Exit and Complete act only while this flag is set.
+        StaticObj.tightwinding_add_flag = true;
+        Lorvaren.Map.SmoothScroll = true;
+        m_homeTouchFirst = -1000;
+        m_homeTouchSecond = -1000;
+        m_addSprite.Disabled();
+        TouchEventOn();
+        if (HomeSelectScript)
+        {
+            HomeSelectScript.UpdatePos();
+        }
+    }
+
+    // ============================
+    // ホームストレート選択シーン 終了
+    // ============================
+    private void DeactiveHomeStraightSelect()
+    {
+        // つかんでいた地図を放す
+        if (m_homeTouchFirst != -1000)
+        {
+            m_map.Deselect1st();
+        }
+        if (m_homeTouchSecond != -1000)
+        {
+            m_map.Deselect2nd();
+        }
+        m_homeTouchFirst = -1000;
+        m_homeTouchSecond = -1000;
+        StaticObj.ToNothingMode();
+        if (HomeSelectScript)
+        {
+            HomeSelectScript.DestroySprite();
+        }
+    }
+
+    // ============================
+    // ホームストレート選択シーン 更新
+    // ============================
+    private void UpdateHomeStraightSelect()
+    {
+        // The back key belongs to HomeSelect.AndroidBackButtonPush on this screen, so the
+        // editor's own exit request is dropped.
+        StaticObj.m_android_backbutton = false;
+    }
+
+    // ============================
+    // ホームストレート選択シーン タップ押したとき
+    // ============================
+    private void OnPressHomeStraightSelect(bool isPressed)
+    {
+        // 地図のスクロールと拡大縮小(ホームストレートはボタンで選ぶ)
+        if (isPressed)
+        {
+            if (m_homeTouchFirst == -1000)
+            {
+                if (UICamera.currentTouchID == -1 || UICamera.currentTouchID == -2 || UICamera.currentTouchID == 0)
+                {
+                    m_homeTouchFirst = UICamera.currentTouchID;
+                    m_map.Select1st();
+                }
+            }
+            else if (m_homeTouchSecond == -1000)
+            {
+                m_homeTouchSecond = UICamera.currentTouchID;
+                m_map.Select2nd();
+            }
+        }
+        else
+        {
+            if (UICamera.currentTouchID == m_homeTouchFirst)
+            {
+                m_homeTouchFirst = -1000;
+                m_map.Deselect1st();
+            }
+            else if (UICamera.currentTouchID == m_homeTouchSecond)
+            {
+                m_homeTouchSecond = -1000;
+                m_map.Deselect2nd();
+            }
+
+            if (m_homeTouchFirst == -1000 && m_homeTouchSecond == -1000)
+            {
+                StaticObj.ToNothingMode();
+            }
+        }
+    }
+
+    // ============================
+    // ホームストレート選択シーン ドラッグしたとき
+    // ============================
+    private void OnDragHomeStraightSelect(Vector2 delta)
+    {
+        if (UICamera.currentTouchID == m_homeTouchFirst)
+        {
+            m_map.Drag1st();
+            MoveBG();
+        }
+        else if (UICamera.currentTouchID == m_homeTouchSecond)
+        {
+            m_map.Drag2nd();
+            MoveBG();
+        }
+    }
+
+    /// <summary>
+    /// One marker and straight per home straight of the scenery. Each entry's position is its
+    /// centre (x, height, z: the map takes x and z) and its rotation the heading in map radians.
+    /// </summary>
+    public void CreateHomeStraight()
+    {
+        XmlScenery.HOMESTRAIGHT homeStraight = StaticObj.m_scenery.HomeStraight;
+        for (int i = 0; i < homeStraight.Positions.Count; i++)
+        {
+            Point pos = new Point(homeStraight.Positions[i][0], homeStraight.Positions[i][2]);
+            HomeSelectScript.CreateSprite(ref pos, homeStraight.Rotation[i], i, i + 1);
+        }
+    }
+
+    // エラーポップアップ表示中はホームストレートを選べない
+    public bool HasErrorHomeStraightSelected()
+    {
+        return StaticObj.m_dialogManager.isActive();
+    }
+
+    // 選ばれたホームストレートでコースを始める
+    public void HomeStraightSelected(int index)
+    {
+        XmlScenery.HOMESTRAIGHT homeStraight = StaticObj.m_scenery.HomeStraight;
+        SetNewHomeStraight(homeStraight.Positions[index][0], homeStraight.Positions[index][2], homeStraight.Rotation[index]);
+    }
+
+    // ============================
+    // ホームストレート作成シーン 開始
+    // ============================
+    private void StartHomeStraightCreate()
+    {
+        // ホームストレートが決まるまでは編集ボタンを受け付けない
+        StaticObj.mLoadingData = false;
+        ActiveHomeStraightCreate();
+    }
+
+    // ============================
+    // ホームストレート作成シーン 初期化(写真シーンからの戻りも)
+    // ============================
+    private void ActiveHomeStraightCreate()
+    {
+        // HomeCreate.Exit and Complete act only while this flag is set.
+        StaticObj.tightwinding_add_flag = true;
+        Lorvaren.Map.SmoothScroll = true;
+        m_homeTouchFirst = -1000;
+        m_homeTouchSecond = -1000;
+        m_homeCreateGrab = false;
+        m_addSprite.Disabled();
+        TouchEventOn();
+        if (HomeCreateScript)
+        {
+            HomeCreateScript.MoveSprite();
+        }
+    }
+
+    // ============================
+    // ホームストレート作成シーン 終了
+    // ============================
+    private void DeactiveHomeStraightCreate()
+    {
+        // つかんでいた制御点は元の位置に戻す
+        if (m_homeCreateGrab)
+        {
+            HomeCreateScript.Deselected();
+            HomeCreateScript.MoveSprite();
+        }
+        else if (m_homeTouchFirst != -1000)
+        {
+            m_map.Deselect1st();
+        }
+        if (m_homeTouchSecond != -1000)
+        {
+            m_map.Deselect2nd();
+        }
+        m_homeTouchFirst = -1000;
+        m_homeTouchSecond = -1000;
+        m_homeCreateGrab = false;
+        StaticObj.ToNothingMode();
+    }
+
+    // ============================
+    // ホームストレート作成シーン 更新
+    // ============================
+    private void UpdateHomeStraightCreate()
+    {
+        // The back key belongs to HomeCreate.AndroidBackButtonPush on this screen, so the
+        // editor's own exit request is dropped.
+        StaticObj.m_android_backbutton = false;
+    }
+
+    // ============================
+    // ホームストレート作成シーン タップ押したとき
+    // ============================
+    private void OnPressHomeStraightCreate(bool isPressed)
+    {
+        if (isPressed)
+        {
+            if (m_homeTouchFirst == -1000)
+            {
+                if (UICamera.currentTouchID == -1 || UICamera.currentTouchID == -2 || UICamera.currentTouchID == 0)
+                {
+                    m_homeTouchFirst = UICamera.currentTouchID;
+                    // 制御点をつかんだら移動・回転、それ以外は地図のスクロール
+                    if (UICamera.currentTouchID != -2 && HomeCreateScript && HomeCreateScript.IsTouched())
+                    {
+                        m_homeCreateGrab = true;
+                        HomeCreateScript.Selected();
+                    }
+                    else
+                    {
+                        m_map.Select1st();
+                    }
+                }
+            }
+            else if (m_homeTouchSecond == -1000 && !m_homeCreateGrab)
+            {
+                m_homeTouchSecond = UICamera.currentTouchID;
+                m_map.Select2nd();
+            }
+        }
+        else
+        {
+            if (UICamera.currentTouchID == m_homeTouchFirst)
+            {
+                m_homeTouchFirst = -1000;
+                if (m_homeCreateGrab)
+                {
+                    m_homeCreateGrab = false;
+                    // A press without a drag keeps the straight where it was.
+                    if (HomeCreateScript.IsSpriteMoved)
+                    {
+                        HomeCreateScript.UpdatePos();
+                    }
+                    HomeCreateScript.Deselected();
+                    HomeCreateScript.MoveSprite();
+                }
+                else
+                {
+                    m_map.Deselect1st();
+                }
+            }
+            else if (UICamera.currentTouchID == m_homeTouchSecond)
+            {
+                m_homeTouchSecond = -1000;
+                m_map.Deselect2nd();
+            }
+
+            if (m_homeTouchFirst == -1000 && m_homeTouchSecond == -1000)
+            {
+                StaticObj.ToNothingMode();
+            }
+        }
+    }
+
+    // ============================
+    // ホームストレート作成シーン ドラッグしたとき
+    // ============================
+    private void OnDragHomeStraightCreate(Vector2 delta)
+    {
+        if (UICamera.currentTouchID == m_homeTouchFirst)
+        {
+            if (m_homeCreateGrab)
+            {
+                HomeCreateScript.Drag();
+            }
+            else
+            {
+                m_map.Drag1st();
+                MoveBG();
+            }
+        }
+        else if (UICamera.currentTouchID == m_homeTouchSecond)
+        {
+            m_map.Drag2nd();
+            MoveBG();
+        }
+    }
+
+    // HomeCreateの開始時に呼ばれる: 地図全体を表示してタッチを初期化
+    public void InitHomeStraightCreate()
+    {
+        m_map.Clear();
+        m_homeTouchFirst = -1000;
+        m_homeTouchSecond = -1000;
+        m_homeCreateGrab = false;
+        StaticObj.ToNothingMode();
+    }
+
+    // 作成したホームストレートでコースを始める
+    public void CreateNewHomeStraight(double x, double y, double angle)
+    {
+        // The straight is drawn by the course from now on, and the top controls hidden on the
+        // create screen come back for the layout.
+        if (m_homeStraightObj)
+        {
+            m_homeStraightObj.SetActive(false);
+        }
+        m_getHeightMap.SetActive(true);
+        m_measureRootObj.SetActive(true);
+
+        SetNewHomeStraight(x, y, angle);
+    }
+
+    /// <summary>
+    /// The course's first segment: a main straight of the scenery's home straight length centred
+    /// on (x, y) and heading along angle, laid with the road width just chosen. The editor then
+    /// moves to the layout screen.
+    /// </summary>
+    private void SetNewHomeStraight(double x, double y, double angle)
+    {
+        // ホームストレート画面のExit/Completeはもう受け付けない
+        StaticObj.tightwinding_add_flag = false;
+        StaticObj.mLoadingData = true;
+        StaticObj.m_isHomeStraight = true;
+
+        // 選んだ道幅
+        StaticObj.m_roadWidthT = StaticObj.m_roadWidth;
+        StaticObj.TrackWidth_AB = StaticObj.m_roadWidth;
+
+        Point half = Point.fromPolar(StaticObj.m_homeStraightLength * 0.5, angle);
+        StaticObj.m_undoLayout.SetMainStraight(x - half.x, y - half.y, x + half.x, y + half.y, false);
+        m_addSprite.ToCurveMode();
+
+        // レイアウト画面へ
+        ChangeModeSprite(true, false);
+        ChangeScene(AdditiveSceneType.LAYOUT);
+
+        // The home straight cannot be undone. Clearing the history also sends the reset to
+        // callBackUndo, which now draws the course on the layout screen.
+        StaticObj.m_undoLayout.Clear();
+        ButtonFit();
+
+        // 初めてのレイアウトではマップガイドを表示する
+        if ((StaticObj.m_selectableFlags & 4) > 0)
+        {
+            PlayerPrefs.SetInt("InitialEdit", StaticObj.m_selectableFlags - 4);
+            StaticObj.Initialize();
+            StaticObj.SceneLoadDone();
+            ActiveMapGuide(0);
+        }
+    }
+}

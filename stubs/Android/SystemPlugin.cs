@@ -1,0 +1,19 @@
+// Stands in for the Android plug-in jp.co.lorvaren.systemplugin.SystemPlugin (a Java class the game
+// reaches through AndroidJavaObject): the native loading view, which here only prints, and the phone's
+// system language, which here is a setting.
+using System;
+
+namespace jp.co.lorvaren.systemplugin
+{
+	public class SystemPlugin
+	{
+		// The language the phone reports (the host may set it).
+		public static string Language = "English";
+
+		public void OpenLoadingView () { Console.WriteLine("[SystemPlugin] loading view opened"); }
+
+		public void CloseLoadingView () { Console.WriteLine("[SystemPlugin] loading view closed"); }
+
+		public string GetSystemLanguage () { return Language; }
+	}
+}
