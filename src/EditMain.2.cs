@@ -373,7 +373,7 @@ public partial class EditMain : MonoBehaviour
         {
             // A closed loop cannot be extended, so the add pin is disabled. The add line is then
             // hidden by DrawAddLine.
-            if (StaticObj.m_haveLoopCourse)
+            if (StaticObj.m_isLoop)
             {
                 m_addSprite.Disabled();
             }
@@ -405,7 +405,7 @@ public partial class EditMain : MonoBehaviour
         // Deleting a control point merges segment N with N+1 into one curve. That curve runs from
         // N's start pose to N+1's end pose and keeps N+1's tight flag. It needs a following
         // segment; for the last point nothing happens and the menu simply closes.
-        if (m_meun_segment_id + 1 < StaticObj.m_inputPath.segmentCount)
+        if (m_meun_segment_id + 1 < StaticObj.m_inputPath.m_numSegment)
         {
             Segment? l_TargetSeg_0 = StaticObj.m_inputPath.GetSegment(m_meun_segment_id);
             Segment? l_TargetSeg_1 = StaticObj.m_inputPath.GetSegment(m_meun_segment_id + 1);
@@ -924,7 +924,7 @@ public partial class EditMain : MonoBehaviour
         PopupInitBegin();
 
         // ループキャンセル
-        if ((StaticObj.m_haveLoopCourse) && m_selectSegmentId == (StaticObj.m_inputPath.segmentCount - 1))
+        if ((StaticObj.m_isLoop) && m_selectSegmentId == (StaticObj.m_inputPath.m_numSegment - 1))
         {
             AddCell(new SprCell.CallBack(callBackCancelLoop), StaticText.LOOP_CANCEL);
         }
@@ -1084,7 +1084,7 @@ public partial class EditMain : MonoBehaviour
             LayoutScript.ApplyCourseEnd();
             LayoutScript.ApplyTight();
             LayoutScript.UpdateToggleZoneMap(ed);
-            LayoutScript.UpdateTogglePhoto(ࠈ != string.Empty, hj);
+            LayoutScript.UpdateTogglePhoto(strPhotoName != string.Empty, hj);
         }
     }
 
@@ -1192,7 +1192,7 @@ public partial class EditMain : MonoBehaviour
         LayoutScript = s;
 
         // A non-empty photo name shows the photo button as already on.
-        if (ࠈ != string.Empty)
+        if (strPhotoName != string.Empty)
         {
             LayoutScript.EditLayoutButton.SetText(Localization.Get("HEADMENU_PHOTO_ON"));
         }
@@ -1236,7 +1236,7 @@ public partial class EditMain : MonoBehaviour
         // The loop-length cap is 10000. On a one-way course the dummy length is taken from both
         // the course length and the cap, so the top label shows how much length remains.
         double l_IsLoopLenght = 10000.0;
-        if (!StaticObj.m_haveLoopCourse)
+        if (!StaticObj.m_isLoop)
         {
             l_IsOneLenght -= StaticObj.m_oneWayDummyLength;
             l_IsLoopLenght -= StaticObj.m_oneWayDummyLength;
@@ -1320,7 +1320,7 @@ public partial class EditMain : MonoBehaviour
         }
 
         // The centre line is as wide on screen as the item lines at any zoom.
-        m_createMesh.SetDrawType(16, MapVector2.GetMapLength(1.0 / MapVector2.m_wayWidth));
+        m_createMesh.SetDrawType(16, MapVector2.GetMapLength(1.0 / MapVector2.DeviceHeight));
 
         Vector3[] l_Vertices;
         Color[] l_Colors;
@@ -1439,7 +1439,7 @@ public partial class EditMain : MonoBehaviour
             double l_PosWorldY = (l_SegBase.Value.beginPos.y + l_SegBase.Value.endPos.y) * 0.5;
             MapVector2 l_Point = new MapVector2();
             l_Point.SetMapPos(l_PosWorldX, l_PosWorldY);
-            m_homeStraightObj.transform.localPosition = new Vector3((float)l_Point.posXWorld, (float)l_Point.posYWorld, 0);
+            m_homeStraightObj.transform.localPosition = new Vector3((float)l_Point.RootX, (float)l_Point.RootY, 0);
         }
     }
 
@@ -1452,7 +1452,7 @@ public partial class EditMain : MonoBehaviour
         }
 
         // エディタモードで編集中で、かつ、ループしていない時のみ表示
-        if ((m_additiveSceneType == AdditiveSceneType.LAYOUT) && ((StaticObj.m_haveLoopCourse == false)) && (m_addSprite.m_enabled == false))
+        if ((m_additiveSceneType == AdditiveSceneType.LAYOUT) && ((StaticObj.m_isLoop == false)) && (m_addSprite.m_enabled == false))
         {
             // 情報取得
             m_addBar.SetActive(true);
@@ -1483,8 +1483,8 @@ public partial class EditMain : MonoBehaviour
             Point l_NewpntPos = Point.fromPolar(l_AddLength * 0.5, l_AddAngle);
 
             // 更新
-            double l_PosWorldX = pntPos.posXWorld + l_NewpntPos.x;
-            double l_PosWorldY = pntPos.posYWorld - l_NewpntPos.y;
+            double l_PosWorldX = pntPos.RootX + l_NewpntPos.x;
+            double l_PosWorldY = pntPos.RootY - l_NewpntPos.y;
 
             m_addBar.transform.localPosition = new Vector3((float)l_PosWorldX, (float)l_PosWorldY, 0);
         }
@@ -1530,7 +1530,7 @@ public partial class EditMain : MonoBehaviour
         }
 
         //★保存がされていない状況で戻るボタンが押下されたらダイアログを表示する
-        if (StaticObj.m_isUnSave)
+        if (StaticObj.m_needSave)
         {
             // ダイアログ表示
             StaticObj.m_dialogManager.Open(DialogManager.DialogMode.YES_NO, Localization.Get("BUTTON_BACK"), Localization.Get("DIALOG_ATTENTION_SAVE"), ButtonExitCallback);

@@ -166,7 +166,7 @@ public partial class EditMain : MonoBehaviour
 		if (StaticObj.m_dialogManager.isActive() == true) return;
 		string title = Localization.Get("SAVE");
 		string message = Localization.Get("DIALOG_SAVE_SUCCESS");
-		if (StaticObj.isEditing == false)
+		if (StaticObj.m_needSave == false)
 		{
 			// 編集していなければ、[OK]だけのダイアログを出す
 			StaticObj.m_dialogManager.Open(DialogManager.DialogMode.OK, title, message, null);
@@ -185,13 +185,13 @@ public partial class EditMain : MonoBehaviour
 		if (StaticObj.m_dialogManager.isActive() == true) return;
 		// A course is only sent once it is finished or launched. Unsaved edits are saved before
 		// the confirm dialog opens.
-		if ((StaticObj.m_isFinish == false) && (StaticObj.m_isLaunch == false))
+		if ((StaticObj.m_isLoop == false) && (StaticObj.m_isLaunch == false))
 		{
 			// 未入力のままでは送信しない
 			PutMessage(NoticeMessage.NoticeType.SHORT);
 			return;
 		}
-		if (StaticObj.isEditing == true)
+		if (StaticObj.m_needSave == true)
 		{
 			// 編集途中なら、保存しておく
 			Save();
@@ -279,7 +279,7 @@ public partial class EditMain : MonoBehaviour
 		// Item ライン生成
 		if (m_additiveSceneType != AdditiveSceneType.HOME_STRAIGHT_SELECT &&
 			m_additiveSceneType != AdditiveSceneType.HOME_STRAIGHT_CREATE &&
-			StaticObj.m_inputPath.mSegments > 0)
+			StaticObj.m_inputPath.m_numSegment > 0)
 		{
 			StaticObj.m_inputPath.CreateItemLineMesh(ref ࢽ, ref ࡏ, ref ࣆ, TrackColor.color, CenterColor.color);
 			StaticObj.m_inputPath.CreateCurbLineMesh(ref gn, ref ࡄ, TrackColor.color);
@@ -444,10 +444,10 @@ public partial class EditMain : MonoBehaviour
 		// Pressed while the course is already closed, this button acts as a toggle: it deletes the
 		// last segment, which is the finish, and returns to curve mode because a straight cannot
 		// follow the reopened end.
-		if (StaticObj.m_isFinish == true)
+		if (StaticObj.m_isLoop == true)
 		{
 			// ゴールを削除する
-			StaticObj.m_undoLayout.Delete(StaticObj.m_inputPath.mSegments - 1);
+			StaticObj.m_undoLayout.Delete(StaticObj.m_inputPath.m_numSegment - 1);
 			if (m_lineToolStraight == true)
 			{
 				ChangeCurveMode();
@@ -459,7 +459,7 @@ public partial class EditMain : MonoBehaviour
 		StaticObj.m_modifyPath.Clear();
 		// A closing curve needs at least two placed segments, plus one free segment slot for the
 		// closing piece itself.
-		if (StaticObj.m_inputPath.mSegments < 2)
+		if (StaticObj.m_inputPath.m_numSegment < 2)
 		{
 			ret = NoticeMessage.NoticeType.SEGMENT_MIN;
 		}
@@ -537,7 +537,7 @@ public partial class EditMain : MonoBehaviour
 		{
 			StaticObj.m_inputPath.SetItemRandFunc( m_selectItemManager.GetRandomRailUnit );
 		}
-		StaticObj.m_isFinish = false;
+		StaticObj.m_isLoop = false;
 		m_itemSpriteManager.DestroySprite();
 		m_roadInfoManager.DestroyLabel();
 		m_map.Clear();

@@ -2,6 +2,14 @@ using UnityEngine;
 
 public partial class EditMain : MonoBehaviour
 {
+    // Decorate screen: map position of the touched item, the marker's follow and reached flags,
+    // and the map scale the line meshes were built at.
+    double fo;
+    double fp;
+    bool fq;
+    bool fr;
+    double ࠌ;
+
     // ============================
     // デコ置きシーン 初期化
     // ============================
@@ -51,7 +59,7 @@ public partial class EditMain : MonoBehaviour
         m_ItemNameLabel.enabled = true;
         fq = false;
 
-        ࣅ.SetActive(false);
+        m_homeStraightObj.SetActive(false);
 
         // The line meshes are rebuilt only when the map scale has moved more than 10% from the
         // scale they were built at; a ratio between 0.9 and 1.1 keeps the old meshes.
@@ -69,7 +77,7 @@ public partial class EditMain : MonoBehaviour
         if (DecorateScript)
         {
             DecorateScript.UpdateToggleZoneMap(this.ed);
-            DecorateScript.UpdateTogglePhoto(ࠈ != string.Empty, hj);
+            DecorateScript.UpdateTogglePhoto(strPhotoName != string.Empty, hj);
         }
     }
 
@@ -108,7 +116,7 @@ public partial class EditMain : MonoBehaviour
         ࢪ.SetActive(false);
         hf.SetActive(false);
 
-        ࣅ.SetActive(true);
+        m_homeStraightObj.SetActive(true);
 
         m_itemSpriteManager.SetActive(false);
         m_selectItemManager.SetActive(false);
@@ -179,7 +187,7 @@ public partial class EditMain : MonoBehaviour
                     this.m_itemCursorBeforeX = UICamera.currentTouchID;
                     this.m_guidelinesAlphaMaxTime = 0.0f;
                     this.m_guidelinesAlphaValue = 0.0f;
-                    this.ࡥ.SetDevicePos(UICamera.currentTouch.pos.x, UICamera.currentTouch.pos.y);
+                    this.m_guideLineSenterPos.SetDevicePos(UICamera.currentTouch.pos.x, UICamera.currentTouch.pos.y);
                     this.m_guideLineStartPos.SetDevicePos(UICamera.currentTouch.pos.x, UICamera.currentTouch.pos.y);
                     // Scroll mode, zoom mode, a right mouse button or browse view turn the first
                     // press into a map scroll instead of a placement.
@@ -1229,5 +1237,81 @@ public partial class EditMain : MonoBehaviour
         }
 
         MoveBG(false);
+    }
+
+    // ============================
+    // コース描画
+    // ============================
+    /// <summary>
+    /// Draws the laid-out course (m_inputPath) on the AllRoad mesh. With isMap the outer columns,
+    /// the road outline at the road's width, are transparent and only the centre line shows.
+    /// </summary>
+    private void DrawCourse(bool isMap)
+    {
+        if (m_mesh1 == null)
+        {
+            return;
+        }
+        m_mesh1.Clear();
+
+        m_createMesh.SetColor(LayoutStraight.color, LayoutStraightOutline.color, LayoutCurve.color, LayoutCurveOutline.color);
+        m_createMesh.SetDrawType(16, Lorvaren.MapVector2.GetMapLength(1.0 / Lorvaren.MapVector2.DeviceHeight));
+
+        Vector3[] vertices;
+        Color[] colors;
+        int[] triangles;
+        m_createMesh.GetVertices(out vertices, ref StaticObj.m_inputPath);
+        m_createMesh.GetColors(out colors, ref StaticObj.m_inputPath, isMap);
+        m_createMesh.GetTriangles(out triangles, ref StaticObj.m_inputPath);
+        if (vertices == null || colors == null || triangles == null)
+        {
+            return;
+        }
+
+        m_mesh1.vertices = vertices;
+        m_mesh1.colors = colors;
+        m_mesh1.SetTriangles(triangles, 0);
+        m_mesh1.RecalculateBounds();
+    }
+
+    // ============================
+    // 道路外形の表示 (while a touch edits the course)
+    // ============================
+    private void EnableRoadOutline()
+    {
+        DrawCourse(false);
+    }
+
+    // ============================
+    // 道路外形の非表示
+    // ============================
+    private void DisableRoadOutline()
+    {
+        DrawCourse(true);
+    }
+
+    // ============================
+    // 進入禁止エリアの描画
+    // ============================
+    /// <summary>
+    /// Draws the scenery's no-entry triangles (StaticObj.m_noEntryIndex) on the NoEntry mesh.
+    /// </summary>
+    private void DrawNoEntry()
+    {
+        Vector3[] vertices;
+        Color[] colors;
+        int[] triangles;
+        m_createNoEntryMesh.GetVertices(out vertices);
+        m_createNoEntryMesh.GetColors(out colors, NoEntry.color);
+        m_createNoEntryMesh.GetTriangles(out triangles);
+        if (vertices == null || colors == null || triangles == null)
+        {
+            return;
+        }
+
+        m_mesh3.vertices = vertices;
+        m_mesh3.colors = colors;
+        m_mesh3.SetTriangles(triangles, 0);
+        m_mesh3.RecalculateBounds();
     }
 }

@@ -10,13 +10,54 @@ using Lorvaren.CustomException;
 
 public partial class EditMain : MonoBehaviour
 {
+	// Layout screen touches: the blocking timer, the pinch and long-press timers (-1 stopped),
+	// the pivot and background drag positions, the touched segment and the sprites to rotate.
+	float fftCalc = -1f;
+	float fTriggerResetBG = -1f;
+	float fTriggerUndoBG = -1f;
+	MapVector2 av2CenterPivot = new MapVector2();
+	MapVector2 av2CenterBG = new MapVector2();
+	int iTouchedSegmentIndex;
+	System.Collections.Generic.List<ControlPointSprite> listSpriteToRotate = new System.Collections.Generic.List<ControlPointSprite>();
+	// The background photo: its file, the panel, the scaled container, the picture size and the
+	// placement loaded with the course.
+	string strPhotoName = string.Empty;
+	GameObject goPanel;
+	GameObject goPhotoBase;
+	int iPhotoSizeX;
+	int iPhotoSizeY;
+	bool inputedCameraName;
+	Vector3 vLoadPath_Pos;
+	Vector3 vLaodPath_Angle;
+	Vector3 vLoadPath_Scale;
+	// The deflated course sent on upload, the audience on the course, the undo/redo buttons and
+	// the map guide's button delegate.
+	byte[] bytesImage;
+	int iCrowdCount;
+	UIWidget undoBtn;
+	UIWidget redoBtn;
+	EventDelegate uiEventListenerSignup;
+	// The information labels of the editor screen.
+	GameObject goCourseName;
+	UILabel labelCourseName;
+	GameObject goSceneryName;
+	UILabel uilabelSceneryName;
+	GameObject goCourseLength;
+	UILabel uilabelCourseLength;
+	GameObject goCourseRemains;
+	UILabel uilabelCourseRemains;
+	GameObject goCornerCount;
+	UILabel uilabelCornerCount;
+	GameObject goRoadLength;
+	UILabel uilabelRoadWidth;
+
 	void OnPressLayout(bool pressed)
 	{
 		if (fftCalc >= 0f) return;
 		if (pressed == true) {//pressed
-			if (iTouchBase == -1000) {//first touch
+			if (m_itemCursorBeforeX == -1000) {//first touch
 				if (UICamera.currentTouchID == -1 || UICamera.currentTouchID == -2 || UICamera.currentTouchID == 0) {//mouse Left Clicked or Touch
-					iTouchBase = UICamera.currentTouchID;//first touch
+					m_itemCursorBeforeX = UICamera.currentTouchID;//first touch
 					fTriggerUndoBG = 0f;
 					fTriggerResetBG = 0f;
 					av2CenterPivot.SetDevicePos(UICamera.currentTouch.pos.x, UICamera.currentTouch.pos.y);
@@ -24,12 +65,12 @@ public partial class EditMain : MonoBehaviour
 
 					double fFromPathRatio = 0;
 
-					if (StaticObj.m_bias || StaticObj.m_drive || UICamera.currentTouchID == (-2) || StaticObj.m_browseView) {
-						ctrlscript.Select1st();
+					if (StaticObj.IsMapScrollMode || StaticObj.IsMapZoomMode || UICamera.currentTouchID == (-2) || StaticObj.m_browseView) {
+						m_map.Select1st();
 					}
 					else if (StaticObj.m_saloonMode == false
-					         && btnAdd.IsTouched()) {
-						btnAdd.Selected();
+					         && m_addSprite.IsTouched()) {
+						m_addSprite.Selected();
 						DrawAddLine();
 
 						NoticeMessage.NoticeType noticeFlag = NoticeMessage.NoticeType.EMPTY;
@@ -52,13 +93,13 @@ public partial class EditMain : MonoBehaviour
 						}
 						EnableRoadOutline();
 					}
-					else if (bEndOfCurve && btnDel.IsTouched()) {
-						btnDel.Selected();
+					else if (ey && m_controlPointManager.IsTouched()) {
+						m_controlPointManager.Selected();
 						DrawModify(false);
 						EnableRoadOutline();
 					}
 					else {
-						if (bEndOfCurve) {
+						if (ey) {
 							iTouchedSegmentIndex = StaticObj.m_inputPath.GetTouchedSegment(0.045, ref fFromPathRatio, -1);
 							if (iTouchedSegmentIndex >= 0) {//hit sprite
 								StaticObj.m_modifyPath.Clear();
@@ -82,39 +123,39 @@ public partial class EditMain : MonoBehaviour
 								return;
 							}
 						}
-						ctrlscript.Select1st();
+						m_map.Select1st();
 					}
 				}
-			} else if (iTouchX == -1000) {//second touch
-				iTouchX = UICamera.currentTouchID;
-				if (StaticObj.m_bias || StaticObj.m_drive) {
-					ctrlscript.Select2nd();
+			} else if (m_itemCursorBeforeZ == -1000) {//second touch
+				m_itemCursorBeforeZ = UICamera.currentTouchID;
+				if (StaticObj.IsMapScrollMode || StaticObj.IsMapZoomMode) {
+					m_map.Select2nd();
 				}
 				else if (fTriggerResetBG >= 0f
 				         && fTriggerResetBG <= 0.1) {
-					btnAdd.Deselected();
+					m_addSprite.Deselected();
 					DrawAddLine();
 					StaticObj.m_modifyPath.Clear();
 					listSpriteToRotate.Clear();
-					btnDel.Deselected();
-					ctrlscript.Select1st(ref av2CenterBG);
-					ctrlscript.Select2nd();
+					m_controlPointManager.Deselected();
+					m_map.Select1st(ref av2CenterBG);
+					m_map.Select2nd();
 					DisableRoadOutline();
 				}
 				fTriggerResetBG = -1f;
 			} else {//touch more than 3
 				touchMore3rd();
 			}
-		} else if (UICamera.currentTouchID == iTouchBase) {// released touch #0
-			iTouchBase = -1000;
+		} else if (UICamera.currentTouchID == m_itemCursorBeforeX) {// released touch #0
+			m_itemCursorBeforeX = -1000;
 			fTriggerUndoBG = -1f;
 			fTriggerResetBG = -1f;
-			if (StaticObj.m_addMode == true) {
-				if (btnAdd.isSpriteTouched == true) {
+			if (StaticObj.IsAddMode == true) {
+				if (m_addSprite.IsDragging == true) {
 					NoticeMessage.NoticeType noticeFlag = StaticObj.m_modifyPath.HitCheck();
 					if(noticeFlag == NoticeMessage.NoticeType.EMPTY) {
-						double lDeviceX = btnAdd.GetDeviceX();
-						double lDeviceY = btnAdd.GetDeviceY();
+						double lDeviceX = m_addSprite.GetDeviceX();
+						double lDeviceY = m_addSprite.GetDeviceY();
 						//different from camera-capture
 						if(UICamera.currentTouch.current.name == "EditMain") {
 							if(lDeviceX > 0) {//to left is not touch
@@ -123,26 +164,26 @@ public partial class EditMain : MonoBehaviour
 										if(lDeviceY < NGUITools.screenSize.y) {
 											//under LayoutEditButton
 											
-											if(btnAdd.IsLoop() == true) {
+											if(m_addSprite.IsLoop() == true) {
 												StaticObj.ToNothingMode();
 												ButtonLayoutCourseEnd(false);
 											}
 											else {
-												if(btnAdd.IsCurve() == false) {
+												if(m_addSprite.IsCurve() == false) {
 													StaticObj.m_undoLayout.SetStraight(
-															btnAdd.GetLastMapX(), 
-															btnAdd.GetLastMapY(),
+															m_addSprite.GetLastMapX(), 
+															m_addSprite.GetLastMapY(),
 															false
 													);
 												}
 												else {
 													StaticObj.m_undoLayout.SetCurve(
-															btnAdd.GetLastMapX(),
-															btnAdd.GetLastMapY()
+															m_addSprite.GetLastMapX(),
+															m_addSprite.GetLastMapY()
 													);
 												}
 											}
-											if(btnAdd.IsCurve() == false) {
+											if(m_addSprite.IsCurve() == false) {
 												ChangeCurveMode();//default is curve
 											}
 										}
@@ -151,41 +192,41 @@ public partial class EditMain : MonoBehaviour
 							}
 						}
 					}
-					btnAdd.Deselected();
+					m_addSprite.Deselected();
 					StaticObj.m_modifyPath.Clear();
 					listSpriteToRotate.Clear();
 					SetAddSprite();
 				}
 			}
-			else if (StaticObj.m_modifyMode == true
-			|| StaticObj.m_memoMode == true) {//select again
-				if (btnDel.isSpriteTouched == true) {
+			else if (StaticObj.IsMoveMode == true
+			|| StaticObj.IsRotateMode == true) {//select again
+				if (m_controlPointManager.IsMoving == true) {
 					NoticeMessage.NoticeType noticeFlag = StaticObj.m_modifyPath.HitCheck();
 					if(noticeFlag == NoticeMessage.NoticeType.EMPTY) {//
 						bool applied = false;
-						double lDeviceX = btnDel.GetDeviceX();
-						double lDeviceY = btnDel.GetDeviceY();
+						double lDeviceX = m_controlPointManager.GetDeviceX();
+						double lDeviceY = m_controlPointManager.GetDeviceY();
 						if(UICamera.currentTouch.current.name == "EditMain") {
 							if(lDeviceX > 0) {//to left is not touch
 								if(lDeviceX < NGUITools.screenSize.x) {
 									if(lDeviceY > 0) {//under is not touch
 										if(lDeviceY < NGUITools.screenSize.y) {
 											//under LayoutEditButton
-											if(btnDel.IsTouchRotate()) {
+											if(m_controlPointManager.IsTouchRotate()) {
 												StaticObj.m_undoLayout.ModifyRotate(
-														btnDel.GetSegmentIndex(), btnDel.GetDiffAngle());
+														m_controlPointManager.GetSegmentIndex(), m_controlPointManager.GetDiffAngle());
 											}
-											else if(btnDel.IsLoop()) {
+											else if(m_controlPointManager.IsLoop()) {
 												StaticObj.ToNothingMode();
 												//erase last index
 												StaticObj.m_undoLayout.Delete(
-												StaticObj.m_inputPath.m_segmentCount - 1);
+												StaticObj.m_inputPath.m_numSegment - 1);
 												ButtonLayoutCourseEnd(StaticObj.m_inputPath.GetLastTight());//restore Aspect
 											}
 											else {
 												StaticObj.m_undoLayout.ModifyMove(
-														btnDel.GetSegmentIndex(), 
-														btnDel.GetNewX(), btnDel.GetNewY());
+														m_controlPointManager.GetSegmentIndex(), 
+														m_controlPointManager.GetNewX(), m_controlPointManager.GetNewY());
 											}
 											applied = true;
 										}
@@ -196,58 +237,58 @@ public partial class EditMain : MonoBehaviour
 						
 						//rollback
 						if(applied == false) {
-							btnDel.CreateSprite(ref StaticObj.m_inputPath);
+							m_controlPointManager.CreateSprite(ref StaticObj.m_inputPath);
 							MoveSprite();
 						}
 					}
 					else {
-						btnDel.CreateSprite(ref StaticObj.m_inputPath);
+						m_controlPointManager.CreateSprite(ref StaticObj.m_inputPath);
 						MoveSprite();
 					}
 				}
-				btnDel.Deselected();
+				m_controlPointManager.Deselected();
 				StaticObj.m_modifyPath.Clear();
 				listSpriteToRotate.Clear();
 			}
-			else if (StaticObj.m_bias == true || StaticObj.m_drive == true) {
+			else if (StaticObj.IsMapScrollMode == true || StaticObj.IsMapZoomMode == true) {
 				deselect1stInScrollMode();
 			}
-			else if (StaticObj.m_segmentMode == true) {//ignore
+			else if (StaticObj.IsSegmentMode == true) {//ignore
 			}
-			else if (StaticObj.m_rotateMode == true
-			|| StaticObj.m_moveMode == true) {//done action
+			else if (StaticObj.IsRotateMode == true
+			|| StaticObj.IsMoveMode == true) {//done action
 				StaticObj.m_modifyPath.Clear();
 				listSpriteToRotate.Clear();
 				StaticObj.ToNothingMode();
 			}
 			DrawCourseLength(false);
-		} else if (UICamera.currentTouchID == iTouchX) {// released touch #1
-			iTouchX = -1000;
-			if (StaticObj.m_bias == true || StaticObj.m_drive == true) {
+		} else if (UICamera.currentTouchID == m_itemCursorBeforeZ) {// released touch #1
+			m_itemCursorBeforeZ = -1000;
+			if (StaticObj.IsMapScrollMode == true || StaticObj.IsMapZoomMode == true) {
 				deselect2ndInScrollMode();
 			}
-		} else if (StaticObj.m_bias == true || StaticObj.m_drive == true) {
+		} else if (StaticObj.IsMapScrollMode == true || StaticObj.IsMapZoomMode == true) {
 			deselectInScrollMode();
 		}
-		if(iTouchBase == -1000 && iTouchX == -1000) {// all released touch
+		if(m_itemCursorBeforeX == -1000 && m_itemCursorBeforeZ == -1000) {// all released touch
 			StaticObj.ToNothingMode();//clear for sure
 			DisableRoadOutline();
 		}
 	}
 
 	void touchMore3rd () {
-		if (StaticObj.m_bias == true || StaticObj.m_drive == true) {
+		if (StaticObj.IsMapScrollMode == true || StaticObj.IsMapZoomMode == true) {
 			Vector2 touchPos = new Vector2(UICamera.currentTouch.pos.x, UICamera.currentTouch.pos.y);
-			float fDistFromTouch = ctrlscript.get1st2ndDistance();
-			float temp1st = ctrlscript.calc1stPosDistance(touchPos);
-			float temp2nd = ctrlscript.calc2ndPosDistance(touchPos);
+			float fDistFromTouch = m_map.get1st2ndDistance();
+			float temp1st = m_map.calc1stPosDistance(touchPos);
+			float temp2nd = m_map.calc2ndPosDistance(touchPos);
 			if (fDistFromTouch < temp1st && temp2nd < temp1st) {
-				iTouchX = UICamera.currentTouchID;
-				ctrlscript.Select2nd();
+				m_itemCursorBeforeZ = UICamera.currentTouchID;
+				m_map.Select2nd();
 			}
 			if (fDistFromTouch < temp2nd && temp1st < temp2nd) {
-				iTouchBase = UICamera.currentTouchID;
-				ctrlscript.Select1st();
+				m_itemCursorBeforeX = UICamera.currentTouchID;
+				m_map.Select1st();
 			}
 		}
 	}
@@ -259,20 +300,20 @@ public partial class EditMain : MonoBehaviour
 		if (UICamera.CountInputSources() > 2) {
 			int searchId = searchLongestDistanceTouchID(1);
 			if (searchId >= 0) {
-				ctrlscript.Select1st(UICamera.GetTouch(searchId).pos, true);
-				iTouchBase = searchId;
+				m_map.Select1st(UICamera.GetTouch(searchId).pos, true);
+				m_itemCursorBeforeX = searchId;
 			}
 		}else if (UICamera.CountInputSources() == 2) {
-			ctrlscript.CopyFrom2ndTo1st();
-			ctrlscript.Deselect2nd();
-			iTouchBase = iTouchX;
-			iTouchX = -1000;
+			m_map.CopyFrom2ndTo1st();
+			m_map.Deselect2nd();
+			m_itemCursorBeforeX = m_itemCursorBeforeZ;
+			m_itemCursorBeforeZ = -1000;
 		}
 		else {
-			ctrlscript.Deselect1st ();
-			ctrlscript.Deselect2nd ();
-			iTouchBase = -1000;
-			iTouchX = -1000;
+			m_map.Deselect1st ();
+			m_map.Deselect2nd ();
+			m_itemCursorBeforeX = -1000;
+			m_itemCursorBeforeZ = -1000;
 		}
 	}
 	
@@ -280,11 +321,11 @@ public partial class EditMain : MonoBehaviour
 		if (UICamera.CountInputSources() > 2) {
 			int searchId = searchLongestDistanceTouchID(0);
 			if (searchId >= 0) {
-				ctrlscript.Select2nd(UICamera.GetTouch(searchId).pos);
+				m_map.Select2nd(UICamera.GetTouch(searchId).pos);
 			}
-			iTouchX = searchId;
+			m_itemCursorBeforeZ = searchId;
 		}else {
-			ctrlscript.Deselect2nd ();
+			m_map.Deselect2nd ();
 		}
 	}
 	
@@ -293,9 +334,9 @@ public partial class EditMain : MonoBehaviour
 		float longestDistance = 0;
 		CalcDistance func;
 		if (which == 0) {
-			func = new CalcDistance(ctrlscript.calc1stPosDistance);
+			func = new CalcDistance(m_map.calc1stPosDistance);
 		}else {
-			func = new CalcDistance(ctrlscript.calc2ndPosDistance);
+			func = new CalcDistance(m_map.calc2ndPosDistance);
 		}
 
 		for (int searchID = 0; searchID < 10; searchID += 1) {
@@ -313,16 +354,16 @@ public partial class EditMain : MonoBehaviour
 
 	void OnDragLayout(Vector2 delta) {
 		if (fftCalc >= 0f) return;
-		if (UICamera.currentTouchID == iTouchBase) {//first touch
+		if (UICamera.currentTouchID == m_itemCursorBeforeX) {//first touch
 			av2CenterBG.SetDevicePos(UICamera.currentTouch.pos.x, UICamera.currentTouch.pos.y);
 			fTriggerUndoBG = (-1f);
-			if (StaticObj.m_bias == true || StaticObj.m_drive == true) {
-				ctrlscript.updateTouchPos(iTouchBase, iTouchX);
-				ctrlscript.Drag1st();
+			if (StaticObj.IsMapScrollMode == true || StaticObj.IsMapZoomMode == true) {
+				m_map.updateTouchPos(m_itemCursorBeforeX, m_itemCursorBeforeZ);
+				m_map.Drag1st();
 				MoveBG();
 			}
-			else if (StaticObj.m_addMode == true) {//add-mode
-				btnAdd.Drag();
+			else if (StaticObj.IsAddMode == true) {//add-mode
+				m_addSprite.Drag();
 				NoticeMessage.NoticeType noticeFlag = NoticeMessage.NoticeType.EMPTY;
 				if (StaticObj.m_inputPath.GetSegmentRemains() < 1) {
 					//segment max
@@ -342,9 +383,9 @@ public partial class EditMain : MonoBehaviour
 					DrawCourseLength(true);
 				}
 			}
-			else if (StaticObj.m_modifyMode == true
-			|| StaticObj.m_memoMode == true) {//modify-mode
-				btnDel.Drag();
+			else if (StaticObj.IsMoveMode == true
+			|| StaticObj.IsRotateMode == true) {//modify-mode
+				m_controlPointManager.Drag();
 				NoticeMessage.NoticeType noticeFlag = StaticObj.m_modifyPath.HitCheck();
 				if (noticeFlag != NoticeMessage.NoticeType.EMPTY) {
 					PutMessage(noticeFlag);
@@ -355,21 +396,21 @@ public partial class EditMain : MonoBehaviour
 				}
 				DrawCourseLength(true);
 			}
-		} else if (UICamera.currentTouchID == iTouchX) {//second touch
-			if (StaticObj.m_bias == true || StaticObj.m_drive == true) {//second-touch
-				ctrlscript.updateTouchPos(iTouchBase, iTouchX);
-				ctrlscript.Drag2nd();
+		} else if (UICamera.currentTouchID == m_itemCursorBeforeZ) {//second touch
+			if (StaticObj.IsMapScrollMode == true || StaticObj.IsMapZoomMode == true) {//second-touch
+				m_map.updateTouchPos(m_itemCursorBeforeX, m_itemCursorBeforeZ);
+				m_map.Drag2nd();
 				MoveBG();
 			}
 		}
 	}
 
 	void SetAddSprite() {
-		if (btnDel.GetControlPointCount() == 0) {
-			btnAdd.Move(0.0d, 0.0d);
+		if (m_controlPointManager.GetControlPointCount() == 0) {
+			m_addSprite.Move(0.0d, 0.0d);
 		}
 		else {
-			btnAdd.UpdatePos();
+			m_addSprite.UpdatePos();
 			DrawAddLine();
 		}
 	}
@@ -404,11 +445,11 @@ public partial class EditMain : MonoBehaviour
 			}
 			dataRaw.Load(ref fs);
 
-			if (dataRaw.m_resourceName != string.Empty) {
-				strPhotoName = dataRaw.m_resourceName;
-				vLoadPath_Pos = dataRaw.m_Pos;
-				vLaodPath_Angle = dataRaw.m_Angle;
-				vLoadPath_Scale = dataRaw.m_Scale;
+			if (dataRaw.savedPhotoComment != string.Empty) {
+				strPhotoName = dataRaw.savedPhotoComment;
+				vLoadPath_Pos = dataRaw.savedCameraPos;
+				vLaodPath_Angle = dataRaw.savedCameraLookAt;
+				vLoadPath_Scale = dataRaw.savedCameraUp;
 			}
 		} catch (Exception e) {
 			NGUIDebug.Log ("Load Error: " + e.Message);
@@ -417,14 +458,14 @@ public partial class EditMain : MonoBehaviour
 				fs.Close();
 			}
 		}
-		StaticObj.m_sceneryIndex = dataRaw.m_sceneryType;
+		StaticObj.m_sceneryIndex = dataRaw.savedSceneryIndex;
 		StaticObj.m_roadWidthT = dataRaw.m_roadWidth;
 		StaticObj.m_saloonMode = dataRaw.m_layoutFixed;
 		StaticObj.m_randSeed = dataRaw.m_randSeed;
 		StaticObj.m_inputPath.m_curbWidth = dataRaw.m_curbWidth;
-		PathData pSave = dataRaw.m_tracks;
+		PathData pSave = dataRaw.savedPathData;
 		
-		for (int i = 0; i < pSave.m_segmentCount; i += 1) {
+		for (int i = 0; i < pSave.m_numSegment; i += 1) {
 			if(pSave.GetSegment(i).HasValue == false) {
 				break;
 			}
@@ -436,7 +477,7 @@ public partial class EditMain : MonoBehaviour
 					segL.beginPos.x, segL.beginPos.y,
 					segL.endPos.x, segL.endPos.y,
 					false);
-				btnAdd.ToCurveMode();
+				m_addSprite.ToCurveMode();
 				continue;
 			}
 			if(segL.isCurve == true) {
@@ -591,7 +632,7 @@ public partial class EditMain : MonoBehaviour
 			UploadTED ();
 		}
 		else {
-			queueUploadState.Enqueue (UploadState.SIGNIN_EXEC);
+			m_uploadStateQueue.Enqueue (UploadState.SIGNIN_EXEC);
 		}
 	}
 	
@@ -599,9 +640,9 @@ public partial class EditMain : MonoBehaviour
 	}
 
 	private void UpdateMessageBox () {
-		if (uploadState != UploadState.NOTHING) {
+		if (m_uploadState != UploadState.NOTHING) {
 			string forward = Localization.Get ("FORWARD");
-			switch (uploadState) {
+			switch (m_uploadState) {
 			case UploadState.SIGNIN_EXEC :
 				StaticObj.m_dialogManager.Open (DialogManager.DialogMode.NO_BUTTON, forward, StaticText.SIGNIN, DialogCloseCallback);
 				SingletonMonoBehaviour<CompanionPlugin>.Instance.Signin ();
@@ -621,15 +662,15 @@ public partial class EditMain : MonoBehaviour
 			default :
 				break;
 			}
-			uploadState = UploadState.NOTHING;
+			m_uploadState = UploadState.NOTHING;
 		}
-		if (queueUploadState.Count > 0) {
-			uploadState = queueUploadState.Dequeue ();
+		if (m_uploadStateQueue.Count > 0) {
+			m_uploadState = m_uploadStateQueue.Dequeue ();
 		}
 	}
 	
 	private void callBackUndo(UndoSys.CommandType type, ICommand icomm) {
-		if (mode != AdditiveSceneType.LAYOUT && mode != AdditiveSceneType.DECORATE) {
+		if (m_additiveSceneType != AdditiveSceneType.LAYOUT && m_additiveSceneType != AdditiveSceneType.DECORATE) {
 			return;
 		}
 		if (undoBtn) {
@@ -650,9 +691,9 @@ public partial class EditMain : MonoBehaviour
 				icomm.GetRelocatedItems ();
 			}
 			DrawCourse (true);
-			StaticObj.m_inputPath.CreateItemLineMesh (ref goRail, ref goRail2, ref goCenter, TrackColor.color, CenterColor.color);
-			StaticObj.m_inputPath.CreateHitMesh (ref goSurface, ref goRail3, OccupiedColor.color, StaticObj.m_isCurbMode);
-			StaticObj.m_inputPath.CreateCurbLineMesh (ref goCurb, ref goCurbLine, TrackColor.color);
+			StaticObj.m_inputPath.CreateItemLineMesh (ref ࢽ, ref ࡏ, ref ࣆ, TrackColor.color, CenterColor.color);
+			StaticObj.m_inputPath.CreateHitMesh (ref gx, ref ࢮ, OccupiedColor.color, StaticObj.m_isCurbMode);
+			StaticObj.m_inputPath.CreateCurbLineMesh (ref gn, ref ࡄ, TrackColor.color);
 			DrawCourseLength(false);
 		}
 		else if (type == UndoSys.CommandType.LAYOUT_SPLIT_CURVE
@@ -664,26 +705,26 @@ public partial class EditMain : MonoBehaviour
 		if (type != UndoSys.CommandType.DECO_SET_POINT_ITEM
 		    && type != UndoSys.CommandType.DECO_MOVE_ITEM
 		    && type != UndoSys.CommandType.DECO_DELETE_ITEM) {
-			btnDel.CreateSprite (ref StaticObj.m_inputPath);
+			m_controlPointManager.CreateSprite (ref StaticObj.m_inputPath);
 			MoveSprite ();
 		}
-		if (btnPhotoControl != null) {
-			btnPhotoControl.ApplyCourseEnd ();
+		if (LayoutScript != null) {
+			LayoutScript.ApplyCourseEnd ();
 		}
 
-		StaticObj.m_inputPath.CreateItemMesh (ref goDeco, ref goDeco2, ItemColor.color);
-		StaticObj.m_inputPath.CreateCurbMesh (ref goCurbL, ref goCurbR, ItemColor.color);
-		if (sprMounts != null) {
-			sprMounts.CreateItemSprite (StaticObj.m_isCurbMode);
+		StaticObj.m_inputPath.CreateItemMesh (ref gh, ref gk, ItemColor.color);
+		StaticObj.m_inputPath.CreateCurbMesh (ref gt, ref ࠊ, ItemColor.color);
+		if (m_itemSpriteManager != null) {
+			m_itemSpriteManager.CreateItemSprite (StaticObj.m_isCurbMode);
 		}
 		CalcCrowdCount ();
-		if (dispCrowdCount != null) {
-			dispCrowdCount.CreateLabel ();
+		if (m_roadInfoManager != null) {
+			m_roadInfoManager.CreateLabel ();
 		}
-		if (mode == AdditiveSceneType.DECORATE) {
-			dragCtrlr.SetNewInfo (false, false, 0, 0, true);
-			ucamera.SetVpos (dragCtrlr.CalcVPos ());
-			MapVector2.SetViewPos (dragCtrlr.viewPosX, dragCtrlr.viewPosY);
+		if (m_additiveSceneType == AdditiveSceneType.DECORATE) {
+			m_decoTouchInfo.SetNewInfo (false, false, 0, 0, true);
+			DecorateScript.SetVpos (m_decoTouchInfo.CalcVPos ());
+			MapVector2.SetViewPos (m_decoTouchInfo.uq, m_decoTouchInfo.ur);
 			MoveBG ();
 		}
 		StaticObj.m_saved = true;
@@ -701,14 +742,14 @@ public partial class EditMain : MonoBehaviour
 
 	private void CalcCrowdCount () {
 		iCrowdCount = 0;
-		if (dataRail == null) {
+		if (m_selectItemManager == null) {
 			return;
 		}
 		int[] iKeys = StaticObj.m_inputPath.GetItemKeys ();
 		foreach (var i in iKeys) {
 			DecoObj? item = StaticObj.m_inputPath.GetItem (i);
 			DecoObj item2 = (DecoObj)item;
-			iCrowdCount += dataRail.GetCrowdCount (item2.m_decoRailType);
+			iCrowdCount += m_selectItemManager.GetCrowdCount (item2.m_decoRailType);
 		}
 	}
 	
@@ -740,9 +781,9 @@ public partial class EditMain : MonoBehaviour
 
 			goPanel = GameObject.Find ("UI Root TrackEditor/Panel");
 			goPhotoBase = GameObject.Find ("/UI Root TrackEditor/Panel/Container");
-			goBgCamera = GameObject.Find ("UI Root TrackEditor/Panel/Container/Container");
-			if (goBgCamera) {
-				UITexture tex = goBgCamera.transform.FindChild ("Photo").GetComponent<UITexture>();
+			ࠄ = GameObject.Find ("UI Root TrackEditor/Panel/Container/Container");
+			if (ࠄ) {
+				UITexture tex = ࠄ.transform.FindChild ("Photo").GetComponent<UITexture>();
 				if (tex) {
 					if (tex.mainTexture != null) {
 						DestroyImmediate (tex.mainTexture, true);
@@ -772,13 +813,13 @@ public partial class EditMain : MonoBehaviour
 						Destroy (pictureTexture);
 						Resources.UnloadUnusedAssets();
 						System.GC.Collect();
-						isPhotoReady = false;
+						hj = false;
 						strPhotoName = string.Empty;
-						goBgCamera.SetActive(false);
-						goPhotoContainer.SetActive (false);
-						if (btnPhotoControl) {
-							btnPhotoControl.func.SetText (Localization.Get ("HEADMENU_PHOTO_OFF"));
-							btnPhotoControl.UpdateTogglePhoto (strPhotoName != string.Empty, isPhotoReady);
+						ࠄ.SetActive(false);
+						goPanel.SetActive (false);
+						if (LayoutScript) {
+							LayoutScript.EditLayoutButton.SetText (Localization.Get ("HEADMENU_PHOTO_OFF"));
+							LayoutScript.UpdateTogglePhoto (strPhotoName != string.Empty, hj);
 						}
 						StaticObj.m_dialogManager.Open (DialogManager.DialogMode.OK, Localization.Get ("ERROR"), Localization.Get ("ERROR_TOO_LARGE_IMAGE"), null);
 						return false;
@@ -788,31 +829,31 @@ public partial class EditMain : MonoBehaviour
 					iPhotoSizeY = pictureTexture.height;
 					tex.mainTexture = pictureTexture;
 					UIWidget texSize = 
-						(goBgCamera.transform.FindChild ("Photo").GetComponent("UIWidget") as UIWidget);
+						(ࠄ.transform.FindChild ("Photo").GetComponent("UIWidget") as UIWidget);
 					texSize.height = iPhotoSizeY;
 					texSize.width = iPhotoSizeX;
-					UITexture uiTex = goBgCamera.transform.FindChild ("Photo").GetComponent<UITexture>();
+					UITexture uiTex = ࠄ.transform.FindChild ("Photo").GetComponent<UITexture>();
 					uiTex.alpha = 0.5f;
 					
-					isPhotoReady = true;
-					goBgCamera.SetActive (isPhotoReady);
+					hj = true;
+					ࠄ.SetActive (hj);
 					
 					MoveHeight(true);
 					float wScale = 1f / goPhotoBase.transform.localScale.x;
-					goBgCamera.transform.localPosition = new Vector3(0f, 0f, 0f);
-					goBgCamera.transform.localEulerAngles = new Vector3 (0f, 0f, 0f);
-					goBgCamera.transform.localScale = new Vector3 (wScale, wScale, 1f);
+					ࠄ.transform.localPosition = new Vector3(0f, 0f, 0f);
+					ࠄ.transform.localEulerAngles = new Vector3 (0f, 0f, 0f);
+					ࠄ.transform.localScale = new Vector3 (wScale, wScale, 1f);
 					if (vLoadPath_Scale.x == 0) {
-						vLoadPath_Pos = goBgCamera.transform.localPosition;
-						vLaodPath_Angle = goBgCamera.transform.localEulerAngles;
-						vLoadPath_Scale = goBgCamera.transform.localScale;
+						vLoadPath_Pos = ࠄ.transform.localPosition;
+						vLaodPath_Angle = ࠄ.transform.localEulerAngles;
+						vLoadPath_Scale = ࠄ.transform.localScale;
 					}
-					goPhotoContainer.SetActive(true);
-					if (btnPhotoControl) {
-						btnPhotoControl.UpdateTogglePhoto (strPhotoName != string.Empty, isPhotoReady);
+					goPanel.SetActive(true);
+					if (LayoutScript) {
+						LayoutScript.UpdateTogglePhoto (strPhotoName != string.Empty, hj);
 					}
-					if (ucamera) {
-						ucamera.UpdateTogglePhoto (strPhotoName != string.Empty, isPhotoReady);
+					if (DecorateScript) {
+						DecorateScript.UpdateTogglePhoto (strPhotoName != string.Empty, hj);
 					}
 					inputedCameraName = false;
 					return true;
@@ -820,13 +861,13 @@ public partial class EditMain : MonoBehaviour
 			}
 		}
 		catch (OutOfMemoryException) {
-			isPhotoReady = false;
+			hj = false;
 			strPhotoName = string.Empty;
-			goBgCamera.SetActive(false);
-			goPhotoContainer.SetActive (false);
-			if (btnPhotoControl) {
-				btnPhotoControl.func.SetText (Localization.Get ("HEADMENU_PHOTO_OFF"));
-				btnPhotoControl.UpdateTogglePhoto (strPhotoName != string.Empty, isPhotoReady);
+			ࠄ.SetActive(false);
+			goPanel.SetActive (false);
+			if (LayoutScript) {
+				LayoutScript.EditLayoutButton.SetText (Localization.Get ("HEADMENU_PHOTO_OFF"));
+				LayoutScript.UpdateTogglePhoto (strPhotoName != string.Empty, hj);
 			}
 			StaticObj.m_dialogManager.Open (DialogManager.DialogMode.OK, Localization.Get ("ERROR"), 
 			                                string.Format (Localization.Get ("ERROR_UNKNOWN"), "System.OutOfMemoryException"), null);
@@ -840,3 +881,9 @@ public partial class EditMain : MonoBehaviour
 		return false;
 	}
 }
+
+#if !UNITY_EDITOR && UNITY_ANDROID
+// Nothing of this namespace is used here; the Android build's using at the top only needs it to
+// exist.
+namespace Lorvaren.CustomException { }
+#endif

@@ -9,6 +9,32 @@ using Lorvaren;
 /// </summary>
 public partial class EditMain : MonoBehaviour
 {
+	// Photo screen: the measure kept while the photo's own one is shown, the description object,
+	// whether the scale is fixed, the placement written by Save, and both fingers' last and
+	// current positions with their first-drag flags.
+	GameObject hg;
+	UIWidget hh;
+	UILabel ࢇ;
+	GameObject ࡇ;
+	bool ࢌ;
+	Vector3 hk;
+	Vector3 ࡉ;
+	Vector3 hl;
+	Vector2 ࡋ;
+	Vector2 ࡽ;
+	Vector2 hm;
+	Vector2 ࢷ;
+	bool ࠐ;
+	bool ࡑ;
+	// Popup menu: its object, widget, cell container, cell prefab, cancel hit area and sprite, and
+	// the number of cells.
+	GameObject hn;
+	UIWidget ho;
+	GameObject ࠑ;
+	GameObject hp;
+	GameObject hq;
+	UISprite ࠁ;
+	int ࢹ;
 
 	/// <summary>
 	/// 形状タイプ
@@ -54,14 +80,14 @@ public partial class EditMain : MonoBehaviour
 	/// </summary>
 	public void SetBGScale( double xa )
 	{
-		if( ࠄ == null || ࡳ == null )
+		if( ࠄ == null || goPhotoBase == null )
 		{
 			return;
 		}
 		// The scale is inversely proportional to xa and is divided by the reference scale. For
 		// example, with xa 2, 720 / ࢮ taken as 1, and a reference scale of 1, the photo scale is
 		// 360.
-		float scale = (float)( 1.0 / xa * 720.0 / MapVector2.ࢮ / ࡳ.transform.localScale.x );
+		float scale = (float)( 1.0 / xa * 720.0 / MapVector2.ࢮ / goPhotoBase.transform.localScale.x );
 		ࠄ.transform.localScale = new Vector3( scale, scale, 1.0f );
 		UITexture texture = ࠄ.transform.FindChild( "Photo" ).GetComponent<UITexture>() as UITexture;
 		texture.alpha = 1.0f;
@@ -76,8 +102,8 @@ public partial class EditMain : MonoBehaviour
 	public void PhotoCancel()
 	{
 		hj = false;
-		ࠈ = string.Empty;
-		ࡓ.SetActive( false );
+		strPhotoName = string.Empty;
+		goPanel.SetActive( false );
 		MoveHeight( true );
 		//写真の破棄
 		UITexture texture = ࠄ.transform.FindChild( "Photo" ).GetComponent<UITexture>() as UITexture;
@@ -99,9 +125,9 @@ public partial class EditMain : MonoBehaviour
 	/// </summary>
 	public void PhotoOK()
 	{
-		if( (bool)ࡎ )
+		if( (bool)LayoutScript )
 		{
-			ࡎ.m_label.SetText( Localization.Get( "HEADMENU_PHOTO_ON" ) );
+			LayoutScript.EditLayoutButton.SetText( Localization.Get( "HEADMENU_PHOTO_ON" ) );
 		}
 		PhotoExit();
 	}
@@ -112,21 +138,21 @@ public partial class EditMain : MonoBehaviour
 	public void PhotoExit()
 	{
 		//HomeStraightCreateScreenだった場合は、オブジェクとを消したりアクティブにしたりしない。
-		if( StaticObj.m_prevScene != AdditiveSceneType.HOME_STRAIGHT_CREATE && (bool)ࡈ )
+		if( StaticObj.m_prevScene != AdditiveSceneType.HOME_STRAIGHT_CREATE && (bool)m_getHeightMap )
 		{
-			ࡈ.SetActive( true );
+			m_getHeightMap.SetActive( true );
 		}
 		ChangeScene( StaticObj.m_prevScene );
 	}
 
 	private void ActivePhoto()
 	{
-		hh = ࢋ;
-		ࢇ = ࢊ;
+		hh = m_measureWidget;
+		ࢇ = m_measureLabel;
 
-		ࢋ = GameObject.Find( "/UI Root Photo/Measure" ).GetComponent<UIWidget>();
-		ࢊ = GameObject.Find( "UI Root Photo/Measure/Label" ).GetComponent<UILabel>();
-		ࡁ = ࢋ.transform.localPosition;
+		m_measureWidget = GameObject.Find( "/UI Root Photo/Measure" ).GetComponent<UIWidget>();
+		m_measureLabel = GameObject.Find( "UI Root Photo/Measure/Label" ).GetComponent<UILabel>();
+		m_measureStartPos = m_measureWidget.transform.localPosition;
 
 		//拡大の方法に関する記述オブジェクトを消しておく
 		if( ࡇ )
@@ -150,9 +176,9 @@ public partial class EditMain : MonoBehaviour
 
 	private void DeactivePhoto()
 	{
-		ࢋ = hh;
-		ࢊ = ࢇ;
-		ࡁ = hh.transform.localPosition;
+		m_measureWidget = hh;
+		m_measureLabel = ࢇ;
+		m_measureStartPos = hh.transform.localPosition;
 
 		//拡大の方法に関する記述オブジェクトをアクティブにしておく
 		if( ࡇ && StaticObj.m_prevScene != AdditiveSceneType.HOME_STRAIGHT_CREATE )
@@ -165,9 +191,9 @@ public partial class EditMain : MonoBehaviour
 
 	private void UpdatePhoto()
 	{
-		if( et >= 0.0f )
+		if( m_guidelinesAlphaValue >= 0.0f )
 		{
-			et += Time.deltaTime;
+			m_guidelinesAlphaValue += Time.deltaTime;
 		}
 	}
 
@@ -177,42 +203,42 @@ public partial class EditMain : MonoBehaviour
 		{
 			// -1000 marks a free touch slot. The first finger fills the first slot and the second
 			// finger fills the next, and any further touches are ignored.
-			if( ࡖ == -1000 )
+			if( m_itemCursorBeforeX == -1000 )
 			{
-				ࡖ = UICamera.currentTouchID;
+				m_itemCursorBeforeX = UICamera.currentTouchID;
 				Vector2 devicePos = UICamera.currentTouch.pos;
 				MapVector2 mapPos = new MapVector2();
 				mapPos.SetDevicePos( devicePos.x, devicePos.y );
-				ࡋ.Set( (float)mapPos.wg, (float)mapPos.wh );
-				ࡽ.Set( (float)mapPos.wg, (float)mapPos.wh );
+				ࡋ.Set( (float)mapPos.RootX, (float)mapPos.RootY );
+				ࡽ.Set( (float)mapPos.RootX, (float)mapPos.RootY );
 				// The drag baseline is reset, so the first drag event starts from the current
 				// point and does not jump.
 				ࠐ = false;
 			}
-			else if( ࡦ == -1000 )
+			else if( m_itemCursorBeforeZ == -1000 )
 			{
-				ࡦ = UICamera.currentTouchID;
+				m_itemCursorBeforeZ = UICamera.currentTouchID;
 				Vector2 devicePos = UICamera.currentTouch.pos;
 				MapVector2 mapPos = new MapVector2();
 				mapPos.SetDevicePos( devicePos.x, devicePos.y );
-				hm.Set( (float)mapPos.wg, (float)mapPos.wh );
-				ࢷ.Set( (float)mapPos.wg, (float)mapPos.wh );
+				hm.Set( (float)mapPos.RootX, (float)mapPos.RootY );
+				ࢷ.Set( (float)mapPos.RootX, (float)mapPos.RootY );
 				ࡑ = false;
 			}
 		}
 		else
 		{
-			if( UICamera.currentTouchID == ࡖ )
+			if( UICamera.currentTouchID == m_itemCursorBeforeX )
 			{
-				ࡖ = -1000;
+				m_itemCursorBeforeX = -1000;
 			}
-			else if( UICamera.currentTouchID == ࡦ )
+			else if( UICamera.currentTouchID == m_itemCursorBeforeZ )
 			{
-				ࡦ = -1000;
+				m_itemCursorBeforeZ = -1000;
 			}
 		}
 		// Only when both slots are free again does input leave photo mode.
-		if( ࡖ == -1000 && ࡦ == -1000 )
+		if( m_itemCursorBeforeX == -1000 && m_itemCursorBeforeZ == -1000 )
 		{
 			StaticObj.ToNothingMode();
 		}
@@ -221,12 +247,12 @@ public partial class EditMain : MonoBehaviour
 
 	private void OnDragPhoto( Vector2 delta )
 	{
-		if( UICamera.currentTouchID == ࡖ )
+		if( UICamera.currentTouchID == m_itemCursorBeforeX )
 		{
 			Vector2 devicePos = UICamera.currentTouch.pos;
 			MapVector2 mapPos = new MapVector2();
 			mapPos.SetDevicePos( devicePos.x, devicePos.y );
-			ࡽ.Set( (float)mapPos.wg, (float)mapPos.wh );
+			ࡽ.Set( (float)mapPos.RootX, (float)mapPos.RootY );
 			if( !ࠐ )
 			{
 				ࠐ = true;
@@ -234,9 +260,9 @@ public partial class EditMain : MonoBehaviour
 			}
 			// With one finger the photo only moves. The movement is divided by the reference scale
 			// so it follows the finger in map units.
-			if( ࡦ == -1000 )
+			if( m_itemCursorBeforeZ == -1000 )
 			{
-				Vector3 scale = ࡳ.transform.localScale;//参照倍率
+				Vector3 scale = goPhotoBase.transform.localScale;//参照倍率
 				delta = ࡽ - ࡋ;
 				Vector3 pos = ࠄ.transform.localPosition;
 				pos.x += delta.x / scale.x;
@@ -248,12 +274,12 @@ public partial class EditMain : MonoBehaviour
 				CalcStatus();
 			}
 		}
-		else if( UICamera.currentTouchID == ࡦ )
+		else if( UICamera.currentTouchID == m_itemCursorBeforeZ )
 		{
 			Vector2 devicePos = UICamera.currentTouch.pos;
 			MapVector2 mapPos = new MapVector2();
 			mapPos.SetDevicePos( devicePos.x, devicePos.y );
-			ࢷ.Set( (float)mapPos.wg, (float)mapPos.wh );
+			ࢷ.Set( (float)mapPos.RootX, (float)mapPos.RootY );
 			if( !ࡑ )
 			{
 				ࡑ = true;
@@ -271,7 +297,7 @@ public partial class EditMain : MonoBehaviour
 	private void CalcStatus()
 	{
 		//各種パラメータ取出し
-		Vector3 scale = ࡳ.transform.localScale;//参照倍率
+		Vector3 scale = goPhotoBase.transform.localScale;//参照倍率
 		// The midpoint of the two fingers drives the translation. Rotation and scale come from the
 		// vector between the fingers.
 		Vector2 pos1 = ( ࡋ + hm ) / 2.0f; //写真の画面の中心座標（1つ目は指の相対位置を取得するため減算された状態
@@ -397,7 +423,7 @@ public partial class EditMain : MonoBehaviour
 
     public void PopupInitEnd(SprCell.CallBack cellCallBack)
 	{
-		hr = cellCallBack;
+		m_sprCellCallBack = cellCallBack;
 		double space = 0.01;
 		double width = MapVector2.GetSpriteRectSize( 0.3 + space * 2 );
 		double height = MapVector2.GetSpriteRectSize( 0.065 * ࢹ );
@@ -410,8 +436,8 @@ public partial class EditMain : MonoBehaviour
 		double maxY = MapVector2.GetSpriteLocalPosition( 0.3958333333333333 );
 		// The menu opens up and to the left of the last touch and is clamped inside the screen
 		// bounds.
-		double xPos = ࡥ.wg - width;
-		double yPos = ࡥ.wh + height;
+		double xPos = m_guideLineSenterPos.RootX - width;
+		double yPos = m_guideLineSenterPos.RootY + height;
 		if( xPos < minX )
 		{
 			xPos = minX;
@@ -440,7 +466,7 @@ public partial class EditMain : MonoBehaviour
 
 	public void UpdateTouchPos()
 	{
-		ࡥ.SetDevicePos( UICamera.currentTouch.pos.x, UICamera.currentTouch.pos.y );
+		m_guideLineSenterPos.SetDevicePos( UICamera.currentTouch.pos.x, UICamera.currentTouch.pos.y );
 	}
 
 	private delegate float CalcDistance( Vector2 p );
@@ -484,12 +510,12 @@ public partial class EditMain : MonoBehaviour
 				fsRaw = new FileStream( rawPath, FileMode.Create, FileAccess.Write );
 				// The photo placement is saved only when a photo name is set. It is taken from the
 				// last two-finger gesture values, not read back from the transform.
-				if( ࠈ != string.Empty )
+				if( strPhotoName != string.Empty )
 				{
-					raw.m_textureName = ࠈ;
-					raw.m_iposx = hk;
-					raw.m_iposy = ࡉ;
-					raw.m_iposz = hl;
+					raw.savedPhotoComment = strPhotoName;
+					raw.savedCameraPos = hk;
+					raw.savedCameraLookAt = ࡉ;
+					raw.savedCameraUp = hl;
 				}
 				isRawSuccessed = raw.Save( ref fsRaw, false );
 			}
@@ -683,8 +709,8 @@ public partial class EditMain : MonoBehaviour
 		// TED変換の実行
 		CreateTED();
 		//圧縮
-		if(hs!=null)hs = ps2zip.deflate( hs );
-		if( hs == null )
+		if(bytesImage!=null)bytesImage = ps2zip.deflate( bytesImage );
+		if( bytesImage == null )
 		{
 			string caption = Localization.Get("FORWARD");
 			Console.WriteLine( "CreateTED failed." );
@@ -693,7 +719,7 @@ public partial class EditMain : MonoBehaviour
 		}
 		// Queuing the state hands the compressed bytes to the upload step. Nothing is sent from
 		// here.
-		gc.Enqueue( UploadState.UPLOAD_EXEC );
+		m_uploadStateQueue.Enqueue( UploadState.UPLOAD_EXEC );
 	}
 	private void DialogCloseCallback(bool isOK)
 	{
@@ -702,7 +728,7 @@ public partial class EditMain : MonoBehaviour
 
 	public void CreateTED()
 	{
-		hs = null;
+		bytesImage = null;
 		if( StaticObj.m_inputPath.SectionNumber <= 0 )
 		{
 			return;
@@ -888,8 +914,8 @@ public partial class EditMain : MonoBehaviour
 		MSWriter.Write( tedSeekSkyJump );
 		MSWriter.Write( tedSeekSkyJump_Size );
 
-		// hs stays null if there are no sections. Callers treat null as a failed conversion.
-		hs = MS.ToArray();
+		// bytesImage stays null if there are no sections. Callers treat null as a failed conversion.
+		bytesImage = MS.ToArray();
 		MS.Close();
 	}
 
@@ -898,8 +924,8 @@ public partial class EditMain : MonoBehaviour
 		CreateTED();
 
 		//圧縮
-		if(hs!=null)hs = ps2zip.deflate( hs );
-		if( hs == null )
+		if(bytesImage!=null)bytesImage = ps2zip.deflate( bytesImage );
+		if( bytesImage == null )
 		{
 			Console.WriteLine( "CreateTED failed." );
 			return;
@@ -937,7 +963,7 @@ public partial class EditMain : MonoBehaviour
 			{
 				fs.Seek( 0, System.IO.SeekOrigin.Begin );
 				EndianBinWriter ebw = new EndianBinWriter( fs );
-				ebw.Write( hs, 0, hs.Length );
+				ebw.Write( bytesImage, 0, bytesImage.Length );
 			}
 		}
 		catch( Exception e )
@@ -950,7 +976,7 @@ public partial class EditMain : MonoBehaviour
 			{
 				fs.Close();
 			}
-			hs = null;
+			bytesImage = null;
 		}
 	}
 
@@ -986,7 +1012,7 @@ public partial class EditMain : MonoBehaviour
 		{
 			// Autosave on pause only happens when there are unsaved changes and the scene is not a
 			// home straight scene.
-			if( ࣃ && StaticObj.m_needSave && ࡆ != AdditiveSceneType.HOME_STRAIGHT_SELECT && ࡆ != AdditiveSceneType.HOME_STRAIGHT_CREATE )
+			if( m_isEndScene2 && StaticObj.m_needSave && m_additiveSceneType != AdditiveSceneType.HOME_STRAIGHT_SELECT && m_additiveSceneType != AdditiveSceneType.HOME_STRAIGHT_CREATE )
 			{
 				Save();
 			}

@@ -256,7 +256,7 @@ namespace Lorvaren
 		public int GetSegmentRemains()
 		{	return MaxSegmentNum - m_num;	}
 		public int GetManRoadCount()
-		{	return lhState.m_manCount; }
+		{	return lhState.crowd_count; }
 		public int GetDecoObjRemains()
 		{	return lhState.GetDecoObjRemains(); }
 		
@@ -300,7 +300,7 @@ namespace Lorvaren
 		private bool CreateCurveData(int p_index, ref Segment p_seg)
 		{
 			CurveData cd = new CurveData(p_index, ref p_seg);
-			if(!cd.isValid)
+			if(!cd.result)
 			{
 				return false;
 			}
@@ -5872,7 +5872,7 @@ namespace Lorvaren
 			res_vpos = decoPosX;
 			double decoPosMin = decoPosX;
 			
-			if(p_track == Track.NONE)
+			if(p_track == Track.NULL)
 			{
 				return false;
 			}
@@ -6066,14 +6066,14 @@ namespace Lorvaren
 		/// </summary>
 		public bool GetSpace(ref DecoTouchInfo _info, Track p_track, double p_width, out double res_vpos, bool isOldVpos)
 		{
-			res_vpos = ConvertToTrackPos(_info.CalcVPos(), _info.ISLEFT, isOldVpos);
-			if(p_track == Track.NONE)
+			res_vpos = ConvertToTrackPos(_info.CalcVPos(), _info.ࡌ, isOldVpos);
+			if(p_track == Track.NULL)
 			{
 				return false;
 			}
 			
 			double max = 0.0;
-			double maxEnd = (_info.ISLEFT)? ((isOldVpos)? m_leftCourseLengthOld: m_leftCourseLength): ((isOldVpos)? m_rightCourseLengthOld: m_rightCourseLength);
+			double maxEnd = (_info.ࡌ)? ((isOldVpos)? m_leftCourseLengthOld: m_leftCourseLength): ((isOldVpos)? m_rightCourseLengthOld: m_rightCourseLength);
 			
 			HitArea[] har;
 			double vMax;
@@ -6084,27 +6084,27 @@ namespace Lorvaren
 				{
 					har = new HitArea[1];
 					har[0] = new HitArea(0.0, m_p[0].length1);
-					GetSpace(ref har, res_vpos, _info.ISLEFT, p_width, out vMax, out vMaxEnd, isOldVpos);
+					GetSpace(ref har, res_vpos, _info.ࡌ, p_width, out vMax, out vMaxEnd, isOldVpos);
 					if(max < vMax)
 						max = vMax;
 					if(maxEnd > vMaxEnd)
 						maxEnd = vMaxEnd;
 					
-					har = (_info.ISLEFT)?
+					har = (_info.ࡌ)?
 											lhState.getItemLeftCurb(): lhState.getItemRightCurb();
-					GetSpace(ref har, res_vpos, _info.ISLEFT, p_width, out vMax, out vMaxEnd, isOldVpos);
+					GetSpace(ref har, res_vpos, _info.ࡌ, p_width, out vMax, out vMaxEnd, isOldVpos);
 					if(max < vMax)
 						max = vMax;
 					if(maxEnd > vMaxEnd)
 						maxEnd = vMaxEnd;
 				}
 			}
-			else if(_info.ISLEFT)
+			else if(_info.ࡌ)
 			{
 				if((p_track == Track.AB)||(StaticObj.m_autoCliffTrack == 4)||((int)p_track == StaticObj.m_autoCliffTrack))
 				{
 					har = lhState.getCliffLeft();
-					GetSpace(ref har, res_vpos, _info.ISLEFT, p_width, out vMax, out vMaxEnd, isOldVpos);
+					GetSpace(ref har, res_vpos, _info.ࡌ, p_width, out vMax, out vMaxEnd, isOldVpos);
 					if(max < vMax)
 						max = vMax;
 					if(maxEnd > vMaxEnd)
@@ -6113,13 +6113,13 @@ namespace Lorvaren
 				if(p_track == Track.A || p_track == Track.AB)
 				{
 					har = lhState.getOccupiedLeftA();
-					GetSpace(ref har, res_vpos, _info.ISLEFT, p_width, out vMax, out vMaxEnd, isOldVpos);
+					GetSpace(ref har, res_vpos, _info.ࡌ, p_width, out vMax, out vMaxEnd, isOldVpos);
 					if(max < vMax)
 						max = vMax;
 					if(maxEnd > vMaxEnd)
 						maxEnd = vMaxEnd;
 					har = lhState.getItemLeftA();
-					GetSpace(ref har, res_vpos, _info.ISLEFT, p_width, out vMax, out vMaxEnd, isOldVpos);
+					GetSpace(ref har, res_vpos, _info.ࡌ, p_width, out vMax, out vMaxEnd, isOldVpos);
 					if(max < vMax)
 						max = vMax;
 					if(maxEnd > vMaxEnd)
@@ -6128,20 +6128,20 @@ namespace Lorvaren
 				if(p_track == Track.B || p_track == Track.AB)
 				{
 					har = lhState.getOccupiedLeftB();
-					GetSpace(ref har, res_vpos, _info.ISLEFT, p_width, out vMax, out vMaxEnd, isOldVpos);
+					GetSpace(ref har, res_vpos, _info.ࡌ, p_width, out vMax, out vMaxEnd, isOldVpos);
 					if(max < vMax)
 						max = vMax;
 					if(maxEnd > vMaxEnd)
 						maxEnd = vMaxEnd;
 					har = lhState.getItemLeftB();
-					GetSpace(ref har, res_vpos, _info.ISLEFT, p_width, out vMax, out vMaxEnd, isOldVpos);
+					GetSpace(ref har, res_vpos, _info.ࡌ, p_width, out vMax, out vMaxEnd, isOldVpos);
 					if(max < vMax)
 						max = vMax;
 					if(maxEnd > vMaxEnd)
 						maxEnd = vMaxEnd;
 				}
 				har = lhState.getItemLeftAB();
-				GetSpace(ref har, res_vpos, _info.ISLEFT, p_width, out vMax, out vMaxEnd, isOldVpos);
+				GetSpace(ref har, res_vpos, _info.ࡌ, p_width, out vMax, out vMaxEnd, isOldVpos);
 				if(max < vMax)
 					max = vMax;
 				if(maxEnd > vMaxEnd)
@@ -6152,7 +6152,7 @@ namespace Lorvaren
 				if((p_track == Track.AB)||(StaticObj.m_autoCliffTrack == 4)||((int)p_track == StaticObj.m_autoCliffTrack))
 				{
 					har = lhState.getCliffRight();
-					GetSpace(ref har, res_vpos, _info.ISLEFT, p_width, out vMax, out vMaxEnd, isOldVpos);
+					GetSpace(ref har, res_vpos, _info.ࡌ, p_width, out vMax, out vMaxEnd, isOldVpos);
 					if(max < vMax)
 						max = vMax;
 					if(maxEnd > vMaxEnd)
@@ -6161,13 +6161,13 @@ namespace Lorvaren
 				if(p_track == Track.A || p_track == Track.AB)
 				{
 					har = lhState.getOccupiedRightA();
-					GetSpace(ref har, res_vpos, _info.ISLEFT, p_width, out vMax, out vMaxEnd, isOldVpos);
+					GetSpace(ref har, res_vpos, _info.ࡌ, p_width, out vMax, out vMaxEnd, isOldVpos);
 					if(max < vMax)
 						max = vMax;
 					if(maxEnd > vMaxEnd)
 						maxEnd = vMaxEnd;
 					har = lhState.getItemRightA();
-					GetSpace(ref har, res_vpos, _info.ISLEFT, p_width, out vMax, out vMaxEnd, isOldVpos);
+					GetSpace(ref har, res_vpos, _info.ࡌ, p_width, out vMax, out vMaxEnd, isOldVpos);
 					if(max < vMax)
 						max = vMax;
 					if(maxEnd > vMaxEnd)
@@ -6176,20 +6176,20 @@ namespace Lorvaren
 				if(p_track == Track.B || p_track == Track.AB)
 				{
 					har = lhState.getOccupiedRightB();
-					GetSpace(ref har, res_vpos, _info.ISLEFT, p_width, out vMax, out vMaxEnd, isOldVpos);
+					GetSpace(ref har, res_vpos, _info.ࡌ, p_width, out vMax, out vMaxEnd, isOldVpos);
 					if(max < vMax)
 						max = vMax;
 					if(maxEnd > vMaxEnd)
 						maxEnd = vMaxEnd;
 					har = lhState.getItemRightB();
-					GetSpace(ref har, res_vpos, _info.ISLEFT, p_width, out vMax, out vMaxEnd, isOldVpos);
+					GetSpace(ref har, res_vpos, _info.ࡌ, p_width, out vMax, out vMaxEnd, isOldVpos);
 					if(max < vMax)
 						max = vMax;
 					if(maxEnd > vMaxEnd)
 						maxEnd = vMaxEnd;
 				}
 				har = lhState.getItemRightAB();
-				GetSpace(ref har, res_vpos, _info.ISLEFT, p_width, out vMax, out vMaxEnd, isOldVpos);
+				GetSpace(ref har, res_vpos, _info.ࡌ, p_width, out vMax, out vMaxEnd, isOldVpos);
 				if(max < vMax)
 					max = vMax;
 				if(maxEnd > vMaxEnd)
