@@ -12,11 +12,11 @@ public static class Host
     // Each scene: the objects Unity's scene file would hold, with the scripts that run on their own.
     public static readonly Dictionary<string, Action> SceneTable = new Dictionary<string, Action>
     {
-        { "400_CourseList", () => Add<CourseList>("UI Root CourseList") },
-        { "110_ScenerySelect", () => Add<ScenerySelectMain>("UI Root ScenerySelect") },
-        { "120_ScenerySelectTest", () => Add<ScenerySelectTestMain>("UI Root ScenerySelect") },
+        { "400_CourseList", () => { SortLabels(); Add<CourseList>("UI Root CourseList"); } },
+        { "110_ScenerySelect", () => { SceneryCards(); Add<ScenerySelectMain>("UI Root ScenerySelect"); } },
+        { "120_ScenerySelectTest", () => { SceneryCards(); Add<ScenerySelectTestMain>("UI Root ScenerySelect"); } },
         { "130_Welcome", () => Add<Welcome>("UI Root Welcome") },
-        { "131_Tutorial", () => Add<Tutorial>("UI Root Tutorial") },
+        { "131_Tutorial", () => { TutorialPages(); Add<Tutorial>("UI Root Tutorial"); } },
         { "201_TrackEditor", () => { Add<EditMain>("EditMain"); Add<PrintNotice>("UI Root TrackEditor"); } },
         { "203_Layout", () => Add<Layout>("UI Root Layout") },
         { "204_Decorate", () => Add<Decorate>("UI Root Decorate") },
@@ -34,10 +34,47 @@ public static class Host
         return GameObject.Find(path).GetComponent<T>();
     }
 
+    // The texts the sort popup's items hold in the scene.
+    static void SortLabels()
+    {
+        string[] keys = { "SORT_NEWEST", "SORT_OLDEST", "SORT_LONGEST", "SORT_SHORTEST" };
+        for (int i = 0; i < keys.Length; i++)
+            GameObject.Find("/UI Root CourseList/Window/SortPopup/List/Item" + (i + 1) + "/Label").GetComponent<UILabel>().text = Localization.Get(keys[i]);
+    }
+
+    // The six scenery cards, their navigation toggles, names and descriptions.
+    static void SceneryCards()
+    {
+        for (int i = 1; i <= 6; i++)
+        {
+            GameObject card = GameObject.Find("/UI Root ScenerySelect/Scroll View/Grid/Scenery" + i);
+            card.AddComponent<UIPlayTween>();
+            SceneImageFade fade = card.GetComponent<SceneImageFade>();
+            fade.tween = card.AddComponent<UIPlayTween>();
+            fade.uiTex1 = GameObject.Find("/UI Root ScenerySelect/Scroll View/Grid/Scenery" + i + "/Texture1").GetComponent<UITexture>();
+            fade.uiTex2 = GameObject.Find("/UI Root ScenerySelect/Scroll View/Grid/Scenery" + i + "/Texture2").GetComponent<UITexture>();
+            fade.uiLogo = GameObject.Find("/UI Root ScenerySelect/Scroll View/Grid/Scenery" + i + "/Logo").GetComponent<UITexture>();
+            GameObject.Find("/UI Root ScenerySelect/Grid/Navi" + i).GetComponent<UIToggle>();
+            GameObject.Find("/UI Root ScenerySelect/SceneryName/Scenery" + i);
+            GameObject.Find("/UI Root ScenerySelect/Popup/Text/Scroll View/Scenery" + i);
+        }
+    }
+
+    static void TutorialPages()
+    {
+        for (int i = 1; i <= 4; i++)
+        {
+            GameObject.Find("/UI Root Tutorial/Container/Body/Grid/Page" + i).GetComponent<UIToggle>();
+            GameObject.Find("/UI Root Tutorial/Container/Body/Tutorial" + i);
+        }
+    }
+
     // Makes the scene table, the persistent plug-in object, and loads the boot scene.
     public static void Boot(string dataFolder)
     {
         Directory.CreateDirectory(dataFolder);
+        if (GameServer.Current == null) GameServer.Start(0, Path.Combine(dataFolder, "server"));
+        GameServer.MapHost();
         Application.persistentDataPath = Path.GetFullPath(dataFolder);
         Player.Reset();
         Player.Scenes = new Dictionary<string, Action>(SceneTable);
@@ -90,6 +127,8 @@ public static class Host
                 s_target = null;
                 Player.Frame();
                 break;
+            case "pick": jp.co.lorvaren.companionplugin.CompanionFunc.PickPath = string.Join(" ", w.Skip(1)); break;
+            case "wait": System.Threading.Thread.Sleep(int.Parse(w[1])); Player.Frame(); break;
             case "show": Show(output); break;
             case "ls":
                 foreach (string f in Directory.GetFiles(Application.persistentDataPath).OrderBy(f => f))

@@ -54,11 +54,11 @@ public partial class EditMain : MonoBehaviour
         // Every layer below shares this scale and offset, so the background, grids, masks and
         // markers stay aligned when panning and zooming. If one is changed, all must be changed
         // together.
-        double l_Scale = 2.0 / MapVector2.oneMeter;
-        double l_WidthPx = 2.0 / MapVector2.oneMeter;
+        double l_Scale = 2.0 / MapVector2.ViewSize;
+        double l_WidthPx = 2.0 / MapVector2.ViewSize;
 
-        double l_PosX = -MapVector2.basePosXPx * l_WidthPx;
-        double l_PosY = MapVector2.basePosYPx * l_WidthPx;
+        double l_PosX = -MapVector2.ViewPosX * l_WidthPx;
+        double l_PosY = MapVector2.ViewPosY * l_WidthPx;
 
         if (mp_mainBgMask)
         {
@@ -166,9 +166,9 @@ public partial class EditMain : MonoBehaviour
         // HS編集時はここで処理を変える
         if (m_additiveSceneType == AdditiveSceneType.HOME_STRAIGHT_CREATE && HomeCreateScript != null)
         {
-            // While a Red or Blue edit is active in home-straight creation, the home-straight
+            // While a rotate or move edit is active in home-straight creation, the home-straight
             // sprites are left where they are.
-            if (!StaticObj.IsRed && !StaticObj.IsBlue)
+            if (!StaticObj.IsRotateMode && !StaticObj.IsMoveMode)
             {
                 HomeCreateScript.MoveSprite();
             }
@@ -180,9 +180,9 @@ public partial class EditMain : MonoBehaviour
         else
         {
             // Right after an edit starts, undo cannot yet refer to the new state, so a redraw
-            // request while a Red, Blue or White edit is active skips repositioning the sprites
+            // request while a rotate, move or add edit is active skips repositioning the sprites
             // and the home straight.
-            if ((StaticObj.IsRed || StaticObj.IsBlue || StaticObj.IsWhite) && a_reDraw)
+            if ((StaticObj.IsRotateMode || StaticObj.IsMoveMode || StaticObj.IsAddMode) && a_reDraw)
             {
                 // 編集開始直後に、やり直しでは参照出来ないため
             }
@@ -221,12 +221,12 @@ public partial class EditMain : MonoBehaviour
         double _TempBG_scalebar_nowRate;
         if (_LengthUnit == 1) //ft単位の処理
         {
-            _TempBG_scalebar_nowRate = UnitManager.getMeterFtNum(MapVector2.oneMeter);
+            _TempBG_scalebar_nowRate = UnitManager.getMeterFtNum(MapVector2.ViewSize);
 
         }
         else
         {
-            _TempBG_scalebar_nowRate = MapVector2.oneMeter;
+            _TempBG_scalebar_nowRate = MapVector2.ViewSize;
         }
         double nowRate = _TempBG_scalebar_nowRate;
 
@@ -256,9 +256,9 @@ public partial class EditMain : MonoBehaviour
             }
             double _TempBG_scalebar_setW = _TempBG_scalebar_value;
             // The bar width is the on-screen size of the metre value plus a fixed 14-pixel
-            // allowance scaled by proportion1Px / sprRatioLineV. The result is truncated to a
+            // allowance scaled by RootSize / m_baseHeight. The result is truncated to a
             // whole pixel.
-            _TempBG_scalebar_setW = (int)(MapVector2.GetRootSize(_TempBG_scalebar_setW) + 14 * MapVector2.proportion1Px / MapVector2.sprRatioLineV);
+            _TempBG_scalebar_setW = (int)(MapVector2.GetRootSize(_TempBG_scalebar_setW) + 14 * MapVector2.RootSize / m_baseHeight);
             int _TempBG_scalebar_setH = m_measureWidget.height;
             // The bar is right-aligned to m_measureStartPos.x and vertically centred on
             // m_measureStartPos.y.
@@ -288,11 +288,11 @@ public partial class EditMain : MonoBehaviour
                 double l_BaseTextureSize = 4096.0f;
 
                 // スプライトのスケール指定 200:指定方法が分からないが挙動が該当する ※2015/6/8 確認済み
-                double l_Scale = 200 * StaticObj.m_mapHeight / (l_BaseTextureSize * MapVector2.oneMeter);
+                double l_Scale = 200 * StaticObj.m_mapHeight / (l_BaseTextureSize * MapVector2.ViewSize);
 
                 // 壁を座標左上に持ってきて拡縮
-                double l_PosWorldX = -2 * MapVector2.basePosXPx / MapVector2.oneMeter;
-                double l_PosWorldY = 2 * MapVector2.basePosYPx / MapVector2.oneMeter;
+                double l_PosWorldX = -2 * MapVector2.ViewPosX / MapVector2.ViewSize;
+                double l_PosWorldY = 2 * MapVector2.ViewPosY / MapVector2.ViewSize;
 
                 BackGroundHeightMap[i].transform.localScale = new Vector3((float)l_Scale, (float)l_Scale, 0.0f);
                 // The Z value of 10 places the walls behind the layers set at Z 0 in MoveBG.
@@ -303,17 +303,17 @@ public partial class EditMain : MonoBehaviour
         if ((m_isMapGuide == true) && (mp_commonBGSheBridge2F))
         {
             // 地図のスケール指定
-            double l_Scale = (MapVector2.proportion1Px * StaticObj.m_mapHeight) / (l_PrevWidth * MapVector2.oneMeter);
+            double l_Scale = (MapVector2.RootSize * StaticObj.m_mapHeight) / (l_PrevWidth * MapVector2.ViewSize);
 
             // 地図を座標左上に持ってきて拡縮
-            double l_PosWorldX = MapVector2.proportion1Px / MapVector2.oneMeter;
-            double l_PosWorldY = MapVector2.proportion1Px / MapVector2.oneMeter;
-            double l_PosWorldX2 = -MapVector2.basePosXPx * l_PosWorldX;
-            double l_PosWorldY2 = MapVector2.basePosYPx * l_PosWorldY;
+            double l_PosWorldX = MapVector2.RootSize / MapVector2.ViewSize;
+            double l_PosWorldY = MapVector2.RootSize / MapVector2.ViewSize;
+            double l_PosWorldX2 = -MapVector2.ViewPosX * l_PosWorldX;
+            double l_PosWorldY2 = MapVector2.ViewPosY * l_PosWorldY;
 
             mp_guideMapSprite.transform.localScale = new Vector3((float)l_Scale, (float)l_Scale, 0.0f);
-            // The guide map is lifted by two proportion1Px above the pan offset.
-            mp_guideMapSprite.transform.localPosition = new Vector3((float)l_PosWorldX2, (float)(l_PosWorldY2 + MapVector2.proportion1Px * 2.0), 10);
+            // The guide map is lifted by two RootSize above the pan offset.
+            mp_guideMapSprite.transform.localPosition = new Vector3((float)l_PosWorldX2, (float)(l_PosWorldY2 + MapVector2.RootSize * 2.0), 10);
         }
         return;
     }
@@ -345,15 +345,15 @@ public partial class EditMain : MonoBehaviour
         if (m_homeArrowMarker)
         {
             Point l_StartPoint = StaticObj.m_inputPath.GetMapPosOnTrack(false, Track.NULL, StaticObj.m_startPos, true, false);
-            m_homeArrowMarker.Move(l_StartPoint.x, l_StartPoint.y, StaticObj.m_inputPath.width1Px);
+            m_homeArrowMarker.Move(l_StartPoint.x, l_StartPoint.y, StaticObj.m_inputPath.MapRotation);
         }
 
         // ゴールを移動
         if (m_goalArrowMarker)
         {
             Point l_GoalPoint = StaticObj.m_inputPath.GetMapPosOnTrack(false, Track.NULL, StaticObj.m_oneWayGoalPos, true, false);
-            m_goalArrowMarker.Move(l_GoalPoint.x, l_GoalPoint.y, StaticObj.m_inputPath.width1Px);
-            m_goalArrowMarker.m_oneWay = StaticObj.IsOneWay;
+            m_goalArrowMarker.Move(l_GoalPoint.x, l_GoalPoint.y, StaticObj.m_inputPath.MapRotation);
+            m_goalArrowMarker.Disp = StaticObj.IsOneWay;
         }
 
         if (m_additiveSceneType == AdditiveSceneType.HOME_STRAIGHT_SELECT)
@@ -497,7 +497,7 @@ public partial class EditMain : MonoBehaviour
         Segment? l_CrrSeg = StaticObj.m_inputPath.GetSegment(m_selectSegmentId);
         if (l_CrrSeg.HasValue)
         {
-            if (l_CrrSeg.Value.isCurve)
+            if (l_CrrSeg.Value.IsCurve)
             {
                 // カーブ
                 if (StaticObj.m_inputPath.IsChangeCtoS(m_selectSegmentId))
@@ -604,15 +604,15 @@ public partial class EditMain : MonoBehaviour
     {
         // 初期化
         NoticeMessage.NoticeType l_NoticeType = NoticeMessage.NoticeType.EMPTY;
-        // A split piece must be longer than the no-collision grid size plus 0.01. With a grid of
-        // 1.0, a one-part curve needs length1 above 2.02.
-        double l_MinLengthMap = StaticObj.notColGridSize + 0.01;
+        // A split piece must be longer than the minimum segment length plus 0.01. With a minimum
+        // of 10, a one-part curve needs length1 above 20.02.
+        double l_MinLengthMap = StaticObj.m_minSegmentLength + 0.01;
 
         Segment? l_CrrSeg = StaticObj.m_inputPath.GetSegment(m_selectSegmentId);
 
         if (l_CrrSeg.HasValue)
         {
-            if (l_CrrSeg.Value.isCurve)
+            if (l_CrrSeg.Value.IsCurve)
             {
                 // 制御点数
                 if (StaticObj.m_inputPath.GetSegmentRemains() < 1)
@@ -936,7 +936,7 @@ public partial class EditMain : MonoBehaviour
         Segment? l_TargetSegment = StaticObj.m_inputPath.GetSegment(m_selectSegmentId);
         if (l_TargetSegment.HasValue)
         {
-            if (l_TargetSegment.Value.isCurve)
+            if (l_TargetSegment.Value.IsCurve)
             {
                 l_IsCurrentCurve = true;
                 // A curve that cannot be straightened gets no change entry. The tight and split
@@ -1028,11 +1028,6 @@ public partial class EditMain : MonoBehaviour
         m_menuItem = GameObject.Find("UI Root TrackEditor/PopupMenuPanel/PopupMenu");
         mp_menuBase = GameObject.Find("UI Root TrackEditor/PopupMenuPanel/PopupMenu/Container");
         m_popUpBottom = GameObject.Find("UI Root TrackEditor/PopupMenuPanel/PopupMenu/HitCancel");
-
-        m_lineToolStraight = false;
-        m_messageTimer = -1.0f;
-        m_over2sec = false;
-        m_over2secTimer = 0.0f;
     }
 
     // ============================
@@ -1073,8 +1068,15 @@ public partial class EditMain : MonoBehaviour
             m_homeStraightObj.SetActive(true);
         }
 
+        // The positions follow in MoveBG, which the smooth scroll runs every frame in this screen;
+        // the course may not be laid out yet at this point (a new home straight).
         DrawCourseLength(false);
-        MoveBG(false);
+
+        // The zone map button reports whether the zone map is on screen.
+        if (m_ZoneMapObject)
+        {
+            ed = m_ZoneMapObject.activeSelf;
+        }
 
         // The buttons of the layout window show the current tool, course end, tight, zone map and
         // photo state.
@@ -1179,11 +1181,13 @@ public partial class EditMain : MonoBehaviour
             }
         }
 
-        // バンク変更 (Layout sets the flag; the course heights depend on the bank)
+        // バンク変更 (Layout sets the flag; the course heights depend on the bank, which is saved
+        // with the course)
         if (StaticObj.isBankChanged)
         {
             StaticObj.isBankChanged = false;
             CalcLayout();
+            StaticObj.m_needSave = true;
         }
     }
 
@@ -1224,11 +1228,11 @@ public partial class EditMain : MonoBehaviour
         double l_CourseLength;
         if (isModify)
         {
-            l_CourseLength = StaticObj.m_modifyPath.lineLength;
+            l_CourseLength = StaticObj.m_modifyPath.CoursePointLength;
         }
         else
         {
-            l_CourseLength = StaticObj.m_inputPath.lineLength;
+            l_CourseLength = StaticObj.m_inputPath.CourseTotalLength;
         }
 
         double l_IsOneLenght = l_CourseLength;
@@ -1431,7 +1435,7 @@ public partial class EditMain : MonoBehaviour
             // way. Negating the angle and adding 270° points the flag along the segment.
             m_homeStraightObj.transform.localEulerAngles = new Vector3(0, 0, -l_Angle + 90.0f + 180.0f);
 
-            float l_SizeX = (float)(MapVector2.proportion1Px / MapVector2.oneMeter);
+            float l_SizeX = (float)(MapVector2.RootSize / MapVector2.ViewSize);
             m_homeStraightObj.transform.localScale = new Vector3(l_SizeX, l_SizeX, 0);
 
             // The flag sits at the midpoint of the first segment.
@@ -1469,7 +1473,7 @@ public partial class EditMain : MonoBehaviour
             pntPos.SetMapPos(l_AddPosX, l_AddPosY);
 
             double l_AddLength = MapVector2.GetSpriteRectSize(StaticObj.AddSpriteOffset);
-            double l_Mag = (float)(MapVector2.proportion1Px / MapVector2.oneMeter);
+            double l_Mag = (float)(MapVector2.RootSize / MapVector2.ViewSize);
             double l_Width = StaticObj.AddSpriteWidth * l_Mag;
 
             m_AddCollisionBox.SetRect(0, 0, (float)l_Width, (float)l_AddLength);
@@ -1516,7 +1520,7 @@ public partial class EditMain : MonoBehaviour
         {
             return;
         }
-        if (!StaticObj.m_isTutorialEnd)
+        if (StaticObj.IS_INITIAL_CREATE)
         {
             return;
         }

@@ -119,9 +119,9 @@ public partial class EditMain : MonoBehaviour
 
 		// Bit 2 of the selectable flags marks the first entry into item mode. It is cleared and
 		// saved to prefs, so the guide shows only once. The same is done for curbs with bit 1.
-		if ((StaticObj.m_selectableFlags & 2) > 0)
+		if ((StaticObj.INITIAL_EDIT_MASK & 2) > 0)
 		{
-			PlayerPrefs.SetInt("InitialEdit", StaticObj.m_selectableFlags - 2);
+			PlayerPrefs.SetInt("InitialEdit", StaticObj.INITIAL_EDIT_MASK - 2);
 			StaticObj.Initialize();
 			StaticObj.SceneLoadDone();
 			ActiveMapGuide(1);
@@ -137,9 +137,9 @@ public partial class EditMain : MonoBehaviour
 		if (StaticObj.mLoadingData == false) return;
 		if (IsMapGuideActive() == true) return; // マップガイド表示中のボタン無効化
 
-		if ((StaticObj.m_selectableFlags & 1) > 0)
+		if ((StaticObj.INITIAL_EDIT_MASK & 1) > 0)
 		{
-			PlayerPrefs.SetInt("InitialEdit", StaticObj.m_selectableFlags - 1);
+			PlayerPrefs.SetInt("InitialEdit", StaticObj.INITIAL_EDIT_MASK - 1);
 			StaticObj.Initialize();
 			StaticObj.SceneLoadDone();
 			ActiveMapGuide(2);
@@ -255,10 +255,10 @@ public partial class EditMain : MonoBehaviour
 			double tmpSize = StaticObj.m_mapHeight;
 			double straightLength = StaticObj.m_homeStraightLength * 2.0;
 			double h = (maxY - minY);
-			// Width is divided by RADIUS and the larger of the two spans is used. It is scaled by
+			// Width is divided by the aspect and the larger of the two spans is used. It is scaled by
 			// 1.8 and then clamped: at most the map height, at least twice the home-straight
 			// length. For example, a span of 100 becomes 180.
-			double w = (maxX - minX) / MapVector2.RADIUS;
+			double w = (maxX - minX) / MapVector2.DeviceAspect;
 			if (h < w) h = w;
 			h *= 1.8;
 			if (h > tmpSize) h = tmpSize;
@@ -932,7 +932,7 @@ public partial class EditMain : MonoBehaviour
 			{
 				// The cursor starts at the origin with the deco size and angle-fixed setting, and
 				// stays disabled until it is used.
-				m_itemCursor.Init(0.0, 0.0, StaticObj.m_decoCursorSize, StaticObj.IS_DECO_ANGLE_FIXED);
+				m_itemCursor.Init(0.0, 0.0, StaticObj.ITEM_VIEW_SIZE, StaticObj.ITEM_HIT_SIZE);
 				m_itemCursor.Disable();
 			}
 		}

@@ -63,10 +63,10 @@ public partial class EditMain : MonoBehaviour
 
         // The line meshes are rebuilt only when the map scale has moved more than 10% from the
         // scale they were built at; a ratio between 0.9 and 1.1 keeps the old meshes.
-        double num = this.ࠌ / Lorvaren.MapVector2.ࢮ;
+        double num = this.ࠌ / Lorvaren.MapVector2.ViewSize;
         if (num > 1.1 || num < 0.9)
         {
-            this.ࠌ = Lorvaren.MapVector2.ࢮ;
+            this.ࠌ = Lorvaren.MapVector2.ViewSize;
             StaticObj.m_inputPath.CreateItemLineMesh(ref ࢽ, ref ࡏ, ref ࣆ, TrackColor.color, CenterColor.color);
             StaticObj.m_inputPath.CreateCurbLineMesh(ref gn, ref ࡄ, TrackColor.color);
         }
@@ -582,10 +582,10 @@ public partial class EditMain : MonoBehaviour
                 {
                     // Zoom is only possible in this mode, so the 10% scale check is needed here
                     // and not during a plain scroll.
-                    double num = this.ࠌ / Lorvaren.MapVector2.ࢮ;
+                    double num = this.ࠌ / Lorvaren.MapVector2.ViewSize;
                     if (num > 1.1 || num < 0.9)
                     {
-                        this.ࠌ = Lorvaren.MapVector2.ࢮ;
+                        this.ࠌ = Lorvaren.MapVector2.ViewSize;
                         StaticObj.m_inputPath.CreateItemLineMesh(ref ࢽ, ref ࡏ, ref ࣆ, TrackColor.color, CenterColor.color);
                         StaticObj.m_inputPath.CreateCurbLineMesh(ref gn, ref ࡄ, TrackColor.color);
                     }
@@ -748,10 +748,10 @@ public partial class EditMain : MonoBehaviour
                 Lorvaren.MapVector2.SetViewPos(this.m_decoTouchInfoBefore.uq, this.m_decoTouchInfoBefore.ur);
                 if (StaticObj.IsMapZoomMode)
                 {
-                    double num = this.ࠌ / Lorvaren.MapVector2.ࢮ;
+                    double num = this.ࠌ / Lorvaren.MapVector2.ViewSize;
                     if (num > 1.1d || num < 0.9d)
                     {
-                        this.ࠌ = Lorvaren.MapVector2.ࢮ;
+                        this.ࠌ = Lorvaren.MapVector2.ViewSize;
                         StaticObj.m_inputPath.CreateItemLineMesh(ref ࢽ, ref ࡏ,
                             ref ࣆ, this.TrackColor.color, this.CenterColor.color);
                         StaticObj.m_inputPath.CreateCurbLineMesh(ref gn, ref ࡄ, TrackColor.color);

@@ -459,10 +459,10 @@ public partial class EditMain : MonoBehaviour
 			}
 		}
 		StaticObj.m_sceneryIndex = dataRaw.savedSceneryIndex;
-		StaticObj.m_roadWidthT = dataRaw.m_roadWidth;
-		StaticObj.m_saloonMode = dataRaw.m_layoutFixed;
-		StaticObj.m_randSeed = dataRaw.m_randSeed;
-		StaticObj.m_inputPath.m_curbWidth = dataRaw.m_curbWidth;
+		StaticObj.m_mapHeight = dataRaw.savedStageSize;
+		StaticObj.m_isLoop = dataRaw.savedIsLoop;
+		StaticObj.m_startTimeOfDay = dataRaw.savedTimeOfDay;
+		StaticObj.m_inputPath.m_cornerSpeedLevel = dataRaw.savedBank;
 		PathData pSave = dataRaw.savedPathData;
 		
 		for (int i = 0; i < pSave.m_numSegment; i += 1) {
@@ -480,7 +480,7 @@ public partial class EditMain : MonoBehaviour
 				m_addSprite.ToCurveMode();
 				continue;
 			}
-			if(segL.isCurve == true) {
+			if(segL.IsCurve == true) {
 				StaticObj.m_undoLayout.SetCurveWithAngle(
 					segL.endPos.x, segL.endPos.y, 
 					segL.endAngle, segL.isTight
@@ -498,7 +498,7 @@ public partial class EditMain : MonoBehaviour
 		CalcCrowdCount();
 		
 		StaticObj.m_undoLayout.Clear();
-		StaticObj.m_saved = false;
+		StaticObj.m_needSave = false;
 		StaticObj.m_saveDataManager.m_isNew = false;
 		return true;
 	}
@@ -586,7 +586,7 @@ public partial class EditMain : MonoBehaviour
 	
 	public void UpdateRoadWidthInfo () {
 		if (uilabelRoadWidth) {
-			uilabelRoadWidth.text = UnitManager.getMeterIntFt (StaticObj.m_roadWidthT);
+			uilabelRoadWidth.text = UnitManager.getMeterIntFt (StaticObj.TrackWidth_AB);
 		}
 	}
 
@@ -727,7 +727,7 @@ public partial class EditMain : MonoBehaviour
 			MapVector2.SetViewPos (m_decoTouchInfo.uq, m_decoTouchInfo.ur);
 			MoveBG ();
 		}
-		StaticObj.m_saved = true;
+		StaticObj.m_needSave = true;
 	}
 	
 	private void CalcLayout () {

@@ -87,7 +87,7 @@ public partial class EditMain : MonoBehaviour
 		// The scale is inversely proportional to xa and is divided by the reference scale. For
 		// example, with xa 2, 720 / ࢮ taken as 1, and a reference scale of 1, the photo scale is
 		// 360.
-		float scale = (float)( 1.0 / xa * 720.0 / MapVector2.ࢮ / goPhotoBase.transform.localScale.x );
+		float scale = (float)( 1.0 / xa * 720.0 / MapVector2.ViewSize / goPhotoBase.transform.localScale.x );
 		ࠄ.transform.localScale = new Vector3( scale, scale, 1.0f );
 		UITexture texture = ࠄ.transform.FindChild( "Photo" ).GetComponent<UITexture>() as UITexture;
 		texture.alpha = 1.0f;
@@ -430,8 +430,8 @@ public partial class EditMain : MonoBehaviour
 		// One extra unit is added per gap between rows. With 4 cells that adds 3.
 		height += ࢹ - 1;
 		ho.SetRect( 0, 0, (float)width, (float)height );
-		double minX = -( MapVector2.we * MapVector2.GetSpriteLocalPosition( 0.5 ) );
-		double maxX = MapVector2.we * MapVector2.GetSpriteLocalPosition( 0.5 ) - width;
+		double minX = -( MapVector2.DeviceAspect * MapVector2.GetSpriteLocalPosition( 0.5 ) );
+		double maxX = MapVector2.DeviceAspect * MapVector2.GetSpriteLocalPosition( 0.5 ) - width;
 		double minY = -MapVector2.GetSpriteLocalPosition( 0.5 ) + height;
 		double maxY = MapVector2.GetSpriteLocalPosition( 0.3958333333333333 );
 		// The menu opens up and to the left of the last touch and is clamped inside the screen
@@ -729,7 +729,7 @@ public partial class EditMain : MonoBehaviour
 	public void CreateTED()
 	{
 		bytesImage = null;
-		if( StaticObj.m_inputPath.SectionNumber <= 0 )
+		if( StaticObj.m_inputPath.m_numSegment <= 0 )
 		{
 			return;
 		}
@@ -766,7 +766,7 @@ public partial class EditMain : MonoBehaviour
 
 		// The four floats take offsets 16, 20, 24 and 28. Offset 28 is later overwritten with the
 		// course's real length.
-		MSWriter.Write( (float)StaticObj.m_field_width );
+		MSWriter.Write( (float)StaticObj.m_mapWidth );
 		MSWriter.Write( (float)StaticObj.m_TrackWidth_A );
 		MSWriter.Write( (float)StaticObj.m_TrackWidth_B );
 		MSWriter.Write( (float)0 );				// trackColor
@@ -775,14 +775,14 @@ public partial class EditMain : MonoBehaviour
 		createTime.SetDateTime( tedConvertDateTime );
 		MSWriter.Write( createTime.GetRawData() );				// データ出力日時
 
-		UInt32 isHomeStraight = (UInt32)( StaticObj.m_isHomeStraight ? 1 : 0 );
+		UInt32 isHomeStraight = (UInt32)( StaticObj.m_isLoop ? 1 : 0 );
 		MSWriter.Write( isHomeStraight );				// 1:HomeStraight, 0:ONE WAY
 		MSWriter.Write( (int)0 );						// 静的物体数
 		MSWriter.Write( (int)0 );						// ブレードライン数(バナーフラッグ数)
 
 		// CourseLength!!!
-		double courseLength = StaticObj.m_inputPath.Length;
-		if( StaticObj.m_isHomeStraight )
+		double courseLength = StaticObj.m_inputPath.CourseTotalLength;
+		if( StaticObj.m_isLoop )
 		{
 			if( courseLength < StaticObj.m_homeStraightLength )
 			{
@@ -805,7 +805,7 @@ public partial class EditMain : MonoBehaviour
 		// ダミーコースを含まないコースの実長さ
 		double pos_without_checkpoint = StaticObj.m_inputPath.GetVposIncludeHeight();
 		double pos_offset = 0.0f;
-		if( StaticObj.m_isHomeStraight == false )
+		if( StaticObj.m_isLoop == false )
 		{
 			pos_offset = StaticObj.m_inputPath.GetVposIncludeHeight( StaticObj.m_oneWayDummyLength );
 		}
@@ -820,7 +820,7 @@ public partial class EditMain : MonoBehaviour
 		double goalPos = 0.0f;
 		// Only one-way courses get a goal value. A home straight leaves offset 60 as it was and
 		// uses 0 in the log.
-		if( StaticObj.m_isHomeStraight == false )
+		if( StaticObj.m_isLoop == false )
 		{
 			goalPos = StaticObj.m_inputPath.GetVposIncludeHeight( StaticObj.m_oneWayGoalPos );
 			goalPos -= pos_offset;
@@ -871,7 +871,7 @@ public partial class EditMain : MonoBehaviour
 		if( tedSeekRoadCheckpoint_Size == 0 )
 		{
 		    double endgaolPos = 0.0f;
-			if( StaticObj.m_isHomeStraight )
+			if( StaticObj.m_isLoop )
 			{
 			    endgaolPos = pos_without_checkpoint;
 			}
@@ -941,7 +941,7 @@ public partial class EditMain : MonoBehaviour
 		{
 			// The file name has a one-second timestamp, so two saves within the same second
 			// replace each other.
-			path = CompanionPlugin.Instance.GetSaveTEDDataPath() + "/";
+			path = CompanionPlugin.Instance.GetDebugTedPath() + "/";
 		}
 		////////
 		// バイナリをファイルに書き込み

@@ -19,16 +19,9 @@ public partial class EditMain : MonoBehaviour
     {
         // 読み込んだコースはすぐに編集できる
         StaticObj.mLoadingData = true;
-        StaticObj.m_isHomeStraight = true;
 
         // .Binからコース、デコレーション、写真の情報を読み込む
-        if (Load())
-        {
-            // The road width saved with the course is the one the track is laid out with; the
-            // redraw in UpdateLoading recalculates the layout with it.
-            StaticObj.m_roadWidth = StaticObj.m_roadWidthT;
-            StaticObj.TrackWidth_AB = StaticObj.m_roadWidthT;
-        }
+        Load();
     }
 
     // ============================
@@ -55,7 +48,7 @@ public partial class EditMain : MonoBehaviour
         // The course was built while the undo callback was off, so it is drawn here the way every
         // layout change is drawn. Drawing marks the course as changed, which loading is not.
         callBackUndo(UndoSys.CommandType.NULL, null);
-        StaticObj.m_saved = false;
+        StaticObj.m_needSave = false;
         ButtonFit();
     }
 
@@ -385,19 +378,14 @@ public partial class EditMain : MonoBehaviour
 
     /// <summary>
     /// The course's first segment: a main straight of the scenery's home straight length centred
-    /// on (x, y) and heading along angle, laid with the road width just chosen. The editor then
-    /// moves to the layout screen.
+    /// on (x, y) and heading along angle, laid with the road width just chosen
+    /// (StaticObj.TrackWidth_AB). The editor then moves to the layout screen.
     /// </summary>
     private void SetNewHomeStraight(double x, double y, double angle)
     {
         // ホームストレート画面のExit/Completeはもう受け付けない
         StaticObj.tightwinding_add_flag = false;
         StaticObj.mLoadingData = true;
-        StaticObj.m_isHomeStraight = true;
-
-        // 選んだ道幅
-        StaticObj.m_roadWidthT = StaticObj.m_roadWidth;
-        StaticObj.TrackWidth_AB = StaticObj.m_roadWidth;
 
         Point half = Point.fromPolar(StaticObj.m_homeStraightLength * 0.5, angle);
         StaticObj.m_undoLayout.SetMainStraight(x - half.x, y - half.y, x + half.x, y + half.y, false);
@@ -413,9 +401,9 @@ public partial class EditMain : MonoBehaviour
         ButtonFit();
 
         // 初めてのレイアウトではマップガイドを表示する
-        if ((StaticObj.m_selectableFlags & 4) > 0)
+        if ((StaticObj.INITIAL_EDIT_MASK & 4) > 0)
         {
-            PlayerPrefs.SetInt("InitialEdit", StaticObj.m_selectableFlags - 4);
+            PlayerPrefs.SetInt("InitialEdit", StaticObj.INITIAL_EDIT_MASK - 4);
             StaticObj.Initialize();
             StaticObj.SceneLoadDone();
             ActiveMapGuide(0);

@@ -316,9 +316,9 @@ public partial class EditMain : MonoBehaviour
             additiveScene.AddUIRoot("UI Root Photo");
             m_additiveSceneDict[AdditiveSceneType.PHOTO] = additiveScene;
         }
-        // The map guide scene exists only when m_newMapLoad is above zero. Code that uses it must
-        // allow for it being absent.
-        if (StaticObj.m_newMapLoad > 0)
+        // The map guide scene exists only while a first-time guide is left in INITIAL_EDIT_MASK.
+        // Code that uses it must allow for it being absent.
+        if (StaticObj.INITIAL_EDIT_MASK > 0)
         {
             AdditiveScene additiveScene = new AdditiveScene("220_MapGuide");
             additiveScene.AddUIRoot("UI Root MapGuide");
