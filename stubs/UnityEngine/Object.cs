@@ -230,7 +230,14 @@ namespace UnityEngine
 		public Component GetComponent(Type type)
 		{
 			foreach (Component c in m_components) if (Alive(c) && type.IsInstanceOfType(c)) return c;
-			return AddComponent(type);
+			return Attach(type);
+		}
+		// A script the scene or prefab would hold: it has had its Awake, even under an inactive parent.
+		Component Attach(Type type)
+		{
+			Component c = AddComponent(type);
+			if (c is MonoBehaviour mb && !mb.m_awoken) { mb.m_awoken = true; Player.Call(mb, "Awake"); }
+			return c;
 		}
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
 		public Component GetComponent(string type)
@@ -238,7 +245,7 @@ namespace UnityEngine
 			foreach (Component c in m_components)
 				for (Type ct = c.GetType(); Alive(c) && ct != null; ct = ct.BaseType) if (ct.Name == type) return c;
 			Type t = Player.FindComponentType(type);
-			return t == null ? null : AddComponent(t);
+			return t == null ? null : Attach(t);
 		}
 		public T[] GetComponents<T>() { return m_components.Where(c => Alive(c) && c is T).Cast<T>().ToArray(); }
 		public T GetComponentInParent<T>()
