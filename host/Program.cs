@@ -12,7 +12,7 @@ public static class Host
     // Each scene: the objects Unity's scene file would hold, with the scripts that run on their own.
     public static readonly Dictionary<string, Action> SceneTable = new Dictionary<string, Action>
     {
-        { "400_CourseList", () => { SortLabels(); Add<CourseList>("UI Root CourseList"); } },
+        { "400_CourseList", () => { SortLabels(); GameObject.Find("/UI Root CourseList/Window/Footer/Execute/Label").GetComponent<UILabel>(); Add<CourseList>("UI Root CourseList"); } },
         { "110_ScenerySelect", () => { SceneryCards(); Add<ScenerySelectMain>("UI Root ScenerySelect"); } },
         { "120_ScenerySelectTest", () => { SceneryCards(); Add<ScenerySelectTestMain>("UI Root ScenerySelect"); } },
         { "130_Welcome", () => Add<Welcome>("UI Root Welcome") },
@@ -25,7 +25,7 @@ public static class Host
         { "208_Photo", () => Add<Photo>("UI Root Photo") },
         { "231_MessageBox", () => Add<MessageBox>("UI Root MessageBox") },
         { "220_MapGuide", () => GameObject.Find("/UI Root MapGuide") },
-        { "300_Options", () => Add<Options>("UI Root Options") },
+        { "300_Options", () => { GameObject.Find("/UI Root Options/Popup/Item/Label").GetComponent<UILocalize>(); Add<Options>("UI Root Options"); } },
         { "301_License", () => Add<License>("UI Root License") },
     };
 
@@ -128,6 +128,7 @@ public static class Host
                 Player.Frame();
                 break;
             case "pick": jp.co.lorvaren.companionplugin.CompanionFunc.PickPath = string.Join(" ", w.Skip(1)); break;
+            case "account": jp.co.lorvaren.companionplugin.CompanionFunc.UserName = w.Length > 1 ? w[1] : null; break;
             case "wait": System.Threading.Thread.Sleep(int.Parse(w[1])); Player.Frame(); break;
             case "show": Show(output); break;
             case "ls":

@@ -109,6 +109,7 @@ public class DialogManager
 	}
 	public void Close() {
 		GameObject.Destroy( m_instance );
+		m_instance = null;
 	}
 
 	/// <summary>

@@ -172,6 +172,7 @@ public partial class EditMain : MonoBehaviour
             title.text = Localization.Get("PHOTO_TITLE");
             message.text = Localization.Get("PHOTO_MESSAGE");
 		}
+		StaticObj.m_bEnablePhotoScene = true;
 	}
 
 	private void DeactivePhoto()
@@ -187,6 +188,7 @@ public partial class EditMain : MonoBehaviour
 		}
 
 		hg = null;
+		StaticObj.m_bEnablePhotoScene = false;
 	}
 
 	private void UpdatePhoto()
@@ -355,7 +357,7 @@ public partial class EditMain : MonoBehaviour
 
 	public void ApplyPhotoInfo()
 	{
-		// This restores the values stored by the last gesture, which Save also writes.
+		// This restores the values stored by the last gesture or loaded with the course.
 		ࠄ.transform.localPosition = hk;
 		ࠄ.transform.localEulerAngles = ࡉ;
 		ࠄ.transform.localScale = hl;
@@ -508,14 +510,14 @@ public partial class EditMain : MonoBehaviour
 			{
 				RawData raw = new RawData( id );
 				fsRaw = new FileStream( rawPath, FileMode.Create, FileAccess.Write );
-				// The photo placement is saved only when a photo name is set. It is taken from the
-				// last two-finger gesture values, not read back from the transform.
+				// The photo placement is saved only when a photo name is set. It is read back from
+				// the transform, so a one-finger move is kept as well as a two-finger gesture.
 				if( strPhotoName != string.Empty )
 				{
 					raw.savedPhotoComment = strPhotoName;
-					raw.savedCameraPos = hk;
-					raw.savedCameraLookAt = ࡉ;
-					raw.savedCameraUp = hl;
+					raw.savedCameraPos = ࠄ.transform.localPosition;
+					raw.savedCameraLookAt = ࠄ.transform.localEulerAngles;
+					raw.savedCameraUp = ࠄ.transform.localScale;
 				}
 				isRawSuccessed = raw.Save( ref fsRaw, false );
 			}

@@ -41,7 +41,6 @@ public partial class EditMain : MonoBehaviour
         }
 
         // レイアウト画面へ
-        TouchEventOn();
         ChangeModeSprite(true, false);
         ChangeScene(AdditiveSceneType.LAYOUT);
 
@@ -72,8 +71,6 @@ public partial class EditMain : MonoBehaviour
         Lorvaren.Map.SmoothScroll = true;
         m_homeTouchFirst = -1000;
         m_homeTouchSecond = -1000;
-        m_addSprite.Disabled();
-        TouchEventOn();
         if (HomeSelectScript)
         {
             HomeSelectScript.UpdatePos();
@@ -220,8 +217,6 @@ public partial class EditMain : MonoBehaviour
         m_homeTouchFirst = -1000;
         m_homeTouchSecond = -1000;
         m_homeCreateGrab = false;
-        m_addSprite.Disabled();
-        TouchEventOn();
         if (HomeCreateScript)
         {
             HomeCreateScript.MoveSprite();
@@ -364,12 +359,7 @@ public partial class EditMain : MonoBehaviour
     // 作成したホームストレートでコースを始める
     public void CreateNewHomeStraight(double x, double y, double angle)
     {
-        // The straight is drawn by the course from now on, and the top controls hidden on the
-        // create screen come back for the layout.
-        if (m_homeStraightObj)
-        {
-            m_homeStraightObj.SetActive(false);
-        }
+        // The top controls hidden on the create screen come back for the layout.
         m_getHeightMap.SetActive(true);
         m_measureRootObj.SetActive(true);
 
@@ -389,7 +379,6 @@ public partial class EditMain : MonoBehaviour
 
         Point half = Point.fromPolar(StaticObj.m_homeStraightLength * 0.5, angle);
         StaticObj.m_undoLayout.SetMainStraight(x - half.x, y - half.y, x + half.x, y + half.y, false);
-        m_addSprite.ToCurveMode();
 
         // レイアウト画面へ
         ChangeModeSprite(true, false);

@@ -32,8 +32,10 @@ public class Tutorial : MonoBehaviour {
     /// </summary>
     public void OnNext() 
     {
-        // On the last page, Next hides the tutorial instead of moving to another page.
+        // On the last page, Next hides the tutorial instead of moving to another page and gives the
+        // back key back to the scenery select.
         if( m_current == m_contentLists.Count-1) {
+            StaticObj.m_android_backbutton = false;
             gameObject.SetActive( false);
             return;
         }

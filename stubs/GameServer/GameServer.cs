@@ -119,6 +119,7 @@ public class GameServer
 			if (RefuseResult != null) { Answer(response, 400, new Dictionary<string, object> { { "result", RefuseResult.Value } }, null); return; }
 			if (!form.TryGetValue("data", out object data) || !(data is byte[]) || !form.TryGetValue("title", out object title)) { Answer(response, 400, null, null); return; }
 			int n = 1;
+			Directory.CreateDirectory(Folder);
 			while (File.Exists(Path.Combine(Folder, n + ".ted"))) n++;
 			File.WriteAllBytes(Path.Combine(Folder, n + ".ted"), (byte[])data);
 			File.WriteAllText(Path.Combine(Folder, n + ".title"), (string)title);

@@ -86,6 +86,7 @@ namespace UnityEngine
 
 		public static void Reset()
 		{
+			foreach (GameObject go in s_objects) { go.m_destroyed = true; foreach (Component c in go.m_components) c.m_destroyed = true; }  // references kept in statics are gone, as in a new run
 			s_objects.Clear();
 			s_destroyQueue.Clear();
 			s_coroutines.Clear();

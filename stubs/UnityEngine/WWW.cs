@@ -1,4 +1,4 @@
-// Stands in for the Unity engine: WWW (real HTTP through HttpClient, run in the background) and WWWForm.
+// Stands in for the Unity engine: WWW (real HTTP through HttpClient, run in the background; a local file is read at once) and WWWForm.
 // WWW.HostMap maps a host name to a loopback address, like a hosts file; other hosts are not reached.
 using System;
 using System.Collections.Generic;
@@ -36,7 +36,8 @@ namespace UnityEngine
 			this.url = url;
 			bytes = new byte[0];
 			responseHeaders = new Dictionary<string, string>();
-			Task.Run(() => Send(postData, headers));
+			if (url.StartsWith("file://")) Send(postData, headers);
+			else Task.Run(() => Send(postData, headers));
 		}
 
 		public string text

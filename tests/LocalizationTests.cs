@@ -1,0 +1,53 @@
+using jp.co.lorvaren.companionplugin;
+using UnityEngine;
+using Xunit;
+
+// The language switch of the Options screen and the texts it formats.
+public class LocalizationTests
+{
+    static void PickLanguage(Game game, string code)
+    {
+        game.Run("click Options ShowPopup", "frames 3", "click Options OnClickLanguage /UI Root Options/Popup/Grid/" + code, "frames 1");
+    }
+
+    [Fact]
+    public void LanguageSwitchSetsNumberFormatAndLengthUnit()
+    {
+        using (var game = new Game())
+        {
+            game.Run("click CourseList Options", "frames 3");
+            PickLanguage(game, "FR");
+            Assert.Equal("FR", Localization.language);
+            Assert.Contains("ChangeLanguage/Label: French", game.Show());
+            Assert.False(UnitManager.isMiles());
+            Assert.Equal("12 345 m", UnitManager.getMeterIntFt(12345));
+            Assert.Equal("12,35 km", UnitManager.getKMeterMiles(12345));
+
+            // '-' as the thousands mark means no grouping.
+            PickLanguage(game, "ES");
+            Assert.Equal("12345 m", UnitManager.getMeterIntFt(12345));
+
+            PickLanguage(game, "US");
+            Assert.Equal(1, PlayerPrefs.GetInt("LengthUnit"));
+            Assert.True(UnitManager.isMiles());
+            Assert.Equal("3,281 ft", UnitManager.getMeterIntFt(1000));
+            Assert.Equal("10.00 miles", UnitManager.getKMeterMiles(16093.44));
+        }
+    }
+
+    [Fact]
+    public void SigninShowsSignedInAsTheName()
+    {
+        CompanionFunc.UserName = "alice";
+        try
+        {
+            using (var game = new Game())
+            {
+                game.Run("click CourseList Options", "frames 3", "click Options ButtonSignin");
+                for (int i = 0; i < 50 && !game.Show().Contains("LoginUser: "); i++) game.Run("wait 100");
+                Assert.Contains("UI Root Options/Window/LoginUser: Signed in as alice", game.Show());
+            }
+        }
+        finally { CompanionFunc.UserName = null; }
+    }
+}

@@ -1,0 +1,143 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using Xunit;
+using jp.co.lorvaren.companionplugin;
+
+// Sign-in, upload and export against the stand-in game server on loopback (jobs 13, 23, 24).
+public class OnlineTests : IDisposable
+{
+    const string Dialog = "/Companion Plugin/Dialog(Clone)/Dialog/Dialog/";
+    readonly Game game = new Game();
+
+    // The plug-in keeps its sign-in state in statics, as it would for the whole run of the app: start and end signed out.
+    public OnlineTests() { CompanionPlugin.Instance.Signout(); }
+
+    public void Dispose()
+    {
+        CompanionPlugin.Instance.Signout();
+        CompanionFunc.UserName = null;
+        GameServer.AuthError = null;
+        GameServer.RefuseResult = null;
+        game.Dispose();
+    }
+
+    static string At(double x, double y)
+    {
+        var v = new Lorvaren.MapVector2();
+        v.SetMapPos(x, y);
+        return v.DeviceX.ToString(CultureInfo.InvariantCulture) + " " + v.DeviceY.ToString(CultureInfo.InvariantCulture);
+    }
+
+    // Drags the add pin to the map point (x, y); the first drag event only takes hold.
+    void Add(double x, double y)
+    {
+        var pin = GameObject.Find("UI Root TrackEditor/RootContainer/Add").GetComponent<Lorvaren.AddSprite>();
+        string from = pin.GetDeviceX().ToString(CultureInfo.InvariantCulture) + " " + pin.GetDeviceY().ToString(CultureInfo.InvariantCulture);
+        game.Run("press " + from, "drag " + from, "drag " + At(x, y), "release", "frames 2");
+    }
+
+    // A closed course laid with the add pin round home straight 1: two curves, two straights, two curves, the last
+    // one onto the start.
+    void BuildLoop()
+    {
+        game.Run("click CourseList NewCourse", "frames 3", "click ScenerySelectMain SelectScenery1", "frames 5",
+            "click HomeSelect Selected 0", "frames 2", "click HomeSelect WidthOK", "frames 5", "tap /UI Root MapGuide/Container/Footer/Button");
+        Add(350, -1350);
+        Add(200, -1200);
+        game.Run("click Layout ButtonLayoutLineTool");
+        Add(-200, -1200);
+        Add(-350, -1350);
+        Add(-200, -1500);
+        Assert.True(StaticObj.m_isLoop);
+    }
+
+    // Answers come in real time: waits until the dialog has its OK button (or is gone) and returns what it says.
+    string Answer()
+    {
+        for (int i = 0; i < 100 && StaticObj.m_dialogManager.isActive() && StaticObj.m_dialogManager.getCurrentMode() != DialogManager.DialogMode.OK; i++)
+            game.Run("wait 100");
+        return StaticObj.m_dialogManager.isActive() ? GameObject.Find(Dialog + "Message").GetComponent<UILabel>().text : null;
+    }
+
+    static string Inflate(byte[] data)
+    {
+        using (var z = new ZLibStream(new MemoryStream(data), CompressionMode.Decompress))
+        using (var r = new StreamReader(z, Encoding.ASCII))
+            return r.ReadToEnd();
+    }
+
+    [Fact]
+    public void UploadSignsInSendsTheDeflatedCourseAndMarksItInTheList()
+    {
+        game.Run("account alice");
+        BuildLoop();
+        string[] before = Directory.CreateDirectory(GameServer.Current.Folder).GetFiles("*.ted").Select(f => f.FullName).ToArray();
+        game.Run("click EditMain ButtonUpload", "tap " + Dialog + "Button_YES", "frames 2");
+        Assert.Equal(Lorvaren.StaticText.UPLOAD_SUCCESS, Answer());
+        string ted = Directory.GetFiles(GameServer.Current.Folder, "*.ted").Except(before).Single();
+        Assert.StartsWith("GT6TED", Inflate(File.ReadAllBytes(ted)));
+        string id = StaticObj.m_saveDataManager.GetCurrentUniqueID();
+        Assert.Equal(StaticObj.m_saveDataManager.GetCurrentMetaData().m_courseName, File.ReadAllText(Path.ChangeExtension(ted, ".title")));
+
+        game.Run("tap " + Dialog + "Button_OK", "frames 60", "click EditMain ButtonExit", "frames 5");
+        Assert.Contains("scene 400_CourseList", game.Show());
+        Transform row = game.Script<CourseListItem>().transform;
+        Assert.Equal(id, PlayerPrefs.GetString("Uploaded"));
+        Assert.Contains(row.Cast<Transform>(), c => c.name == "Uploaded" && c.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void UploadRefusedByTheServerShowsItsError()
+    {
+        game.Run("account alice");
+        GameServer.RefuseResult = 1;
+        BuildLoop();
+        game.Run("click EditMain ButtonUpload", "tap " + Dialog + "Button_YES", "frames 2");
+        Assert.Equal(Localization.Get("ERROR_TOO_MANY_TRACKS"), Answer());
+        Assert.False(CompanionPlugin.Instance.IsSignin());
+        Assert.Equal("", PlayerPrefs.GetString("Uploaded"));
+    }
+
+    [Fact]
+    public void ExportWritesTheDeflatedCourseToTheTedFolder()
+    {
+        BuildLoop();
+        game.Run("click EditMain Convert_n_Save");
+        string ted = Directory.GetFiles(CompanionPlugin.Instance.GetDebugTedPath(), "GT6_1_*.ted").Single();
+        Assert.StartsWith("GT6TED", Inflate(File.ReadAllBytes(ted)));
+    }
+
+    [Fact]
+    public void OptionsSignsInShowsTheNameAndSignsOut()
+    {
+        game.Run("account alice", "click CourseList Options", "frames 3", "click Options ButtonSignin");
+        Assert.Null(Answer());
+        Assert.Contains("LoginUser: " + string.Format(Localization.Get("SIGNED_IN_AS"), "alice"), game.Show());
+        Assert.Contains("Signin/Label: " + Localization.Get("OPTION_BUTTON_SIGNOUT"), game.Show());
+        game.Run("click Options ButtonSignin");
+        Assert.False(CompanionPlugin.Instance.IsSignin());
+        Assert.DoesNotContain("LoginUser: ", game.Show());
+        Assert.Contains("Signin/Label: " + Localization.Get("OPTION_BUTTON_SIGNIN"), game.Show());
+    }
+
+    [Fact]
+    public void RefusedSigninLeavesTheUserSignedOut()
+    {
+        // No account on the phone: the sign-in fails and its dialog closes.
+        game.Run("click CourseList Options", "frames 3", "click Options ButtonSignin", "frames 2");
+        Assert.False(StaticObj.m_dialogManager.isActive());
+        Assert.False(CompanionPlugin.Instance.IsSignin());
+        // The server refuses a banned account: the error dialog names the reason.
+        GameServer.AuthError = 9;
+        game.Run("account alice");
+        game.Run("click Options ButtonSignin");
+        Assert.Equal(Localization.Get("YOUR_ACCOUNT_IS_BANNED"), Answer());
+        Assert.False(CompanionPlugin.Instance.IsSignin());
+        Assert.DoesNotContain("LoginUser: ", game.Show());
+    }
+}
