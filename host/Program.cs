@@ -18,10 +18,10 @@ public static class Host
         { "130_Welcome", () => Add<Welcome>("UI Root Welcome") },
         { "131_Tutorial", () => { TutorialPages(); Add<Tutorial>("UI Root Tutorial"); } },
         { "201_TrackEditor", () => { Add<EditMain>("EditMain"); Add<PrintNotice>("UI Root TrackEditor"); } },
-        { "203_Layout", () => Add<Layout>("UI Root Layout") },
+        { "203_Layout", () => Slider(Add<Layout>("UI Root Layout").BankChanged, "/UI Root Layout/RootContainer/BankWindow/Control - Colored Slider") },
         { "204_Decorate", () => Add<Decorate>("UI Root Decorate") },
-        { "206_HomeStraightSelect", () => Add<HomeSelect>("UI Root HomeStraight Select/HomeSelect") },
-        { "207_HomeStraightCreate", () => Add<HomeCreate>("UI Root HomeStraight Create") },
+        { "206_HomeStraightSelect", () => Slider(Add<HomeSelect>("UI Root HomeStraight Select/HomeSelect").WidthChanged, "/UI Root HomeStraight Select/HomeSelect/WidthWindow/Slider") },
+        { "207_HomeStraightCreate", () => Slider(Add<HomeCreate>("UI Root HomeStraight Create").WidthChanged, "/UI Root HomeStraight Create/RootContainer/WidthWindow/Control - Colored Slider") },
         { "208_Photo", () => Add<Photo>("UI Root Photo") },
         { "231_MessageBox", () => Add<MessageBox>("UI Root MessageBox") },
         { "220_MapGuide", () => GameObject.Find("/UI Root MapGuide") },
@@ -32,6 +32,12 @@ public static class Host
     static T Add<T>(string path) where T : Component
     {
         return GameObject.Find(path).GetComponent<T>();
+    }
+
+    // A slider the scene wires to its handler.
+    static void Slider(EventDelegate.Callback changed, string path)
+    {
+        EventDelegate.Add(GameObject.Find(path).GetComponent<UIProgressBar>().onChange, changed);
     }
 
     // The texts the sort popup's items hold in the scene.
@@ -90,7 +96,8 @@ public static class Host
         Player.Frame();
     }
 
-    static Vector2 s_touch;
+    static readonly Vector2[] s_touch = new Vector2[2];
+    static readonly bool[] s_down = new bool[2];
     static GameObject s_target;
 
     // Runs one command; returns false on quit.
@@ -106,45 +113,53 @@ public static class Host
             case "click": Click(w[1], w[2], w.Length > 3 ? string.Join(" ", w.Skip(3)) : null); Player.Frame(); break;
             case "tap": UIEventListener.Click(GameObject.Find(string.Join(" ", w.Skip(1)))); Player.Frame(); break;
             case "press":
-                s_touch = new Vector2(float.Parse(w[1]), float.Parse(w[2]));
-                s_target = w.Length > 3 ? GameObject.Find(string.Join(" ", w.Skip(3))) : UICamera.fallThrough;
-                Touch(true);
+            case "press2":
+                int f = w[0] == "press" ? 0 : 1;
+                s_touch[f] = new Vector2(float.Parse(w[1]), float.Parse(w[2]));
+                if (f == 0) s_target = w.Length > 3 ? GameObject.Find(string.Join(" ", w.Skip(3))) : UICamera.fallThrough;
+                Touch(f, true);
                 if (s_target != null) s_target.SendMessage("OnPress", true);
                 Player.Frame();
                 break;
             case "drag":
+            case "drag2":
+                f = w[0] == "drag" ? 0 : 1;
                 Vector2 to = new Vector2(float.Parse(w[1]), float.Parse(w[2]));
-                Vector2 delta = to - s_touch;
-                s_touch = to;
-                Touch(true);
+                Vector2 delta = to - s_touch[f];
+                s_touch[f] = to;
+                Touch(f, true);
                 if (s_target != null) s_target.SendMessage("OnDrag", delta);
                 Player.Frame();
                 break;
             case "release":
-                Touch(true);
+            case "release2":
+                f = w[0] == "release" ? 0 : 1;
+                Touch(f, true);
                 if (s_target != null) s_target.SendMessage("OnPress", false);
-                Touch(false);
-                s_target = null;
+                Touch(f, false);
+                if (f == 0) s_target = null;
                 Player.Frame();
                 break;
+            case "slide": GameObject.Find(string.Join(" ", w.Skip(2))).GetComponent<UIProgressBar>().value = float.Parse(w[1]); Player.Frame(); break;
             case "pick": jp.co.lorvaren.companionplugin.CompanionFunc.PickPath = string.Join(" ", w.Skip(1)); break;
             case "account": jp.co.lorvaren.companionplugin.CompanionFunc.UserName = w.Length > 1 ? w[1] : null; break;
             case "wait": System.Threading.Thread.Sleep(int.Parse(w[1])); Player.Frame(); break;
             case "show": Show(output); break;
             case "ls":
-                foreach (string f in Directory.GetFiles(Application.persistentDataPath).OrderBy(f => f))
-                    output.WriteLine(Path.GetFileName(f) + " " + new FileInfo(f).Length);
+                foreach (string file in Directory.GetFiles(Application.persistentDataPath).OrderBy(n => n))
+                    output.WriteLine(Path.GetFileName(file) + " " + new FileInfo(file).Length);
                 break;
             default: output.WriteLine("unknown command: " + w[0]); break;
         }
         return !Player.QuitRequested;
     }
 
-    static void Touch(bool down)
+    // Finger f's touch, made current as NGUI does while it sends the event; Input holds the fingers that are down.
+    static void Touch(int f, bool down)
     {
-        UICamera.SetTouch(0, s_touch, down);
-        if (down) Input.SetTouches(new Touch { fingerId = 0, position = s_touch });
-        else Input.SetTouches();
+        s_down[f] = down;
+        UICamera.SetTouch(f, s_touch[f], down, s_target);
+        Input.SetTouches(Enumerable.Range(0, 2).Where(i => s_down[i]).Select(i => new Touch { fingerId = i, position = s_touch[i] }).ToArray());
     }
 
     // `click Script[#n] Method [arg]`: calls a method of the n-th live script of that type, as an
@@ -192,7 +207,15 @@ public static class Host
         string line;
         while (!Player.QuitRequested && (line = Console.ReadLine()) != null)
         {
-            if (!Command(line, Console.Out)) break;
+            try
+            {
+                if (!Command(line, Console.Out)) break;
+            }
+            catch (Exception e)
+            {
+                // As the player does, an exception in a handler is logged and the program goes on.
+                Console.Error.WriteLine((e as TargetInvocationException)?.InnerException ?? e);
+            }
         }
         Console.WriteLine("quit");
         return 0;

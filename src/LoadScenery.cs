@@ -303,9 +303,6 @@ public partial class LoadScenery
 						}
 					}
 				}
-				// A one-way course starts where the one-way start units end on the home straight;
-				// the part before them is the dummy that the saved course leaves out.
-				StaticObj.m_oneWayDummyLength = StaticObj.m_homeStraightLength - StaticObj.m_oneWayStartLength;
 
                 if(m_bSceneryJpegOpen)
                 {

@@ -6,7 +6,6 @@
 // UnitySendMessage to "Companion Plugin" from another thread, so they arrive at the next frame.
 using System;
 using System.IO;
-using System.Threading.Tasks;
 using UnityEngine;
 
 namespace jp.co.lorvaren.companionplugin
@@ -96,7 +95,9 @@ namespace jp.co.lorvaren.companionplugin
 		// The Java side calls back from its own thread.
 		static void Send(string method, string arg)
 		{
-			Task.Run(() => Player.UnitySendMessage("Companion Plugin", method, arg)).Wait();
+			var thread = new System.Threading.Thread(() => Player.UnitySendMessage("Companion Plugin", method, arg));
+			thread.Start();
+			thread.Join();
 		}
 	}
 }
