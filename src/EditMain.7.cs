@@ -33,7 +33,7 @@ public partial class EditMain : MonoBehaviour
         if (strPhotoName != string.Empty && ReadTexture(strPhotoName, true))
         {
             // ReadTexture resets the photo's transform; the saved placement is put back and kept
-            // as the values the next Save writes.
+            // as the values the next gesture starts from.
             hk = vLoadPath_Pos;
             ࡉ = vLaodPath_Angle;
             hl = vLoadPath_Scale;

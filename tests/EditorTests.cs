@@ -103,6 +103,35 @@ public class EditorTests
     }
 
     [Fact]
+    public void HomeStraightCreatePlacesTheStraightWhereItIsDraggedWithTheChosenWidth()
+    {
+        // Nothing in the program sets this flag (see the issue); the create screen is reached with it.
+        StaticObj.m_isCourseCreate = true;
+        try
+        {
+            using (var game = new Game().Run("click CourseList NewCourse", "frames 3", "click ScenerySelectMain SelectScenery1", "frames 5"))
+            {
+                Assert.Contains("root UI Root HomeStraight Create", game.Show());
+                ControlPointSprite grip = GameObject.Find("UI Root HomeStraight Create/RootContainer/ControlPoint").GetComponent<ControlPointSprite>();
+                Point before = new Point(grip.GetMapX(), grip.GetMapY());
+                Drag(game, At(grip), At(grip) + new Vector2(60, 40));
+                Point placed = new Point(grip.GetMapX(), grip.GetMapY());
+                Assert.True(placed.subtract(before).length() > 10);
+                double width = StaticObj.m_rail.railDetail.maxWidth;
+                game.Run("click HomeCreate Complete", "slide 1 /UI Root HomeStraight Create/RootContainer/WidthWindow/Control - Colored Slider",
+                    "click HomeCreate WidthOK", "frames 3");
+                Assert.Contains("root UI Root Layout", game.Show());
+                Assert.Equal(1, Path.m_numSegment);
+                Segment home = Path.GetSegment(0).Value;
+                Assert.Equal(placed.x, (home.beginPos.x + home.endPos.x) / 2, 3);
+                Assert.Equal(placed.y, (home.beginPos.y + home.endPos.y) / 2, 3);
+                Assert.Equal(width, StaticObj.TrackWidth_AB, 3);
+            }
+        }
+        finally { StaticObj.m_isCourseCreate = false; }
+    }
+
+    [Fact]
     public void TheAddPinLaysACurveThenAStraight()
     {
         using (var game = Layout())
