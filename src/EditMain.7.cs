@@ -263,62 +263,33 @@ public partial class EditMain : MonoBehaviour
     // ============================
     private void OnPressHomeStraightCreate(bool isPressed)
     {
-        if (isPressed)
+        // 制御点をつかんだら移動・回転、それ以外は選択シーンと同じ地図のスクロールと拡大縮小
+        if (isPressed && m_homeTouchFirst == -1000 && (UICamera.currentTouchID == -1 || UICamera.currentTouchID == 0)
+            && HomeCreateScript && HomeCreateScript.IsTouched())
         {
-            if (m_homeTouchFirst == -1000)
-            {
-                if (UICamera.currentTouchID == -1 || UICamera.currentTouchID == -2 || UICamera.currentTouchID == 0)
-                {
-                    m_homeTouchFirst = UICamera.currentTouchID;
-                    // 制御点をつかんだら移動・回転、それ以外は地図のスクロール
-                    if (UICamera.currentTouchID != -2 && HomeCreateScript && HomeCreateScript.IsTouched())
-                    {
-                        m_homeCreateGrab = true;
-                        HomeCreateScript.Selected();
-                    }
-                    else
-                    {
-                        m_map.Select1st();
-                    }
-                }
-            }
-            else if (m_homeTouchSecond == -1000 && !m_homeCreateGrab)
-            {
-                m_homeTouchSecond = UICamera.currentTouchID;
-                m_map.Select2nd();
-            }
+            m_homeTouchFirst = UICamera.currentTouchID;
+            m_homeCreateGrab = true;
+            HomeCreateScript.Selected();
         }
-        else
+        else if (!isPressed && m_homeCreateGrab && UICamera.currentTouchID == m_homeTouchFirst)
         {
-            if (UICamera.currentTouchID == m_homeTouchFirst)
+            m_homeTouchFirst = -1000;
+            m_homeCreateGrab = false;
+            // A press without a drag keeps the straight where it was.
+            if (HomeCreateScript.IsSpriteMoved)
             {
-                m_homeTouchFirst = -1000;
-                if (m_homeCreateGrab)
-                {
-                    m_homeCreateGrab = false;
-                    // A press without a drag keeps the straight where it was.
-                    if (HomeCreateScript.IsSpriteMoved)
-                    {
-                        HomeCreateScript.UpdatePos();
-                    }
-                    HomeCreateScript.Deselected();
-                    HomeCreateScript.MoveSprite();
-                }
-                else
-                {
-                    m_map.Deselect1st();
-                }
+                HomeCreateScript.UpdatePos();
             }
-            else if (UICamera.currentTouchID == m_homeTouchSecond)
-            {
-                m_homeTouchSecond = -1000;
-                m_map.Deselect2nd();
-            }
-
-            if (m_homeTouchFirst == -1000 && m_homeTouchSecond == -1000)
+            HomeCreateScript.Deselected();
+            HomeCreateScript.MoveSprite();
+            if (m_homeTouchSecond == -1000)
             {
                 StaticObj.ToNothingMode();
             }
+        }
+        else if (!m_homeCreateGrab)
+        {
+            OnPressHomeStraightSelect(isPressed);
         }
     }
 
@@ -327,22 +298,13 @@ public partial class EditMain : MonoBehaviour
     // ============================
     private void OnDragHomeStraightCreate(Vector2 delta)
     {
-        if (UICamera.currentTouchID == m_homeTouchFirst)
+        if (m_homeCreateGrab && UICamera.currentTouchID == m_homeTouchFirst)
         {
-            if (m_homeCreateGrab)
-            {
-                HomeCreateScript.Drag();
-            }
-            else
-            {
-                m_map.Drag1st();
-                MoveBG();
-            }
+            HomeCreateScript.Drag();
         }
-        else if (UICamera.currentTouchID == m_homeTouchSecond)
+        else
         {
-            m_map.Drag2nd();
-            MoveBG();
+            OnDragHomeStraightSelect(delta);
         }
     }
 

@@ -24,8 +24,6 @@ namespace jp.co.lorvaren.companionplugin
 	{
 		// The account on the phone; null = none, and the sign-in fails.
 		public static string UserName;
-		// The user cancels the account screen.
-		public static bool Cancel;
 		// The file the user picks in the image or data picker; null = the picker is closed without a pick.
 		public static string PickPath;
 
@@ -37,7 +35,6 @@ namespace jp.co.lorvaren.companionplugin
 
 		void Signin()
 		{
-			if (Cancel) { Send("SigninCanceledCallback", ""); return; }
 			if (UserName == null) { Send("SigninFailedCallback", ""); return; }
 			Console.WriteLine("[CompanionFunc] signed in as " + UserName);
 			s_result = new SigninResult { onlineID = UserName, accessToken = GameServer.IssueToken(UserName) };

@@ -56,12 +56,6 @@ public class GameServer
 		return server;
 	}
 
-	public void Stop()
-	{
-		m_listener.Close();
-		if (Current == this) Current = null;
-	}
-
 	// Sends the host of the code's server URL (CompanionPlugin.URL) to the server started last.
 	public static void MapHost()
 	{

@@ -4,7 +4,7 @@
 // touch `id` (NGUI's ids: -1 the left mouse button, 0 and up the fingers) at screen position `pos` and
 // makes it the current touch (currentTouch, currentTouchID), as NGUI does while it sends OnPress /
 // OnDrag to an object. pressed = true for the press and each move, false for the release.
-// `delta` is the move since the touch's last position while it stays pressed. `current` is the object
+// `current` is the object
 // under the touch: `target`, or fallThrough when no target is given. The host then sends the event
 // (OnPress / OnDrag) to that object itself.
 using System.Collections.Generic;
@@ -15,7 +15,6 @@ public class UICamera : MonoBehaviour
 	public class MouseOrTouch
 	{
 		public Vector2 pos;
-		public Vector2 delta;
 		public GameObject current;
 		public bool pressStarted = false;
 	}
@@ -52,7 +51,6 @@ public class UICamera : MonoBehaviour
 	static public void SetTouch (int id, Vector2 pos, bool pressed, GameObject target = null)
 	{
 		MouseOrTouch touch = GetTouch(id);
-		touch.delta = touch.pressStarted ? pos - touch.pos : Vector2.zero;
 		touch.pos = pos;
 		touch.pressStarted = pressed;
 		touch.current = target != null ? target : fallThrough;

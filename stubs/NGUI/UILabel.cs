@@ -9,6 +9,6 @@ public class UILabel : UIWidget
 	Font mTrueTypeFont = new Font();
 
 	public string text { get { return mText; } set { mText = value ?? ""; } }
-	public int fontSize { get { return mFontSize; } set { mFontSize = value; } }
-	public Font trueTypeFont { get { return mTrueTypeFont; } set { mTrueTypeFont = value; } }
+	public int fontSize { get { return mFontSize; } }
+	public Font trueTypeFont { get { return mTrueTypeFont; } }
 }

@@ -9,7 +9,7 @@ public class UIWidget : MonoBehaviour
 	int mHeight = 100;
 	int mDepth = 0;
 
-	public Color color { get { return mColor; } set { mColor = value; } }
+	public Color color { set { mColor = value; } }
 	public float alpha { get { return mColor.a; } set { mColor.a = value; } }
 	public int depth { get { return mDepth; } set { mDepth = value; } }
 	public int width { get { return mWidth; } set { mWidth = value; } }

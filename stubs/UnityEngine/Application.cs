@@ -14,7 +14,6 @@ namespace UnityEngine
 		public static RuntimePlatform platform = RuntimePlatform.Android;
 		public static string persistentDataPath = Directory.GetCurrentDirectory();
 		public static string dataPath = AppContext.BaseDirectory.TrimEnd('/', '\\');
-		public static bool isEditor { get { return false; } }
 
 		public static AsyncOperation LoadLevelAsync(string levelName) { return Player.QueueLoad(levelName, false); }
 		public static AsyncOperation LoadLevelAdditiveAsync(string levelName) { return Player.QueueLoad(levelName, true); }
@@ -27,16 +26,12 @@ namespace UnityEngine
 		internal string m_scene;
 		internal bool m_additive;
 		public bool isDone { get; internal set; }
-		public float progress { get { return isDone ? 1f : 0f; } }
-		public bool allowSceneActivation = true;
 	}
 
 	public static class Time
 	{
 		public static float deltaTime = 1f / 30f;
-		public static float time;
 		public static int frameCount;
-		public static float realtimeSinceStartup { get { return time; } }
 	}
 
 	public static class Screen
@@ -49,12 +44,8 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) { Console.WriteLine(message); }
-		public static void Log(object message, Object context) { Console.WriteLine(message); }
 		public static void LogWarning(object message) { Console.Error.WriteLine(message); }
-		public static void LogWarning(object message, Object context) { Console.Error.WriteLine(message); }
 		public static void LogError(object message) { Console.Error.WriteLine(message); }
-		public static void LogError(object message, Object context) { Console.Error.WriteLine(message); }
-		public static void LogException(Exception exception) { Console.Error.WriteLine(exception); }
 	}
 
 	// Kept as JSON (key -> [type, value]) in PlayerPrefs.json in the persistent data folder.
@@ -91,14 +82,9 @@ namespace UnityEngine
 		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue) { string v = Get(key, "int"); return v == null ? defaultValue : int.Parse(v); }
 		public static void SetInt(string key, int value) { Set(key, "int", value.ToString()); }
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
-		public static float GetFloat(string key, float defaultValue) { string v = Get(key, "float"); return v == null ? defaultValue : float.Parse(v, System.Globalization.CultureInfo.InvariantCulture); }
-		public static void SetFloat(string key, float value) { Set(key, "float", value.ToString("R", System.Globalization.CultureInfo.InvariantCulture)); }
 		public static string GetString(string key) { return GetString(key, ""); }
 		public static string GetString(string key, string defaultValue) { return Get(key, "string") ?? defaultValue; }
 		public static void SetString(string key, string value) { Set(key, "string", value); }
-		public static bool HasKey(string key) { return Prefs.ContainsKey(key); }
-		public static void DeleteKey(string key) { Prefs.Remove(key); Save(); }
 		public static void DeleteAll() { Prefs.Clear(); Save(); }
 		public static void Save()
 		{
@@ -117,7 +103,6 @@ namespace UnityEngine
 		internal static void Reset() { s_cache.Clear(); }
 
 		public static Object Load(string path) { return Load(path, null); }
-		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 		public static Object Load(string path, Type systemTypeInstance)
 		{
 			string key = path + "|" + systemTypeInstance;

@@ -58,9 +58,7 @@ namespace UnityEngine
 			}
 			return null;
 		}
-		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 
-		public static Object Instantiate(Object original) { return Clone(original); }
 		public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original); }
 
 		// Copies an object tree: new objects, components as new instances with their fields copied member-wise,
@@ -96,7 +94,7 @@ namespace UnityEngine
 		}
 	}
 
-	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
+	public enum SendMessageOptions { RequireReceiver }
 
 	public class GameObject : Object
 	{
@@ -108,12 +106,7 @@ namespace UnityEngine
 		public string tag = "Untagged";
 		public int layer;
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, false) { Register(); }
-		public GameObject(string name, params Type[] components) : this(name)
-		{
-			foreach (Type t in components) AddComponent(t);
-		}
 		internal GameObject(string name, bool asset)
 		{
 			this.name = name;
@@ -254,22 +247,8 @@ namespace UnityEngine
 				foreach (Component c in t.gameObject.m_components) if (Alive(c) && c is T found) return found;
 			return GetComponent<T>();
 		}
-		public T GetComponentInChildren<T>()
-		{
-			foreach (GameObject go in Tree())
-				if (go.activeInHierarchy)
-					foreach (Component c in go.m_components) if (Alive(c) && c is T found) return found;
-			return default(T);
-		}
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
-		{
-			return Tree().Where(go => includeInactive || go.activeInHierarchy).SelectMany(go => go.m_components)
-				.Where(c => Alive(c) && c is T).Cast<T>().ToArray();
-		}
 
-		public void SendMessage(string methodName) { Send(methodName, null, false, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, object value) { Send(methodName, value, true, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options) { Send(methodName, value, true, options); }
 		void Send(string methodName, object value, bool withArg, SendMessageOptions options)
 		{
 			bool received = false;
@@ -278,8 +257,6 @@ namespace UnityEngine
 			if (!received && options == SendMessageOptions.RequireReceiver)
 				Console.Error.WriteLine("SendMessage " + methodName + " has no receiver! (" + name + ")");
 		}
-
-		public bool CompareTag(string tag) { return this.tag == tag; }
 
 		public static GameObject Find(string name) { return Player.FindPath(name); }
 		public static GameObject[] FindGameObjectsWithTag(string tag)
@@ -295,19 +272,10 @@ namespace UnityEngine
 		public GameObject gameObject { get { return m_gameObject; } }
 		public Transform transform { get { return m_gameObject.transform; } }
 		public override string name { get { return m_gameObject.name; } set { m_gameObject.name = value; } }
-		public string tag { get { return m_gameObject.tag; } set { m_gameObject.tag = value; } }
 
-		public Component GetComponent(Type type) { return m_gameObject.GetComponent(type); }
 		public T GetComponent<T>() { return m_gameObject.GetComponent<T>(); }
 		public Component GetComponent(string type) { return m_gameObject.GetComponent(type); }
 		public T[] GetComponents<T>() { return m_gameObject.GetComponents<T>(); }
-		public T GetComponentInParent<T>() { return m_gameObject.GetComponentInParent<T>(); }
-		public T GetComponentInChildren<T>() { return m_gameObject.GetComponentInChildren<T>(); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return m_gameObject.GetComponentsInChildren<T>(includeInactive); }
-		public void SendMessage(string methodName) { m_gameObject.SendMessage(methodName); }
-		public void SendMessage(string methodName, object value) { m_gameObject.SendMessage(methodName, value); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options) { m_gameObject.SendMessage(methodName, value, options); }
-		public bool CompareTag(string tag) { return m_gameObject.tag == tag; }
 
 		internal virtual Component CloneComponent(GameObject owner)
 		{
@@ -344,7 +312,6 @@ namespace UnityEngine
 					Player.Call(mb, value ? "OnEnable" : "OnDisable");
 			}
 		}
-		public bool isActiveAndEnabled { get { return m_enabled && gameObject.activeInHierarchy; } }
 	}
 
 	public class MonoBehaviour : Behaviour
@@ -366,19 +333,6 @@ namespace UnityEngine
 		}
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return Player.StartCoroutine(this, routine); }
-		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-		public Coroutine StartCoroutine(string methodName, object value)
-		{
-			MethodInfo m = Player.FindMethod(GetType(), methodName, value != null);
-			object r = m.Invoke(this, BindingFlags.DoNotWrapExceptions, null, m.GetParameters().Length == 0 ? null : new[] { value }, null);
-			Coroutine co = StartCoroutine((IEnumerator)r);
-			co.m_method = methodName;
-			return co;
-		}
-		public void StopCoroutine(Coroutine routine) { Player.StopCoroutine(this, c => c == routine); }
-		public void StopCoroutine(IEnumerator routine) { Player.StopCoroutine(this, c => c.m_routine == routine); }
-		public void StopCoroutine(string methodName) { Player.StopCoroutine(this, c => c.m_method == methodName); }
-		public void StopAllCoroutines() { Player.StopCoroutines(this); }
 	}
 
 	public class YieldInstruction { }
@@ -386,18 +340,9 @@ namespace UnityEngine
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal MonoBehaviour m_owner;
-		internal IEnumerator m_routine;
-		internal string m_method;
 		internal readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
 		internal object m_wait;
-		internal float m_waitUntil;
 		internal int m_waitFrame;
 		internal bool m_done;
-	}
-
-	public sealed class WaitForSeconds : YieldInstruction
-	{
-		internal float m_seconds;
-		public WaitForSeconds(float seconds) { m_seconds = seconds; }
 	}
 }

@@ -54,7 +54,6 @@ namespace UnityEngine
 			s_mainThread = Environment.CurrentManagedThreadId;
 			while (s_messages.TryDequeue(out var msg)) UnitySendMessage(msg.Item1, msg.Item2, msg.Item3);
 			Time.frameCount++;
-			Time.time += Time.deltaTime;
 			foreach (AsyncOperation op in s_pendingLoads.ToArray())
 			{
 				s_pendingLoads.Remove(op);
@@ -96,7 +95,6 @@ namespace UnityEngine
 			CurrentScene = null;
 			AdditiveScenes.Clear();
 			QuitRequested = false;
-			Time.time = 0;
 			Time.frameCount = 0;
 			Input.Reset();
 			Resources.Reset();
@@ -172,7 +170,7 @@ namespace UnityEngine
 
 		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{
-			var co = new Coroutine { m_owner = owner, m_routine = routine };
+			var co = new Coroutine { m_owner = owner };
 			co.m_stack.Push(routine);
 			s_coroutines.Add(co);
 			Step(co);
@@ -190,7 +188,6 @@ namespace UnityEngine
 		{
 			switch (co.m_wait)
 			{
-				case WaitForSeconds w: return Time.time >= co.m_waitUntil;
 				case WWW w: return w.isDone;
 				case AsyncOperation op: return op.isDone;
 				case Coroutine c: return c.m_done;
@@ -211,7 +208,6 @@ namespace UnityEngine
 				if (cur is IEnumerator nested) { co.m_stack.Push(nested); continue; }
 				co.m_wait = cur;
 				co.m_waitFrame = Time.frameCount;
-				if (cur is WaitForSeconds w) co.m_waitUntil = Time.time + w.m_seconds;
 				return;
 			}
 			co.m_done = true;

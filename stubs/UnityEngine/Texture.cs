@@ -8,12 +8,11 @@ using System.Text;
 
 namespace UnityEngine
 {
-	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+	public enum TextureFormat { RGBA32 = 4, ARGB32 = 5 }
 
 	public class Texture : Object
 	{
 		public virtual int width { get { return 0; } }
-		public virtual int height { get { return 0; } }
 	}
 
 	// Row 0 of the pixels is the bottom row, as in Unity.
@@ -21,17 +20,16 @@ namespace UnityEngine
 	{
 		Color[] m_pixels;
 		int m_width, m_height;
-		public TextureFormat format;
 
 		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
 		{
-			m_width = width; m_height = height; this.format = format;
+			m_width = width; m_height = height;
 			m_pixels = new Color[width * height];
 		}
 
 		public override int width { get { return m_width; } }
-		public override int height { get { return m_height; } }
+		public int height { get { return m_height; } }
 
 		public Color GetPixel(int x, int y)
 		{
@@ -54,7 +52,6 @@ namespace UnityEngine
 			return Color.Lerp(bottom, top, ty);
 		}
 		public void Apply() { }
-		public void Apply(bool updateMipmaps) { }
 		public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
 
 		public bool LoadImage(byte[] data)
@@ -125,9 +122,7 @@ namespace UnityEngine
 		public int[] triangles
 		{
 			get { return m_triangles.SelectMany(t => t).ToArray(); }
-			set { m_triangles = new List<int[]> { value }; }
 		}
-		public int[] GetTriangles(int submesh) { return m_triangles[submesh]; }
 		public void SetTriangles(int[] triangles, int submesh)
 		{
 			if (subMeshCount <= submesh) subMeshCount = submesh + 1;
@@ -156,16 +151,13 @@ namespace UnityEngine
 	public class MeshFilter : Component
 	{
 		Mesh m_mesh;
-		public Mesh mesh { get { return m_mesh ?? (m_mesh = new Mesh()); } set { m_mesh = value; } }
-		public Mesh sharedMesh { get { return m_mesh; } set { m_mesh = value; } }
+		public Mesh mesh { get { return m_mesh ?? (m_mesh = new Mesh()); } }
 	}
 
 	public class Renderer : Component
 	{
 		Material m_material;
-		public bool enabled = true;
 		public Material material { get { return m_material ?? (m_material = new Material(Shader.Find("Diffuse"))); } set { m_material = value; } }
-		public Material sharedMaterial { get { return m_material; } set { m_material = value; } }
 	}
 
 	public class MeshRenderer : Renderer { }
@@ -185,7 +177,6 @@ namespace UnityEngine
 			info = new CharacterInfo { advance = ch < 0x2E80 ? (int)Math.Round(size * 0.55) : size };
 			return true;
 		}
-		public void RequestCharactersInTexture(string characters, int size) { }
 	}
 
 	public class TextAsset : Object

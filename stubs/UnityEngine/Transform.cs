@@ -14,24 +14,7 @@ namespace UnityEngine
 
 		public Quaternion localRotation
 		{
-			get { return Quaternion.Euler(localEulerAngles); }
 			set { localEulerAngles = value.eulerAngles; }
-		}
-
-		// World values from the local ones of this transform and its parents.
-		public Vector3 position
-		{
-			get { return m_parent == null ? localPosition : m_parent.TransformPoint(localPosition); }
-			set { localPosition = m_parent == null ? value : m_parent.InverseTransformPoint(value); }
-		}
-		public Vector3 lossyScale { get { return m_parent == null ? localScale : Vector3.Scale(m_parent.lossyScale, localScale); } }
-		public Quaternion rotation { get { return m_parent == null ? localRotation : m_parent.rotation * localRotation; } }
-		public Vector3 TransformPoint(Vector3 p) { return position + rotation * Vector3.Scale(lossyScale, p); }
-		public Vector3 InverseTransformPoint(Vector3 p)
-		{
-			Vector3 v = Quaternion.Inverse(rotation) * (p - position);
-			Vector3 s = lossyScale;
-			return new Vector3(s.x == 0 ? 0 : v.x / s.x, s.y == 0 ? 0 : v.y / s.y, s.z == 0 ? 0 : v.z / s.z);
 		}
 
 		public Transform parent
@@ -39,8 +22,6 @@ namespace UnityEngine
 			get { return m_parent; }
 			set { SetParentRaw(value); }
 		}
-		public void SetParent(Transform parent) { SetParentRaw(parent); }
-		public void SetParent(Transform parent, bool worldPositionStays) { SetParentRaw(parent); }
 
 		internal void SetParentRaw(Transform p)
 		{
