@@ -1,3 +1,4 @@
+using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -117,6 +118,10 @@ public class EditorTests
                 Drag(game, At(grip), At(grip) + new Vector2(60, 40));
                 Point placed = new Point(grip.GetMapX(), grip.GetMapY());
                 Assert.True(placed.subtract(before).length() > 10);
+                // The turn handle sits beside the point, along the straight (it starts heading -π/2).
+                Point handle = Point.fromPolar(MapVector2.GetSpriteHitSize(StaticObj.CONTROL_POINT_VIEW_SIZE * 72d / 100d), -Math.PI / 2);
+                Vector2 turn = At(grip) + new Vector2((float)handle.x, (float)-handle.y);
+                Drag(game, turn, turn + new Vector2(8, 3));
                 double width = StaticObj.m_rail.railDetail.maxWidth;
                 game.Run("click HomeCreate Complete", "slide 1 /UI Root HomeStraight Create/RootContainer/WidthWindow/Control - Colored Slider",
                     "click HomeCreate WidthOK", "frames 3");
@@ -125,6 +130,7 @@ public class EditorTests
                 Segment home = Path.GetSegment(0).Value;
                 Assert.Equal(placed.x, (home.beginPos.x + home.endPos.x) / 2, 3);
                 Assert.Equal(placed.y, (home.beginPos.y + home.endPos.y) / 2, 3);
+                Assert.NotEqual(-Math.PI / 2, home.beginAngle, 3);
                 Assert.Equal(width, StaticObj.TrackWidth_AB, 3);
             }
         }
