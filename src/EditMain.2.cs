@@ -32,9 +32,9 @@ public partial class EditMain : MonoBehaviour
     double l_PrevWidth;
     GameObject m_addBar;
     UIWidget m_AddCollisionBox;
-    GameObject m_menuItem;
+    GameObject m_menuItem { get { return hn; } }
     GameObject m_menuPopup;
-    GameObject mp_menuBase;
+    GameObject mp_menuBase { get { return ࠑ; } }
     GameObject m_popUpBottom;
     int m_meun_segment_id;
     int m_selectSegmentId;
@@ -996,9 +996,8 @@ public partial class EditMain : MonoBehaviour
             m_addSprite = l_AddObj.GetComponent("AddSprite") as AddSprite;
             if (m_addSprite)
             {
-                // Init puts the pin in START mode, so the line tool's mode is set again after it.
+                // Init puts the pin in START mode; ActiveLayout sets the line tool's mode.
                 m_addSprite.Init(0.0, 0.0, StaticObj.CONTROL_POINT_VIEW_SIZE, StaticObj.CONTROL_POINT_HIT_SIZE);
-                m_addSprite.ToCurveMode();
             }
             l_AddObj.SetActive(false);
         }
@@ -1023,10 +1022,8 @@ public partial class EditMain : MonoBehaviour
             m_goalArrowMarker = m_goalArrow.GetComponent("Marker") as Marker;
         }
 
-        // ポップアップメニュー (StartPopupMenu hides it afterwards)
+        // ポップアップメニュー (the menu and its container are found by StartPopupMenu)
         m_menuPopup = GameObject.Find("UI Root TrackEditor/PopupMenuPanel");
-        m_menuItem = GameObject.Find("UI Root TrackEditor/PopupMenuPanel/PopupMenu");
-        mp_menuBase = GameObject.Find("UI Root TrackEditor/PopupMenuPanel/PopupMenu/Container");
         m_popUpBottom = GameObject.Find("UI Root TrackEditor/PopupMenuPanel/PopupMenu/HitCancel");
     }
 
@@ -1296,12 +1293,6 @@ public partial class EditMain : MonoBehaviour
     /// </summary>
     private void DrawModify(bool isError)
     {
-        if (m_mesh2 == null)
-        {
-            return;
-        }
-        m_mesh2.Clear();
-
         if (isError)
         {
             m_createMesh.SetColor(HitError.color, HitError.color, HitError.color, HitError.color);
@@ -1323,25 +1314,8 @@ public partial class EditMain : MonoBehaviour
             m_createMesh.SetColor(MenuStraight.color, MenuStraightOutline.color, MenuCurve.color, MenuCurveOutline.color);
         }
 
-        // The centre line is as wide on screen as the item lines at any zoom.
-        m_createMesh.SetDrawType(16, MapVector2.GetMapLength(1.0 / MapVector2.DeviceHeight));
-
-        Vector3[] l_Vertices;
-        Color[] l_Colors;
-        int[] l_Triangles;
-        m_createMesh.GetVertices(out l_Vertices, ref StaticObj.m_modifyPath);
         // The trial path holds no home straight, so its first straight keeps its colour.
-        m_createMesh.GetColors(out l_Colors, ref StaticObj.m_modifyPath, false, true);
-        m_createMesh.GetTriangles(out l_Triangles, ref StaticObj.m_modifyPath);
-        if (l_Vertices == null || l_Colors == null || l_Triangles == null)
-        {
-            return;
-        }
-
-        m_mesh2.vertices = l_Vertices;
-        m_mesh2.colors = l_Colors;
-        m_mesh2.SetTriangles(l_Triangles, 0);
-        m_mesh2.RecalculateBounds();
+        DrawPath(m_mesh2, ref StaticObj.m_modifyPath, false, true);
     }
 
     // グリッドの描画

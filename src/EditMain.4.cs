@@ -1248,30 +1248,39 @@ public partial class EditMain : MonoBehaviour
     /// </summary>
     private void DrawCourse(bool isMap)
     {
-        if (m_mesh1 == null)
+        m_createMesh.SetColor(LayoutStraight.color, LayoutStraightOutline.color, LayoutCurve.color, LayoutCurveOutline.color);
+        DrawPath(m_mesh1, ref StaticObj.m_inputPath, isMap, false);
+    }
+
+    /// <summary>
+    /// Builds the mesh of a path in the colours last set on m_createMesh (DrawCourse, DrawModify).
+    /// </summary>
+    private void DrawPath(Mesh mesh, ref Lorvaren.PathData path, bool isMap, bool isIconCrush)
+    {
+        if (mesh == null)
         {
             return;
         }
-        m_mesh1.Clear();
+        mesh.Clear();
 
-        m_createMesh.SetColor(LayoutStraight.color, LayoutStraightOutline.color, LayoutCurve.color, LayoutCurveOutline.color);
+        // The centre line is as wide on screen as the item lines at any zoom.
         m_createMesh.SetDrawType(16, Lorvaren.MapVector2.GetMapLength(1.0 / Lorvaren.MapVector2.DeviceHeight));
 
         Vector3[] vertices;
         Color[] colors;
         int[] triangles;
-        m_createMesh.GetVertices(out vertices, ref StaticObj.m_inputPath);
-        m_createMesh.GetColors(out colors, ref StaticObj.m_inputPath, isMap);
-        m_createMesh.GetTriangles(out triangles, ref StaticObj.m_inputPath);
+        m_createMesh.GetVertices(out vertices, ref path);
+        m_createMesh.GetColors(out colors, ref path, isMap, isIconCrush);
+        m_createMesh.GetTriangles(out triangles, ref path);
         if (vertices == null || colors == null || triangles == null)
         {
             return;
         }
 
-        m_mesh1.vertices = vertices;
-        m_mesh1.colors = colors;
-        m_mesh1.SetTriangles(triangles, 0);
-        m_mesh1.RecalculateBounds();
+        mesh.vertices = vertices;
+        mesh.colors = colors;
+        mesh.SetTriangles(triangles, 0);
+        mesh.RecalculateBounds();
     }
 
     // ============================

@@ -6,10 +6,7 @@ using Lorvaren;
 
 public partial class EditMain : MonoBehaviour
 {
-    // ホームストレート選択・作成画面のタッチ(-1000:空き)
-    int m_homeTouchFirst = -1000;
-    int m_homeTouchSecond = -1000;
-    // 1本目の指がホームストレートの制御点をつかんでいる
+    // 1本目の指(m_itemCursorBeforeX)がホームストレートの制御点をつかんでいる
     bool m_homeCreateGrab;
 
     // ============================
@@ -69,8 +66,8 @@ public partial class EditMain : MonoBehaviour
         // HomeSelect.Exit and Complete act only while this flag is set.
         StaticObj.tightwinding_add_flag = true;
         Lorvaren.Map.SmoothScroll = true;
-        m_homeTouchFirst = -1000;
-        m_homeTouchSecond = -1000;
+        m_itemCursorBeforeX = -1000;
+        m_itemCursorBeforeZ = -1000;
         if (HomeSelectScript)
         {
             HomeSelectScript.UpdatePos();
@@ -83,16 +80,16 @@ public partial class EditMain : MonoBehaviour
     private void DeactiveHomeStraightSelect()
     {
         // つかんでいた地図を放す
-        if (m_homeTouchFirst != -1000)
+        if (m_itemCursorBeforeX != -1000)
         {
             m_map.Deselect1st();
         }
-        if (m_homeTouchSecond != -1000)
+        if (m_itemCursorBeforeZ != -1000)
         {
             m_map.Deselect2nd();
         }
-        m_homeTouchFirst = -1000;
-        m_homeTouchSecond = -1000;
+        m_itemCursorBeforeX = -1000;
+        m_itemCursorBeforeZ = -1000;
         StaticObj.ToNothingMode();
         if (HomeSelectScript)
         {
@@ -118,34 +115,34 @@ public partial class EditMain : MonoBehaviour
         // 地図のスクロールと拡大縮小(ホームストレートはボタンで選ぶ)
         if (isPressed)
         {
-            if (m_homeTouchFirst == -1000)
+            if (m_itemCursorBeforeX == -1000)
             {
                 if (UICamera.currentTouchID == -1 || UICamera.currentTouchID == -2 || UICamera.currentTouchID == 0)
                 {
-                    m_homeTouchFirst = UICamera.currentTouchID;
+                    m_itemCursorBeforeX = UICamera.currentTouchID;
                     m_map.Select1st();
                 }
             }
-            else if (m_homeTouchSecond == -1000)
+            else if (m_itemCursorBeforeZ == -1000)
             {
-                m_homeTouchSecond = UICamera.currentTouchID;
+                m_itemCursorBeforeZ = UICamera.currentTouchID;
                 m_map.Select2nd();
             }
         }
         else
         {
-            if (UICamera.currentTouchID == m_homeTouchFirst)
+            if (UICamera.currentTouchID == m_itemCursorBeforeX)
             {
-                m_homeTouchFirst = -1000;
+                m_itemCursorBeforeX = -1000;
                 m_map.Deselect1st();
             }
-            else if (UICamera.currentTouchID == m_homeTouchSecond)
+            else if (UICamera.currentTouchID == m_itemCursorBeforeZ)
             {
-                m_homeTouchSecond = -1000;
+                m_itemCursorBeforeZ = -1000;
                 m_map.Deselect2nd();
             }
 
-            if (m_homeTouchFirst == -1000 && m_homeTouchSecond == -1000)
+            if (m_itemCursorBeforeX == -1000 && m_itemCursorBeforeZ == -1000)
             {
                 StaticObj.ToNothingMode();
             }
@@ -157,12 +154,12 @@ public partial class EditMain : MonoBehaviour
     // ============================
     private void OnDragHomeStraightSelect(Vector2 delta)
     {
-        if (UICamera.currentTouchID == m_homeTouchFirst)
+        if (UICamera.currentTouchID == m_itemCursorBeforeX)
         {
             m_map.Drag1st();
             MoveBG();
         }
-        else if (UICamera.currentTouchID == m_homeTouchSecond)
+        else if (UICamera.currentTouchID == m_itemCursorBeforeZ)
         {
             m_map.Drag2nd();
             MoveBG();
@@ -214,8 +211,8 @@ public partial class EditMain : MonoBehaviour
         // HomeCreate.Exit and Complete act only while this flag is set.
         StaticObj.tightwinding_add_flag = true;
         Lorvaren.Map.SmoothScroll = true;
-        m_homeTouchFirst = -1000;
-        m_homeTouchSecond = -1000;
+        m_itemCursorBeforeX = -1000;
+        m_itemCursorBeforeZ = -1000;
         m_homeCreateGrab = false;
         if (HomeCreateScript)
         {
@@ -234,16 +231,16 @@ public partial class EditMain : MonoBehaviour
             HomeCreateScript.Deselected();
             HomeCreateScript.MoveSprite();
         }
-        else if (m_homeTouchFirst != -1000)
+        else if (m_itemCursorBeforeX != -1000)
         {
             m_map.Deselect1st();
         }
-        if (m_homeTouchSecond != -1000)
+        if (m_itemCursorBeforeZ != -1000)
         {
             m_map.Deselect2nd();
         }
-        m_homeTouchFirst = -1000;
-        m_homeTouchSecond = -1000;
+        m_itemCursorBeforeX = -1000;
+        m_itemCursorBeforeZ = -1000;
         m_homeCreateGrab = false;
         StaticObj.ToNothingMode();
     }
@@ -264,16 +261,16 @@ public partial class EditMain : MonoBehaviour
     private void OnPressHomeStraightCreate(bool isPressed)
     {
         // 制御点をつかんだら移動・回転、それ以外は選択シーンと同じ地図のスクロールと拡大縮小
-        if (isPressed && m_homeTouchFirst == -1000 && (UICamera.currentTouchID == -1 || UICamera.currentTouchID == 0)
+        if (isPressed && m_itemCursorBeforeX == -1000 && (UICamera.currentTouchID == -1 || UICamera.currentTouchID == 0)
             && HomeCreateScript && HomeCreateScript.IsTouched())
         {
-            m_homeTouchFirst = UICamera.currentTouchID;
+            m_itemCursorBeforeX = UICamera.currentTouchID;
             m_homeCreateGrab = true;
             HomeCreateScript.Selected();
         }
-        else if (!isPressed && m_homeCreateGrab && UICamera.currentTouchID == m_homeTouchFirst)
+        else if (!isPressed && m_homeCreateGrab && UICamera.currentTouchID == m_itemCursorBeforeX)
         {
-            m_homeTouchFirst = -1000;
+            m_itemCursorBeforeX = -1000;
             m_homeCreateGrab = false;
             // A press without a drag keeps the straight where it was.
             if (HomeCreateScript.IsSpriteMoved)
@@ -282,7 +279,7 @@ public partial class EditMain : MonoBehaviour
             }
             HomeCreateScript.Deselected();
             HomeCreateScript.MoveSprite();
-            if (m_homeTouchSecond == -1000)
+            if (m_itemCursorBeforeZ == -1000)
             {
                 StaticObj.ToNothingMode();
             }
@@ -298,7 +295,7 @@ public partial class EditMain : MonoBehaviour
     // ============================
     private void OnDragHomeStraightCreate(Vector2 delta)
     {
-        if (m_homeCreateGrab && UICamera.currentTouchID == m_homeTouchFirst)
+        if (m_homeCreateGrab && UICamera.currentTouchID == m_itemCursorBeforeX)
         {
             HomeCreateScript.Drag();
         }
@@ -312,8 +309,8 @@ public partial class EditMain : MonoBehaviour
     public void InitHomeStraightCreate()
     {
         m_map.Clear();
-        m_homeTouchFirst = -1000;
-        m_homeTouchSecond = -1000;
+        m_itemCursorBeforeX = -1000;
+        m_itemCursorBeforeZ = -1000;
         m_homeCreateGrab = false;
         StaticObj.ToNothingMode();
     }

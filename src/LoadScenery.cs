@@ -304,6 +304,10 @@ public partial class LoadScenery
 					}
 				}
 
+				// A one-way course starts where the one-way start units end on the home straight;
+				// the part before them is the dummy (DecoManager lays it as plain rail first).
+				StaticObj.m_oneWayDummyLength = StaticObj.m_homeStraightLength - StaticObj.m_oneWayStartLength;
+
                 if(m_bSceneryJpegOpen)
                 {
 					NGUIDebug.Log("goal:" + StaticObj.m_oneWayGoalLength.ToString("F1") + "m");

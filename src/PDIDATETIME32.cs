@@ -8,11 +8,6 @@ public class PDIDATETIME32
 {
 	private uint m_raw;
 
-	public PDIDATETIME32()
-	{
-		m_raw = 0;
-	}
-
 	public void SetDateTime(DateTime dt)
 	{
 		m_raw = ((uint)(dt.Year & 0xFFF) << 20)

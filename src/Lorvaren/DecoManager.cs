@@ -150,11 +150,11 @@ namespace Lorvaren
 		{
 			AllocatedRail apr;
 
-			// 片道線路でなければ、ホームストレートの残り分を先に割り当てておく
+			// 周回線路でなければ、ホームストレートの残り分を先に割り当てておく
 			if( StaticObj.m_isLoop == false )
 			{
-				// In round-trip mode, the rest of the home straight past the one-way start is
-				// reserved first as a plain rail, so fixed start units begin after it.
+				// On a one-way course, the dummy part of the home straight before the one-way start
+				// is reserved first as a plain rail, so fixed start units begin after it.
 				double len = StaticObj.m_homeStraightLength -StaticObj.m_oneWayStartLength;
 				apr = new AllocatedRail( m_nextStartVpos, len );
 				m_nextStartVpos += len;
@@ -429,13 +429,12 @@ namespace Lorvaren
 			// スタートとゴール
 			m_nextStartVpos = 0.0;
 			m_nextGoalVpos = courseLength;
-			bool isOneWay = ( StaticObj.m_isLoop == false );
-			int groupIndex = PickRailGroup( isOneWay ? RAILGROUP_ATTR.Start : RAILGROUP_ATTR.HomeStraight );
+			int groupIndex = PickRailGroup( StaticObj.IsOneWay ? RAILGROUP_ATTR.Start : RAILGROUP_ATTR.HomeStraight );
 			if( groupIndex >= 0 )
 			{
 				AllocateFixedRailStart( (RAILGROUP_ATTR)rail.railGroups[ groupIndex ].attr, ref rail.railGroups[ groupIndex ] );
 			}
-			if( isOneWay )
+			if( StaticObj.IsOneWay )
 			{
 				groupIndex = PickRailGroup( RAILGROUP_ATTR.Goal );
 				if( groupIndex >= 0 )
