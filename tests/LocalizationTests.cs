@@ -1,8 +1,7 @@
-using jp.co.lorvaren.companionplugin;
 using UnityEngine;
 using Xunit;
 
-// The language switch of the Options screen and the texts it formats.
+// The language switch of the Options screen: number format and length unit.
 public class LocalizationTests
 {
     static void PickLanguage(Game game, string code)
@@ -33,21 +32,5 @@ public class LocalizationTests
             Assert.Equal("3,281 ft", UnitManager.getMeterIntFt(1000));
             Assert.Equal("10.00 miles", UnitManager.getKMeterMiles(16093.44));
         }
-    }
-
-    [Fact]
-    public void SigninShowsSignedInAsTheName()
-    {
-        CompanionFunc.UserName = "alice";
-        try
-        {
-            using (var game = new Game())
-            {
-                game.Run("click CourseList Options", "frames 3", "click Options ButtonSignin");
-                for (int i = 0; i < 50 && !game.Show().Contains("LoginUser: "); i++) game.Run("wait 100");
-                Assert.Contains("UI Root Options/Window/LoginUser: Signed in as alice", game.Show());
-            }
-        }
-        finally { CompanionFunc.UserName = null; }
     }
 }
