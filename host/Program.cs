@@ -164,14 +164,14 @@ public static class Host
 
     // `click Script[#n] Method [arg]`: calls a method of the n-th live script of that type, as an
     // NGUI button's notify target does.
-    public static object Click(string script, string method, string arg)
+    public static void Click(string script, string method, string arg)
     {
         string[] s = script.Split('#');
         MonoBehaviour target = Scripts(s[0]).ElementAt(s.Length > 1 ? int.Parse(s[1]) : 0);
         MethodInfo m = target.GetType().GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static)
             .First(x => x.Name == method && x.GetParameters().Length == (arg == null ? 0 : 1));
         object[] args = arg == null ? new object[0] : new[] { Convert(arg, m.GetParameters()[0].ParameterType) };
-        return m.Invoke(m.IsStatic ? null : target, args);
+        m.Invoke(m.IsStatic ? null : target, args);
     }
 
     static object Convert(string arg, Type type)

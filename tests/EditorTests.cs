@@ -1,36 +1,16 @@
 using System;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using Lorvaren;
 using UnityEngine;
 using Xunit;
+using static Editing;
 
 // The track editor, driven as a user does: touches on EditMain (UICamera.fallThrough), the buttons'
 // handlers and the dialogs' buttons.
 public class EditorTests
 {
-    // A new course on scenery 1, the first home straight at the offered width, the map guide closed.
-    static Game Layout()
-    {
-        return new Game().Run("click CourseList NewCourse", "frames 3", "click ScenerySelectMain SelectScenery1", "frames 5",
-            "click HomeSelect Selected 0", "click HomeSelect WidthOK", "frames 3", "tap /UI Root MapGuide/Container/Footer/Button", "frames 2");
-    }
-
     static PathData Path { get { return StaticObj.m_inputPath; } }
-
-    static Vector2 Dev(double x, double y)
-    {
-        var v = new MapVector2();
-        v.SetMapPos(x, y);
-        return new Vector2((float)v.DeviceX, (float)v.DeviceY);
-    }
-
-    static string P(Vector2 v) { return v.x.ToString(CultureInfo.InvariantCulture) + " " + v.y.ToString(CultureInfo.InvariantCulture); }
-
-    static Vector2 At(SpriteBase s) { return new Vector2((float)s.GetDeviceX(), (float)s.GetDeviceY()); }
-
-    static Vector2 Pin() { return At(GameObject.Find("UI Root TrackEditor/RootContainer/Add").GetComponent<AddSprite>()); }
 
     static ControlPointSprite ControlPoint(int segment)
     {
@@ -41,28 +21,6 @@ public class EditorTests
 
     // The texts of the open popup menu's cells.
     static string[] Menu() { return Host.Scripts("SprCell").Select(c => c.transform.FindChild("Label").GetComponent<UILabel>().text.Trim()).ToArray(); }
-
-    // One finger from a to b in four moves, then lifted (the first drag event marks where it starts).
-    static void Drag(Game game, Vector2 a, Vector2 b)
-    {
-        game.Run("press " + P(a), "drag " + P(a));
-        for (int i = 1; i <= 4; i++) game.Run("drag " + P(Vector2.Lerp(a, b, i / 4f)));
-        game.Run("release", "frames 2");
-    }
-
-    // Drags the add pin to the map point (x, y).
-    static void Add(Game game, double x, double y) { Drag(game, Pin(), Dev(x, y)); }
-
-    // Two curves, a straight and a curve round the home straight; `close` drags the pin onto the start.
-    static void Course(Game game, bool close)
-    {
-        Add(game, 350, -1350);
-        Add(game, 200, -1200);
-        game.Run("click Layout ButtonLayoutLineTool");
-        Add(game, -200, -1200);
-        Add(game, -350, -1350);
-        if (close) Add(game, -200, -1500);
-    }
 
     // Pans the map with one finger (from the screen corner farthest from the course) until the
     // map point (x, y) is near the middle of the screen.
@@ -91,7 +49,7 @@ public class EditorTests
     [Fact]
     public void HomeStraightSelectOpensTheLayoutWithTheFirstSegment()
     {
-        using (var game = Layout())
+        using (var game = new Game().Layout())
         {
             string show = game.Show();
             Assert.Contains("root UI Root Layout", show);
@@ -140,7 +98,7 @@ public class EditorTests
     [Fact]
     public void TheAddPinLaysACurveThenAStraight()
     {
-        using (var game = Layout())
+        using (var game = new Game().Layout())
         {
             double home = Path.CourseTotalLength;
             Add(game, 350, -1350);
@@ -164,7 +122,7 @@ public class EditorTests
     [Fact]
     public void AControlPointMovesAndTurns()
     {
-        using (var game = Layout())
+        using (var game = new Game().Layout())
         {
             Course(game, false);
             Point end = Path.GetSegment(4).Value.endPos;
@@ -183,7 +141,7 @@ public class EditorTests
     [Fact]
     public void TheSegmentMenuSplitsAStraight()
     {
-        using (var game = Layout())
+        using (var game = new Game().Layout())
         {
             Course(game, false);
             game.Run("press " + P(Dev(0, -1200)), "frames 31");
@@ -196,7 +154,7 @@ public class EditorTests
     [Fact]
     public void UndoBringsADeletedPointBack()
     {
-        using (var game = Layout())
+        using (var game = new Game().Layout())
         {
             Course(game, false);
             Point point = Path.GetSegment(2).Value.endPos;
@@ -216,7 +174,7 @@ public class EditorTests
     [Fact]
     public void APieceAcrossANoEntryEdgeGivesTheHitNotice()
     {
-        using (var game = Layout())
+        using (var game = new Game().Layout())
         {
             PanTo(game, 500, -1150);
             Add(game, 700, -800);
@@ -230,7 +188,7 @@ public class EditorTests
     [Fact]
     public void ALoopClosedOnTheStartIsSavedAndReopenedWithTheSameLength()
     {
-        using (var game = Layout())
+        using (var game = new Game().Layout())
         {
             Course(game, true);
             Assert.True(StaticObj.m_isLoop);
@@ -260,7 +218,7 @@ public class EditorTests
 
     static Game Decorate()
     {
-        Game game = Layout();
+        Game game = new Game().Layout();
         Course(game, true);
         return game.Run("click EditMain ButtonItem", "frames 2", "tap /UI Root MapGuide/Container/Footer/Button", "frames 2");
     }
@@ -297,7 +255,7 @@ public class EditorTests
     [Fact]
     public void PauseSavesTheCourseWithA648PixelThumbnail()
     {
-        using (var game = Layout())
+        using (var game = new Game().Layout())
         {
             Course(game, true);
             Player.Pause(true);
@@ -318,7 +276,7 @@ public class EditorTests
     [InlineData("Button_NO", 0)]
     public void LeavingWithUnsavedChangesAsksYesSavesNoDiscards(string answer, int saved)
     {
-        using (var game = Layout())
+        using (var game = new Game().Layout())
         {
             Add(game, 350, -1350);
             game.Run("frames 61", "back", "frames 1");

@@ -8,13 +8,19 @@ using Xunit;
 // The course model: scenery data, the .Meta and .Bin files, the height map.
 public class ModelTests
 {
-    // Scenery 1 loaded as the scenery select does, then a course laid as EditMain.Load lays a saved one.
+    // A scenery loaded as the scenery select does.
+    static bool Load(int index)
+    {
+        LoadScenery scenery = new LoadScenery();
+        scenery.Init(false, false);
+        return scenery.Load(index);
+    }
+
+    // Scenery 1 loaded, then a course laid as EditMain.Load lays a saved one.
     static void LayCourse()
     {
         StaticObj.Initialize();
-        LoadScenery scenery = new LoadScenery();
-        scenery.Init(false, false);
-        Assert.True(scenery.Load(1));
+        Assert.True(Load(1));
         StaticObj.m_inputPath.Clear();
         StaticObj.m_undoLayout.SetMainStraight(0, -1500, 400, -1500, false);
         StaticObj.m_undoLayout.SetStraight(600, -1500);
@@ -30,9 +36,7 @@ public class ModelTests
         using (new Game())
         {
             StaticObj.Initialize();
-            LoadScenery scenery = new LoadScenery();
-            scenery.Init(false, false);
-            Assert.True(scenery.Load(1));
+            Assert.True(Load(1));
             Assert.Equal(400.0, StaticObj.m_homeStraightLength);
             Assert.Equal(8000.0, StaticObj.m_mapWidth);
             Assert.Equal(8000.0, StaticObj.m_mapHeight);
@@ -41,9 +45,7 @@ public class ModelTests
             Assert.Equal(7, StaticObj.m_hitEdge.Count);
             Assert.Equal(33, StaticObj.m_heightMap.width);
 
-            scenery = new LoadScenery();
-            scenery.Init(false, false);
-            Assert.False(scenery.Load(9));
+            Assert.False(Load(9));
         }
     }
 

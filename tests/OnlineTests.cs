@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -7,6 +6,7 @@ using System.Text;
 using UnityEngine;
 using Xunit;
 using jp.co.lorvaren.companionplugin;
+using static Editing;
 
 // Sign-in, upload and export against the stand-in game server on loopback (jobs 13, 23, 24).
 public class OnlineTests : IDisposable
@@ -26,33 +26,10 @@ public class OnlineTests : IDisposable
         game.Dispose();
     }
 
-    static string At(double x, double y)
-    {
-        var v = new Lorvaren.MapVector2();
-        v.SetMapPos(x, y);
-        return v.DeviceX.ToString(CultureInfo.InvariantCulture) + " " + v.DeviceY.ToString(CultureInfo.InvariantCulture);
-    }
-
-    // Drags the add pin to the map point (x, y); the first drag event only takes hold.
-    void Add(double x, double y)
-    {
-        var pin = GameObject.Find("UI Root TrackEditor/RootContainer/Add").GetComponent<Lorvaren.AddSprite>();
-        string from = pin.GetDeviceX().ToString(CultureInfo.InvariantCulture) + " " + pin.GetDeviceY().ToString(CultureInfo.InvariantCulture);
-        game.Run("press " + from, "drag " + from, "drag " + At(x, y), "release", "frames 2");
-    }
-
-    // A closed course laid with the add pin round home straight 1: two curves, two straights, two curves, the last
-    // one onto the start.
+    // A closed course laid with the add pin round home straight 1, the last piece onto the start.
     void BuildLoop()
     {
-        game.Run("click CourseList NewCourse", "frames 3", "click ScenerySelectMain SelectScenery1", "frames 5",
-            "click HomeSelect Selected 0", "frames 2", "click HomeSelect WidthOK", "frames 5", "tap /UI Root MapGuide/Container/Footer/Button");
-        Add(350, -1350);
-        Add(200, -1200);
-        game.Run("click Layout ButtonLayoutLineTool");
-        Add(-200, -1200);
-        Add(-350, -1350);
-        Add(-200, -1500);
+        Course(game.Layout(), true);
         Assert.True(StaticObj.m_isLoop);
     }
 

@@ -19,12 +19,6 @@ public class PhotoTests : IDisposable
         return path;
     }
 
-    void OpenLayout()
-    {
-        game.Run("click CourseList NewCourse", "frames 3", "click ScenerySelectMain SelectScenery1", "frames 5",
-            "click HomeSelect Selected 0", "frames 2", "click HomeSelect WidthOK", "frames 5", "tap /UI Root MapGuide/Container/Footer/Button");
-    }
-
     static void AssertTrackDrawn(Texture2D texture, double scale)
     {
         Assert.True(scale > 0);
@@ -52,7 +46,7 @@ public class PhotoTests : IDisposable
     [Fact]
     public void PickedTrackBecomesTheFixedScalePictureAndOtherFilesAreRefused()
     {
-        OpenLayout();
+        game.Layout();
         game.Run("pick " + Write("track.gpx", Gpx), "click Layout ButtonLoadPath", "frames 2");
         Assert.Contains("root UI Root Photo", game.Show());
         Assert.Contains("Top/Label: " + Localization.Get("IMAGE_POSITION"), game.Show());
@@ -70,7 +64,7 @@ public class PhotoTests : IDisposable
         string png = Path.Combine(game.Data, "in", "photo.png");
         Directory.CreateDirectory(Path.GetDirectoryName(png));
         File.WriteAllBytes(png, new Texture2D(64, 48).EncodeToPNG());
-        OpenLayout();
+        game.Layout();
         game.Run("pick " + png, "click Layout ButtonLoadPhoto", "frames 2");
         Assert.Contains("root UI Root Photo", game.Show());
         // One finger moves the picture (its first step only takes hold).

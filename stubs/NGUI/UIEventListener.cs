@@ -14,9 +14,7 @@ public class UIEventListener : MonoBehaviour
 
 	static public UIEventListener Get (GameObject go)
 	{
-		UIEventListener listener = go.GetComponent<UIEventListener>();
-		if (listener == null) listener = go.AddComponent<UIEventListener>();
-		return listener;
+		return go.GetComponent<UIEventListener>();
 	}
 
 	static public void Click (GameObject go)

@@ -79,7 +79,7 @@ namespace UnityEngine
 				if (o is Component c && !(c is Transform)) RemapFields(c, map);
 			root.name = src.name + "(Clone)";
 			root.Register();
-			root.Activate(null);
+			root.Activate();
 			return original is GameObject ? root : map[original];
 		}
 
@@ -93,8 +93,6 @@ namespace UnityEngine
 						f.SetValue(c, Activator.CreateInstance(f.FieldType, list));  // each copy its own list, as Unity's serialised copy
 		}
 	}
-
-	public enum SendMessageOptions { RequireReceiver }
 
 	public class GameObject : Object
 	{
@@ -151,14 +149,13 @@ namespace UnityEngine
 				{
 					if (!(c is MonoBehaviour mb) || !Alive(mb)) continue;
 					if (now) mb.Wake();
-					else if (mb.enabled) { Player.StopCoroutines(mb); Player.Call(mb, "OnDisable"); }
-					else Player.StopCoroutines(mb);
+					else { Player.StopCoroutines(mb); if (mb.enabled) Player.Call(mb, "OnDisable"); }
 				}
 			}
 		}
 
 		// Awake/OnEnable for the scripts of this tree that are now active.
-		internal void Activate(object unused)
+		internal void Activate()
 		{
 			foreach (GameObject go in Tree())
 				if (go.activeInHierarchy)
@@ -194,15 +191,7 @@ namespace UnityEngine
 			foreach (Transform child in m_transform.m_children.ToArray()) child.gameObject.DestroyTree();
 			bool active = activeInHierarchy;
 			foreach (Component c in m_components.ToArray())
-			{
-				if (c is MonoBehaviour mb && Alive(mb))
-				{
-					Player.StopCoroutines(mb);
-					if (active && mb.enabled && mb.m_awoken) Player.Call(mb, "OnDisable");
-					if (mb.m_awoken) Player.Call(mb, "OnDestroy");
-				}
-				c.m_destroyed = true;
-			}
+				if (Alive(c)) c.Destroyed(active);
 			m_destroyed = true;
 			m_transform.SetParentRaw(null);
 			Player.s_objects.Remove(this);
@@ -248,13 +237,12 @@ namespace UnityEngine
 			return GetComponent<T>();
 		}
 
-		public void SendMessage(string methodName, object value) { Send(methodName, value, true, SendMessageOptions.RequireReceiver); }
-		void Send(string methodName, object value, bool withArg, SendMessageOptions options)
+		public void SendMessage(string methodName, object value)
 		{
 			bool received = false;
 			foreach (Component c in m_components.ToArray())
-				if (!(c is Transform) && Alive(c) && Player.Call(c, methodName, value, withArg)) received = true;
-			if (!received && options == SendMessageOptions.RequireReceiver)
+				if (!(c is Transform) && Alive(c) && Player.Call(c, methodName, value, true)) received = true;
+			if (!received)
 				Console.Error.WriteLine("SendMessage " + methodName + " has no receiver! (" + name + ")");
 		}
 
@@ -287,14 +275,20 @@ namespace UnityEngine
 
 		internal void DestroyComponent()
 		{
+			Destroyed(m_gameObject.activeInHierarchy);
+			m_gameObject.m_components.Remove(this);
+		}
+
+		// A script's coroutines stop, OnDisable if it was running (`active`: its object was), OnDestroy if it had woken.
+		internal void Destroyed(bool active)
+		{
 			if (this is MonoBehaviour mb)
 			{
 				Player.StopCoroutines(mb);
-				if (mb.enabled && mb.m_awoken && m_gameObject.activeInHierarchy) Player.Call(mb, "OnDisable");
+				if (active && mb.enabled && mb.m_awoken) Player.Call(mb, "OnDisable");
 				if (mb.m_awoken) Player.Call(mb, "OnDestroy");
 			}
 			m_destroyed = true;
-			m_gameObject.m_components.Remove(this);
 		}
 	}
 

@@ -177,12 +177,11 @@ namespace UnityEngine
 			return co;
 		}
 
-		internal static void StopCoroutine(MonoBehaviour owner, Func<Coroutine, bool> match)
+		internal static void StopCoroutines(MonoBehaviour owner)
 		{
 			foreach (Coroutine co in s_coroutines.ToArray())
-				if (co.m_owner == (object)owner && match(co)) { co.m_done = true; s_coroutines.Remove(co); }
+				if (co.m_owner == (object)owner) { co.m_done = true; s_coroutines.Remove(co); }
 		}
-		internal static void StopCoroutines(MonoBehaviour owner) { StopCoroutine(owner, c => true); }
 
 		static bool Ready(Coroutine co)
 		{
