@@ -161,7 +161,7 @@ public class Layout : MonoBehaviour
 		if(m_buttonPhoto) 
 		{
 			m_buttonPhoto.SetText( Lorvaren.StaticText.PHOTO_OFF );
-			if(StaticObj.isConvert==false) m_buttonPhoto.Off();
+			if(StaticObj.isConvert==false) m_buttonPhoto.SetInactiveBg();
 		}
 		
 		ApplyTight();

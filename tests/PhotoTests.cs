@@ -65,6 +65,7 @@ public class PhotoTests : IDisposable
         Directory.CreateDirectory(Path.GetDirectoryName(png));
         File.WriteAllBytes(png, new Texture2D(64, 48).EncodeToPNG());
         game.Layout();
+        Assert.True(GameObject.Find("UI Root Layout/RootContainer/Photo/Back").GetComponent<UIButton>().isEnabled);
         game.Run("pick " + png, "click Layout ButtonLoadPhoto", "frames 2");
         Assert.Contains("root UI Root Photo", game.Show());
         // One finger moves the picture (its first step only takes hold).

@@ -60,6 +60,12 @@ namespace Lorvaren
 			m_button.enabled = false;
 		}
 
+		public void SetInactiveBg()
+		{
+			// Only the background is shown inactive; the button stays enabled.
+			m_button.defaultColor = new UnityEngine.Color32(180, 180, 180, 120);
+		}
+
 	}
 
 
