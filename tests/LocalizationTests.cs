@@ -22,6 +22,11 @@ public class LocalizationTests
             Assert.Equal("12 345 m", UnitManager.getMeterIntFt(12345));
             Assert.Equal("12,35 km", UnitManager.getKMeterMiles(12345));
 
+            Host.Boot(game.Data);  // the choice is what the next start reads
+            Assert.Equal("FR", PlayerPrefs.GetString("Language"));
+            Assert.Equal("12 345 m", UnitManager.getMeterIntFt(12345));
+            game.Run("click CourseList Options", "frames 3");
+
             // '-' as the thousands mark means no grouping.
             PickLanguage(game, "ES");
             Assert.Equal("12345 m", UnitManager.getMeterIntFt(12345));
