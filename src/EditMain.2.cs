@@ -1124,16 +1124,6 @@ public partial class EditMain : MonoBehaviour
     // ============================
     private void UpdateLayout()
     {
-        // 起動から２秒経過で戻るボタンを有効にする
-        if (!m_over2sec)
-        {
-            m_over2secTimer += Time.deltaTime;
-            if (m_over2secTimer >= 2.0f)
-            {
-                m_over2sec = true;
-            }
-        }
-
         // The first press starts this timer; a second finger within 0.1 s turns the touch into a
         // map scroll (OnPressLayout).
         if (fTriggerResetBG >= 0.0f)

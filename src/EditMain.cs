@@ -798,6 +798,16 @@ public partial class EditMain : MonoBehaviour
             m_isEndScene2 = true;
         }
 
+        // 起動から２秒経過で戻るボタンを有効にする
+        if (!m_over2sec)
+        {
+            m_over2secTimer += Time.deltaTime;
+            if (m_over2secTimer >= 2.0f)
+            {
+                m_over2sec = true;
+            }
+        }
+
         // 呼び出し画面ごとの処理
         if (m_additiveSceneType == AdditiveSceneType.LAYOUT)
         {

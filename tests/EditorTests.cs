@@ -279,7 +279,8 @@ public class EditorTests
         using (var game = new Game().Layout())
         {
             Add(game, 350, -1350);
-            game.Run("frames 61", "back", "frames 1");
+            // Items opened before the 2 s have passed: the back key still works there.
+            game.Run("click EditMain ButtonItem", "frames 2", "tap /UI Root MapGuide/Container/Footer/Button", "frames 61", "back", "frames 1");
             Assert.Equal(Localization.Get("DIALOG_ATTENTION_SAVE"), Text("Companion Plugin/Dialog(Clone)/Dialog/Dialog/Message"));
             Assert.Empty(Directory.GetFiles(game.Data, "*.Meta"));
             game.Run("tap Companion Plugin/Dialog(Clone)/Dialog/Dialog/" + answer, "frames 5");
