@@ -734,6 +734,8 @@ public partial class EditMain : MonoBehaviour
 		UnityEngine.Random.seed = StaticObj.m_randSeed;
 		StaticObj.m_inputPath.CreateVposList ();
 		StaticObj.m_inputPath.SetCourseLength ();
+		StaticObj.m_startPos = StaticObj.m_isLoop ? StaticObj.m_loopStartOffset : StaticObj.m_oneWayDummyLength + StaticObj.m_oneWayStartOffset;
+		StaticObj.m_oneWayGoalPos = StaticObj.m_inputPath.CourseTotalLength - StaticObj.m_oneWayGoalLength + StaticObj.m_oneWayGoalOffset;
 		StaticObj.m_inputPath.CreateRailData ();
 		StaticObj.m_inputPath.InitBank ();
 		StaticObj.m_inputPath.CreateHeightList ();

@@ -44,7 +44,7 @@ public class OnlineTests : IDisposable
     static string Inflate(byte[] data)
     {
         using (var z = new ZLibStream(new MemoryStream(data), CompressionMode.Decompress))
-        using (var r = new StreamReader(z, Encoding.ASCII))
+        using (var r = new StreamReader(z, Encoding.Latin1))
             return r.ReadToEnd();
     }
 
@@ -80,13 +80,20 @@ public class OnlineTests : IDisposable
         Assert.Equal("", PlayerPrefs.GetString("Uploaded"));
     }
 
-    [Fact]
-    public void ExportWritesTheDeflatedCourseToTheTedFolder()
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void ExportWritesTheDeflatedCourseToTheTedFolder(bool loop)
     {
-        BuildLoop();
+        Course(game.Layout(), loop);
         game.Run("click EditMain Convert_n_Save");
         string ted = Directory.GetFiles(CompanionPlugin.Instance.GetDebugTedPath(), "GT6_1_*.ted").Single();
-        Assert.StartsWith("GT6TED", Inflate(File.ReadAllBytes(ted)));
+        string text = Inflate(File.ReadAllBytes(ted));
+        Assert.StartsWith("GT6TED", text);
+        // Big-endian floats: the course's length (28), the goal (60, one-way only) and the start grid (64).
+        float[] at = new[] { 28, 60, 64 }.Select(o => BitConverter.ToSingle(Encoding.Latin1.GetBytes(text.Substring(o, 4)).Reverse().ToArray(), 0)).ToArray();
+        Assert.InRange(at[2], 1, at[0]);
+        if (!loop) Assert.InRange(at[1], at[2] + 1, at[0]);
     }
 
     [Fact]
