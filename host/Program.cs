@@ -17,7 +17,7 @@ public static class Host
         { "120_ScenerySelectTest", () => { SceneryCards(); Add<ScenerySelectTestMain>("UI Root ScenerySelect"); } },
         { "130_Welcome", () => Add<Welcome>("UI Root Welcome") },
         { "131_Tutorial", () => { TutorialPages(); Add<Tutorial>("UI Root Tutorial"); } },
-        { "201_TrackEditor", () => { Add<EditMain>("EditMain"); Add<PrintNotice>("UI Root TrackEditor"); } },
+        { "201_TrackEditor", () => { Add<EditMain>("EditMain"); Add<PrintNotice>("UI Root TrackEditor"); Add<Lorvaren.ZoneMap>("UI Root TrackEditor/RootContainer/ZoneMap"); Add<Lorvaren.ZoneInfo>("UI Root TrackEditor/RootContainer/ZoneBalloon"); } },
         { "203_Layout", () => Slider(Add<Layout>("UI Root Layout").BankChanged, "/UI Root Layout/RootContainer/BankWindow/Control - Colored Slider") },
         { "204_Decorate", () => Add<Decorate>("UI Root Decorate") },
         { "206_HomeStraightSelect", () => Slider(Add<HomeSelect>("UI Root HomeStraight Select/HomeSelect").WidthChanged, "/UI Root HomeStraight Select/HomeSelect/WidthWindow/Slider") },
@@ -110,7 +110,7 @@ public static class Host
             case "quit": return false;
             case "frames": for (int i = int.Parse(w[1]); i > 0 && !Player.QuitRequested; i--) Player.Frame(); break;
             case "back": Input.SetBackKey(); Player.Frame(); break;
-            case "click": Click(w[1], w[2], w.Length > 3 ? string.Join(" ", w.Skip(3)) : null); Player.Frame(); break;
+            case "click": Touch(0, s_down[0]); Click(w[1], w[2], w.Length > 3 ? string.Join(" ", w.Skip(3)) : null); Player.Frame(); break;
             case "tap": UIEventListener.Click(GameObject.Find(string.Join(" ", w.Skip(1)))); Player.Frame(); break;
             case "press":
             case "press2":

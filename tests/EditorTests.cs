@@ -58,6 +58,9 @@ public class EditorTests
             Segment home = Path.GetSegment(0).Value;
             Assert.False(home.IsCurve);
             Assert.Equal(StaticObj.m_homeStraightLength, home.endPos.subtract(home.beginPos).length(), 3);
+            // The zone map (on at the start) toggled off and on shows scenery 1's zone.
+            game.Run("click Layout ButtonToggleZoneMap", "click Layout ButtonToggleZoneMap");
+            Assert.Contains("ZoneMap/Label0: " + StaticText.LAYOUT_ZONE_DESERT, game.Show());
         }
     }
 
@@ -233,7 +236,9 @@ public class EditorTests
             Assert.True(StaticObj.m_needSave);
 
             game.Run("click EditMain ButtonSave", "tap Companion Plugin/Dialog(Clone)/Dialog/Dialog/Button_OK");
-            Reopen(game);
+            Host.Boot(game.Data);  // a new run: Items is the first action on the reopened course
+            game.Run("click CourseList OnClickUpper UI Root CourseList/Window/Scroll View Wide/Grid/CourseFileWide(Clone)/Upper", "frames 8", "click EditMain ButtonItem", "frames 2");
+            Assert.Contains("root UI Root Decorate", game.Show());
             Assert.Single(Path.GetItemKeys());
         }
     }

@@ -7,7 +7,7 @@ namespace jp.co.lorvaren.systemplugin
 {
 	public class SystemPlugin
 	{
-		// The language the phone reports (the host may set it).
+		// The language the phone reports: English; neither the start program nor the tests change it.
 		public static string Language = "English";
 
 		public void OpenLoadingView () { Console.WriteLine("[SystemPlugin] loading view opened"); }

@@ -97,6 +97,7 @@ namespace UnityEngine
 			QuitRequested = false;
 			Time.frameCount = 0;
 			Input.Reset();
+			UICamera.currentTouch = null;
 			Resources.Reset();
 			PlayerPrefs.Reset();
 		}
