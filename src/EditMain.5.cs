@@ -453,6 +453,7 @@ public partial class EditMain : MonoBehaviour
 			}
 		} catch (Exception e) {
 			NGUIDebug.Log ("Load Error: " + e.Message);
+			return false;
 		}finally {
 			if(fs != null) {
 				fs.Close();

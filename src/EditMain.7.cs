@@ -26,6 +26,15 @@ public partial class EditMain : MonoBehaviour
     // ============================
     private void UpdateLoading()
     {
+        // A course file that Load could not read leaves no home straight to edit: the error is
+        // shown, and OK goes back to the list.
+        if (StaticObj.m_inputPath.m_numSegment == 0)
+        {
+            StaticObj.m_dialogManager.Open(DialogManager.DialogMode.OK, Localization.Get("ERROR"),
+                string.Format(Localization.Get("ERROR_UNKNOWN"), StaticObj.m_saveDataManager.GetCurrentUniqueID()), delegate(bool isOK) { Exit(true); });
+            return;
+        }
+
         // 保存されていた写真を背景に戻す
         if (strPhotoName != string.Empty && ReadTexture(strPhotoName, true))
         {

@@ -106,6 +106,21 @@ public class CourseListTests
 	}
 
 	[Fact]
+	public void ACourseWhoseFileCannotBeReadGivesAnErrorAndTheListAgain()
+	{
+		using (var game = Boot())
+		{
+			string id = SaveInEditor(game);
+			File.WriteAllText(Path.Combine(game.Data, id + ".Bin"), "not a course");
+			game.Run("tap " + Row + "/Upper", "frames 8");
+			Assert.Equal(string.Format(Localization.Get("ERROR_UNKNOWN"), id), GameObject.Find(Dialog + "Message").GetComponent<UILabel>().text);
+			game.Run("tap " + Dialog + "Button_OK", "frames 5");
+			Assert.Equal("400_CourseList", Player.CurrentScene);
+			Assert.Equal(new[] { id }, Texts(game, "FileName"));
+		}
+	}
+
+	[Fact]
 	public void RenameKeepsAValidNameAndRefusesAnEmptyOne()
 	{
 		using (var game = Boot(d => Meta(d, "a", 1, 300)))
