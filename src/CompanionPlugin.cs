@@ -631,9 +631,9 @@ public class CompanionPlugin : SingletonMonoBehaviour<CompanionPlugin>
 		
 		Hashtable table = null;
 		if (errorCode < 500 && ! string.IsNullOrEmpty(json)) {
-			table = (Hashtable)NGUIJson.jsonDecode(json);
+			table = NGUIJson.jsonDecode(json) as Hashtable;
 			//サーバーエラーは、auth_errorは何も入っていないのでそのまま、またJSONがnullの場合もそのまま
-			if (table.ContainsKey("auth_error")) {
+			if (table != null && table.ContainsKey("auth_error")) {
 				errorCode = Convert.ToInt32(table["auth_error"]);
 			}
 		}

@@ -819,6 +819,7 @@ public partial class EditMain : MonoBehaviour
                 // IDをメイン対応にする
                 StaticObj.m_idList.Add(m_selectSegmentId);
                 StaticObj.m_modifyPath.SetBySegment(l_Current);
+                l_NoticeType = StaticObj.m_modifyPath.HitCheck();
 
                 // フィニッシュ
                 if (l_NoticeType == NoticeMessage.NoticeType.EMPTY)

@@ -497,6 +497,10 @@ public partial class EditMain : MonoBehaviour
                                 {
                                     itemTrack = Lorvaren.Track.CURB;
                                 }
+                                if (m_selectItemManager.IsConnectiveDecoRailType)
+                                {
+                                    m_decoTouchInfo.ࡌ = true;
+                                }
                                 double itemLength = m_selectItemManager.GetItemLength();
                                 double magRate;
                                 bool flag2;
@@ -799,6 +803,10 @@ public partial class EditMain : MonoBehaviour
                 if (StaticObj.m_isCurbMode)
                 {
                     itemTrack = Lorvaren.Track.CURB;
+                }
+                if (m_selectItemManager.IsConnectiveDecoRailType)
+                {
+                    m_decoTouchInfo.ࡌ = true;
                 }
 
                 double itemLength = m_selectItemManager.GetItemLength();

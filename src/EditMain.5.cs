@@ -806,8 +806,11 @@ public partial class EditMain : MonoBehaviour
 						pictureTexture.LoadImage (resizedBytes);
 					}
 					else {
-						WWW imgHandle = new WWW ("file://" + pickedImage);
-						pictureTexture = imgHandle.texture;
+						// The texture is ready only once the loader is done; the loader is then released.
+						using (WWW imgHandle = new WWW ("file://" + pickedImage)) {
+							while (!imgHandle.isDone) { }
+							pictureTexture = imgHandle.texture;
+						}
 					}
 					pictureTexture.Apply(false, true);
 
