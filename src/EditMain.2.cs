@@ -403,8 +403,8 @@ public partial class EditMain : MonoBehaviour
 
         bool l_ofNormal = true;
         // Deleting a control point merges segment N with N+1 into one curve. That curve runs from
-        // N's start pose to N+1's end pose and keeps N+1's tight flag. It needs a following
-        // segment; for the last point nothing happens and the menu simply closes.
+        // N's start pose to N+1's end pose and keeps N+1's tight flag. The last point has no
+        // following segment: its segment is simply removed (CmdDelete), with no hit check.
         if (m_meun_segment_id + 1 < StaticObj.m_inputPath.m_numSegment)
         {
             Segment? l_TargetSeg_0 = StaticObj.m_inputPath.GetSegment(m_meun_segment_id);

@@ -550,7 +550,10 @@ public partial class EditMain : MonoBehaviour
 		m_mesh2.Clear();
 		ࢽ.Clear();
 		ࡏ.Clear();
+		gn.Clear();
+		ࡄ.Clear();
 		ࣁ.Clear();
+		gr.Clear();
 		gh.Clear();
 		gk.Clear();
 		ࣆ.Clear();

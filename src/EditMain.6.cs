@@ -10,7 +10,7 @@ using Lorvaren;
 public partial class EditMain : MonoBehaviour
 {
 	// Photo screen: the measure kept while the photo's own one is shown, the description object,
-	// whether the scale is fixed, the placement written by Save, and both fingers' last and
+	// whether the scale is fixed, the placement ApplyPhotoInfo puts back, and both fingers' last and
 	// current positions with their first-drag flags.
 	GameObject hg;
 	UIWidget hh;
@@ -971,6 +971,7 @@ public partial class EditMain : MonoBehaviour
 		catch( Exception e )
 		{
 			Console.WriteLine( "Exception caught. " + e.Message );
+			StaticObj.m_dialogManager.Open( DialogManager.DialogMode.OK, Localization.Get( "ERROR" ), StaticText.TED_FAILED, null );
 		}
 		finally
 		{
