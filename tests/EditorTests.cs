@@ -123,6 +123,22 @@ public class EditorTests
     }
 
     [Fact]
+    public void TheAddPinDragsOnAPathWithNoSegment()
+    {
+        using (var game = new Game().Layout())
+        {
+            // The path as the Clear button leaves it; the pin builds its preview road as it moves.
+            Path.Clear();
+            Vector2 pin = Pin();
+            game.Run("press " + P(pin), "drag " + P(pin), "drag " + P(pin + new Vector2(20, 0)), "drag " + P(pin + new Vector2(40, 0)));
+            AddSprite add = GameObject.Find("UI Root TrackEditor/RootContainer/Add").GetComponent<AddSprite>();
+            Assert.Equal(add.GetMapX(), StaticObj.m_modifyPath.GetSegment(0).Value.endPos.x, 3);
+            Assert.Equal(add.GetMapY(), StaticObj.m_modifyPath.GetSegment(0).Value.endPos.y, 3);
+            game.Run("release", "frames 2");
+        }
+    }
+
+    [Fact]
     public void AControlPointMovesAndTurns()
     {
         using (var game = new Game().Layout())

@@ -277,10 +277,14 @@ namespace Lorvaren
 			}
 
 			// 最初のSegmentの始点に近ければ、始点に吸着してループを閉じる
+			// With no segment yet there is no start to close the loop on, so the road just moves.
 			System.Nullable<Segment> first = StaticObj.m_inputPath.GetSegment(0);
-			double dx = first.Value.beginPos.x - GetMapX();
-			double dy = first.Value.beginPos.y - GetMapY();
-			double dist = System.Math.Sqrt(dx*dx + dy*dy);
+			double dist = double.MaxValue;
+			if (first.HasValue) {
+				double dx = first.Value.beginPos.x - GetMapX();
+				double dy = first.Value.beginPos.y - GetMapY();
+				dist = System.Math.Sqrt(dx*dx + dy*dy);
+			}
 			// The snap radius is 0.1 in map-length units. Inside it, a closing curve is built from
 			// the path end to the first segment's start, using that start's angle.
 			double len = MapVector2.GetMapLength(0.1); 
