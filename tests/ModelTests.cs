@@ -84,6 +84,18 @@ public class ModelTests
     }
 
     [Fact]
+    public void ACurveAlongItsChordHeadingJustUnderZeroIsAStraight()
+    {
+        // Both ends head 0 and the chord heads a rounding error below 0, i.e. just under 2π.
+        Segment seg = new Segment();
+        seg.SetCurve(400, -1500, 900, -1500.0000000001, 0, 0);
+        CurveData curve = new CurveData(1, ref seg);
+        Assert.True(curve.result);
+        Assert.True(curve.isStraight);
+        Assert.Equal(500, seg.length1, 6);
+    }
+
+    [Fact]
     public void HeightMapReadsHalfFloatSamples()
     {
         MemoryStream ms = new MemoryStream();

@@ -126,12 +126,14 @@ public class CurveData {
 		double d;
 		d=pnt1_pnt2_angle-begin_ang;
 		if(d<0) d=-d;
-		// Straight only when both end headings lie along the chord; angles near 0 and 2π are not
+		if(d>PI) d=PI2-d;
+		// Straight only when both end headings lie along the chord; angles near 0 and 2π are
 		// treated as equal.
 		if( d<EPS )
 		{
 			d=pnt1_pnt2_angle-end_ang;
 			if(d<0) d=-d;
+			if(d>PI) d=PI2-d;
 			if( d<EPS )
 			{
 				mIsStraight=true;
