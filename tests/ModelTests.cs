@@ -96,6 +96,24 @@ public class ModelTests
     }
 
     [Fact]
+    public void ASecondTransitionUnitAddsItsOwnCrowd()
+    {
+        using (new Game())
+        {
+            LayCourse();
+            // Each group of repeated units ends on a stand of 200 spectators (unit 10013, used
+            // nowhere else).
+            var stand = new XmlRail.RailGroupItem { name = "Stand", uuid = 10013 };
+            foreach (XmlRail.RailGroup g in StaticObj.m_rail.railGroups.Where(g => g.itemLoop.Length + g.itemRandom.Length > 0))
+                g.itemTransition = g.itemTransition.Append(stand).ToArray();
+            StaticObj.m_inputPath.CreateRailData();
+            Assert.True(StaticObj.m_inputPath.GetManRoadCount() >= 200);
+            Assert.Equal(0, StaticObj.m_inputPath.GetManRoadCount() % 200);
+            StaticObj.m_inputPath.Clear();
+        }
+    }
+
+    [Fact]
     public void HeightMapReadsHalfFloatSamples()
     {
         MemoryStream ms = new MemoryStream();

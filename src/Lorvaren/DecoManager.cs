@@ -351,7 +351,7 @@ namespace Lorvaren
 																ref transitionDisposition_B,
 																false );
 
-						crowdCount += railUnit.crowdCount;
+						crowdCount += StaticObj.m_rail.railUnits[ m_assetDictionary[ tr.uuid ] ].crowdCount;
 
 						m_allocatedRails.Add( apr );
 						m_allocatedStartLength += apr.length;
