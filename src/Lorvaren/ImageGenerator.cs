@@ -132,6 +132,8 @@ namespace Lorvaren
             Texture2D texture_inner = null;  // 線の中身を描くレイヤー
             Texture2D texture_outlet = new Texture2D(THUMB_WIDTH, THUMB_HEIGHT, TextureFormat.RGBA32, false);  // デザインを描くレイヤー
             Clear(ref tex, BACK_COLOR);
+            Clear(ref texture_frame, new Color32(0x00, 0x00, 0x00, 0x00));
+            Clear(ref texture_outlet, new Color32(0x00, 0x00, 0x00, 0x00));
             Draw(list, ref texture_frame, ref texture_inner, ref texture_outlet);
             Blend(ref texture_outlet, ref texture_frame);
             // The outlet layer goes onto the frame first, then the result onto the opaque
