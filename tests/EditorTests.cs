@@ -158,6 +158,24 @@ public class EditorTests
     }
 
     [Fact]
+    public void ASecondPinchZoomsOnFromTheSizeTheFirstLeft()
+    {
+        using (var game = new Game().Layout())
+        {
+            // Two fingers on the map below the course, spread apart.
+            double start = MapVector2.ViewSize;
+            game.Run("press 100 600", "press2 300 600", "drag 100 600", "drag2 300 600", "drag2 360 600", "drag2 450 600", "drag2 560 600", "release2", "release", "frames 5");
+            double zoomed = MapVector2.ViewSize;
+            Assert.True(zoomed < start);
+            // The next pinch begins at the spacing where the first one's zoom engaged.
+            game.Run("press 100 600", "press2 360 600", "drag 100 600", "drag2 360 600", "drag2 420 600");
+            Assert.Equal(zoomed, MapVector2.ViewSize, 6);
+            game.Run("drag2 460 600", "release2", "release");
+            Assert.True(MapVector2.ViewSize < zoomed);
+        }
+    }
+
+    [Fact]
     public void TheSegmentMenuSplitsAStraight()
     {
         using (var game = new Game().Layout())

@@ -426,11 +426,12 @@ namespace Lorvaren
 					tx = 1;
 				
 				// Zoom stays off until the spacing moves past zoomLenThreshold. The baseline is
-				// then retaken at the current spacing, so the ratio starts at 1 and the size does
-				// not jump.
+				// then retaken at the current spacing and view size, so the ratio starts at 1 and
+				// the size does not jump.
 				if(is_update == false && Math.Abs (pre_len - tx) > MapVector2.zoomLenThreshold)
 				{
 					pre_len = tx;
+					pre_view_s = MapVector2.ViewSize;
 					is_update = true;
 				}
 				
