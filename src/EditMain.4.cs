@@ -32,7 +32,7 @@ public partial class EditMain : MonoBehaviour
         m_decoTouchInfoBefore.SetNewInfo(false, m_selectItemManager.IsConnectiveDecoRailType, 0.0d, 0.0d, true, true);
         DecorateScript.SetVpos(m_decoTouchInfoBefore.CalcVPos());
         Lorvaren.MapVector2.SetViewPos(m_decoTouchInfoBefore.uq, m_decoTouchInfoBefore.ur);
-        Lorvaren.MapVector2.SetViewSize(500.0);
+        m_map.initViewSize(500.0);
         StaticObj.m_inputPath.CreateItemLineMesh(ref ࢽ, ref ࡏ, ref ࣆ, TrackColor.color, CenterColor.color);
         StaticObj.m_inputPath.CreateCurbLineMesh(ref gn, ref ࡄ, TrackColor.color);
         MoveBG(false);

@@ -176,6 +176,29 @@ public class EditorTests
     }
 
     [Fact]
+    public void WithSmoothZoomAPanKeepsTheViewSize()
+    {
+        Map.SmoothZoom = true;
+        try
+        {
+            using (var game = new Game().Run("click CourseList NewCourse", "frames 3", "click ScenerySelectMain SelectScenery1", "frames 5"))
+            {
+                // The home straight select screen shows the whole map; later the layout is shown
+                // at the decorate screen's size.
+                double size = MapVector2.ViewSize;
+                game.Run("press 100 600", "drag 100 600", "drag 200 600", "release", "frames 5");
+                Assert.Equal(size, MapVector2.ViewSize);
+                game.Run("click HomeSelect Selected 0", "click HomeSelect WidthOK", "frames 3", "tap /UI Root MapGuide/Container/Footer/Button", "frames 2",
+                    "click EditMain ButtonItem", "frames 2", "tap /UI Root MapGuide/Container/Footer/Button", "click EditMain ButtonLayout", "frames 3");
+                size = MapVector2.ViewSize;
+                game.Run("press 100 600", "drag 100 600", "drag 200 600", "release", "frames 5");
+                Assert.Equal(size, MapVector2.ViewSize);
+            }
+        }
+        finally { Map.SmoothZoom = false; }
+    }
+
+    [Fact]
     public void TheSegmentMenuSplitsAStraight()
     {
         using (var game = new Game().Layout())

@@ -79,7 +79,7 @@ namespace Lorvaren
 		{
 			// Start fully zoomed out, showing the whole map height and centred on the origin;
 			// limitPosition keeps the centre pinned at 0 until the view is zoomed in.
-			MapVector2.SetViewSize(StaticObj.m_mapHeight);
+			initViewSize(StaticObj.m_mapHeight);
 			MapVector2.SetViewPos(0, 0);
 		}
 		
@@ -257,7 +257,7 @@ namespace Lorvaren
 			if(size < min)
 				size = min;
 			
-			MapVector2.SetViewSize(size);
+			initViewSize(size);
 		}
 	
 		// -----------------------------------------------------------------
@@ -275,7 +275,7 @@ namespace Lorvaren
 			if(size < min)
 				size = min;
 			
-			MapVector2.SetViewSize(size);
+			initViewSize(size);
 		}
 		
 		// -----------------------------------------------------------------
