@@ -28,10 +28,10 @@ namespace Lorvaren
         /// </summary>
         public static Point? intersectLines(Point a, Point b, Point c, Point d)
         {
-            // Parallel lines make the directions' cross product zero, so its reciprocal is
-            // infinite and null is returned.
+            // Parallel or near-parallel lines make the directions' cross product (almost) zero, so
+            // its reciprocal is huge or infinite and null is returned.
             var denom = 1.0 / ((d.y - c.y) * (b.x - a.x) - (d.x - c.x) * (b.y - a.y));
-            if (Math.Abs(denom) < 0.000000001 || denom == Double.PositiveInfinity || denom == Double.NegativeInfinity)
+            if (Math.Abs(denom) > 1000000000.0 || denom == Double.PositiveInfinity || denom == Double.NegativeInfinity)
                 return null;
             // ua is the fraction along ab where cd crosses it, and it may fall outside 0..1. With
             // a=(0,0), b=(2,0), c=(1,-1) and d=(1,1), the cross product is 4 and ua=0.5, giving
