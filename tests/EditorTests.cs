@@ -123,6 +123,22 @@ public class EditorTests
     }
 
     [Fact]
+    public void TheAddPinDragsOnAPathWithNoSegment()
+    {
+        using (var game = new Game().Layout())
+        {
+            // The path as the Clear button leaves it; the pin builds its preview road as it moves.
+            Path.Clear();
+            Vector2 pin = Pin();
+            game.Run("press " + P(pin), "drag " + P(pin), "drag " + P(pin + new Vector2(20, 0)), "drag " + P(pin + new Vector2(40, 0)));
+            AddSprite add = GameObject.Find("UI Root TrackEditor/RootContainer/Add").GetComponent<AddSprite>();
+            Assert.Equal(add.GetMapX(), StaticObj.m_modifyPath.GetSegment(0).Value.endPos.x, 3);
+            Assert.Equal(add.GetMapY(), StaticObj.m_modifyPath.GetSegment(0).Value.endPos.y, 3);
+            game.Run("release", "frames 2");
+        }
+    }
+
+    [Fact]
     public void AControlPointMovesAndTurns()
     {
         using (var game = new Game().Layout())
@@ -139,6 +155,47 @@ public class EditorTests
             Drag(game, grip, grip + new Vector2(8, 3));
             Assert.NotEqual(angle, Path.GetSegment(1).Value.endAngle, 3);
         }
+    }
+
+    [Fact]
+    public void ASecondPinchZoomsOnFromTheSizeTheFirstLeft()
+    {
+        using (var game = new Game().Layout())
+        {
+            // Two fingers on the map below the course, spread apart.
+            double start = MapVector2.ViewSize;
+            game.Run("press 100 600", "press2 300 600", "drag 100 600", "drag2 300 600", "drag2 360 600", "drag2 450 600", "drag2 560 600", "release2", "release", "frames 5");
+            double zoomed = MapVector2.ViewSize;
+            Assert.True(zoomed < start);
+            // The next pinch begins at the spacing where the first one's zoom engaged.
+            game.Run("press 100 600", "press2 360 600", "drag 100 600", "drag2 360 600", "drag2 420 600");
+            Assert.Equal(zoomed, MapVector2.ViewSize, 6);
+            game.Run("drag2 460 600", "release2", "release");
+            Assert.True(MapVector2.ViewSize < zoomed);
+        }
+    }
+
+    [Fact]
+    public void WithSmoothZoomAPanKeepsTheViewSize()
+    {
+        Map.SmoothZoom = true;
+        try
+        {
+            using (var game = new Game().Run("click CourseList NewCourse", "frames 3", "click ScenerySelectMain SelectScenery1", "frames 5"))
+            {
+                // The home straight select screen shows the whole map; later the layout is shown
+                // at the decorate screen's size.
+                double size = MapVector2.ViewSize;
+                game.Run("press 100 600", "drag 100 600", "drag 200 600", "release", "frames 5");
+                Assert.Equal(size, MapVector2.ViewSize);
+                game.Run("click HomeSelect Selected 0", "click HomeSelect WidthOK", "frames 3", "tap /UI Root MapGuide/Container/Footer/Button", "frames 2",
+                    "click EditMain ButtonItem", "frames 2", "tap /UI Root MapGuide/Container/Footer/Button", "click EditMain ButtonLayout", "frames 3");
+                size = MapVector2.ViewSize;
+                game.Run("press 100 600", "drag 100 600", "drag 200 600", "release", "frames 5");
+                Assert.Equal(size, MapVector2.ViewSize);
+            }
+        }
+        finally { Map.SmoothZoom = false; }
     }
 
     [Fact]

@@ -84,6 +84,36 @@ public class ModelTests
     }
 
     [Fact]
+    public void ACurveAlongItsChordHeadingJustUnderZeroIsAStraight()
+    {
+        // Both ends head 0 and the chord heads a rounding error below 0, i.e. just under 2π.
+        Segment seg = new Segment();
+        seg.SetCurve(400, -1500, 900, -1500.0000000001, 0, 0);
+        CurveData curve = new CurveData(1, ref seg);
+        Assert.True(curve.result);
+        Assert.True(curve.isStraight);
+        Assert.Equal(500, seg.length1, 6);
+    }
+
+    [Fact]
+    public void ASecondTransitionUnitAddsItsOwnCrowd()
+    {
+        using (new Game())
+        {
+            LayCourse();
+            // Each group of repeated units ends on a stand of 200 spectators (unit 10013, used
+            // nowhere else).
+            var stand = new XmlRail.RailGroupItem { name = "Stand", uuid = 10013 };
+            foreach (XmlRail.RailGroup g in StaticObj.m_rail.railGroups.Where(g => g.itemLoop.Length + g.itemRandom.Length > 0))
+                g.itemTransition = g.itemTransition.Append(stand).ToArray();
+            StaticObj.m_inputPath.CreateRailData();
+            Assert.True(StaticObj.m_inputPath.GetManRoadCount() >= 200);
+            Assert.Equal(0, StaticObj.m_inputPath.GetManRoadCount() % 200);
+            StaticObj.m_inputPath.Clear();
+        }
+    }
+
+    [Fact]
     public void HeightMapReadsHalfFloatSamples()
     {
         MemoryStream ms = new MemoryStream();

@@ -79,7 +79,7 @@ namespace Lorvaren
 		{
 			// Start fully zoomed out, showing the whole map height and centred on the origin;
 			// limitPosition keeps the centre pinned at 0 until the view is zoomed in.
-			MapVector2.SetViewSize(StaticObj.m_mapHeight);
+			initViewSize(StaticObj.m_mapHeight);
 			MapVector2.SetViewPos(0, 0);
 		}
 		
@@ -257,7 +257,7 @@ namespace Lorvaren
 			if(size < min)
 				size = min;
 			
-			MapVector2.SetViewSize(size);
+			initViewSize(size);
 		}
 	
 		// -----------------------------------------------------------------
@@ -275,7 +275,7 @@ namespace Lorvaren
 			if(size < min)
 				size = min;
 			
-			MapVector2.SetViewSize(size);
+			initViewSize(size);
 		}
 		
 		// -----------------------------------------------------------------
@@ -426,11 +426,12 @@ namespace Lorvaren
 					tx = 1;
 				
 				// Zoom stays off until the spacing moves past zoomLenThreshold. The baseline is
-				// then retaken at the current spacing, so the ratio starts at 1 and the size does
-				// not jump.
+				// then retaken at the current spacing and view size, so the ratio starts at 1 and
+				// the size does not jump.
 				if(is_update == false && Math.Abs (pre_len - tx) > MapVector2.zoomLenThreshold)
 				{
 					pre_len = tx;
+					pre_view_s = MapVector2.ViewSize;
 					is_update = true;
 				}
 				
