@@ -48,8 +48,10 @@ public class LanguageSupport : MonoBehaviour {
 	//改行の加工を行う
 	private string ProcessWrapping( UILabel label, string text ) {
 		Font font = label.trueTypeFont;
+		// A bitmap-font label has no dynamic font to measure with, so its text is left as it is.
 		if ( font == null ) {
 			NGUIDebug.Log("Null");
+			return text;
 		}
 
 		int w = label.width;
@@ -64,6 +66,7 @@ public class LanguageSupport : MonoBehaviour {
 		for ( int i = 0; i < temp.Length; i ++ ) {
 			length = 0;
 			string s = "";
+			int lineStart = 0;
 
 			for( int j = 0; j < temp[i].Length; j ++ ) {
 				c = temp[i][j];
@@ -87,8 +90,10 @@ public class LanguageSupport : MonoBehaviour {
 					// Step back one character at a time while the break would end a line with an
 					// opening bracket, start a line with closing punctuation, or split a run of
 					// Latin characters. Characters removed here are added again by the loop
-					// because j goes down.
-					while( ( InvalidBack(c) || InvalidFront(next_c) || ( IsLatin(c) && IsLatin(next_c) ) ) ) {
+					// because j goes down. The step-back stays within the current line; when it
+					// reaches the line's first character, the line breaks where it overflowed.
+					int overflow = j;
+					while( j > lineStart && ( InvalidBack(c) || InvalidFront(next_c) || ( IsLatin(c) && IsLatin(next_c) ) ) ) {
 						s=s.Remove(s.Length-1,1);
 						j--;
 						c = temp[i][j];
@@ -99,9 +104,14 @@ public class LanguageSupport : MonoBehaviour {
 							next_c = temp[i][j+1];
 						}
 					}
+					if ( j == lineStart ) {
+						s += temp[i].Substring( j + 1, overflow - j );
+						j = overflow;
+					}
 
 					// The width count restarts at zero for the new line.
 					length = 0;
+					lineStart = j + 1;
 					s += "\n";
 				}
 			}

@@ -9,6 +9,40 @@ public class LocalizationTests
         game.Run("click Options ShowPopup", "frames 3", "click Options OnClickLanguage /UI Root Options/Popup/Grid/" + code, "frames 1");
     }
 
+    // A label of the scene with LanguageSupport: localized once, then given `text` (100 wide, font size 16).
+    static UILabel Label(Game game, string text, bool bitmapFont = false)
+    {
+        var go = new GameObject("Note");
+        go.AddComponent<UILocalize>().key = "SAVE";
+        go.AddComponent<LanguageSupport>();
+        game.Run("frames 1");
+        UILabel label = go.GetComponent<UILabel>();
+        if (bitmapFont) label.trueTypeFont = null;
+        label.text = text;
+        game.Run("frames 2");
+        return label;
+    }
+
+    [Fact]
+    public void JapaneseLinesBreakWithinTheLabelAndABitmapFontLabelIsLeftAsItIs()
+    {
+        using (var game = new Game())
+        {
+            game.Run("click CourseList Options", "frames 3");
+            PickLanguage(game, "JP");
+            // A run of Latin letters wider than the label breaks where it overflows.
+            Assert.Equal("ABCDEFGHIJ\nKLMNOPQRST\nUVWXYZ", Label(game, "ABCDEFGHIJKLMNOPQRSTUVWXYZ").text);
+            Assert.Equal("あいう\nABCDEFGHIJ\nKLMNOP", Label(game, "あいうABCDEFGHIJKLMNOP").text);
+
+            var errors = new System.IO.StringWriter();
+            System.IO.TextWriter console = System.Console.Error;
+            System.Console.SetError(errors);
+            try { Assert.Equal("あいうえおかきくけこ", Label(game, "あいうえおかきくけこ", true).text); }
+            finally { System.Console.SetError(console); }
+            Assert.Equal("", errors.ToString());
+        }
+    }
+
     [Fact]
     public void LanguageSwitchSetsNumberFormatAndLengthUnit()
     {
