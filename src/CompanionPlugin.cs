@@ -98,9 +98,10 @@ public class CompanionPlugin : SingletonMonoBehaviour<CompanionPlugin>
 	
 	private static void SigninGetResult() { 
 		using (AndroidJavaObject companionFunc = new AndroidJavaObject("jp.co.lorvaren.companionplugin.CompanionFunc")) {
-			AndroidJavaObject result = companionFunc.Call<AndroidJavaObject>("SigninGetResult");
-			m_signinResult.onlineID = result.Get<string>("onlineID");
-			m_signinResult.accessToken = result.Get<string>("accessToken");
+			using (AndroidJavaObject result = companionFunc.Call<AndroidJavaObject>("SigninGetResult")) {
+				m_signinResult.onlineID = result.Get<string>("onlineID");
+				m_signinResult.accessToken = result.Get<string>("accessToken");
+			}
 		}
 	}
 

@@ -9,10 +9,11 @@ public class CourseListPopup : MonoBehaviour {
 
 	int itemCode;
 	MetaData fileData;
+	Texture2D thumbTexture;
 
 	/// <summary>
-	/// Fills the popup with one course's details; when no thumbnail file exists the thumbnail keeps
-	/// what it last showed.
+	/// Fills the popup with one course's details; when no thumbnail file exists the thumbnail shows
+	/// none. The thumbnail loaded for the previous course is released.
 	/// </summary>
 	public void SetData(int itemCode, MetaData data) {
 		this.itemCode = itemCode;
@@ -29,7 +30,9 @@ public class CourseListPopup : MonoBehaviour {
 		dateText.text = data.m_time.ToString ("yyyy/MM/dd HH:mm");
 
 		string thumbPath = Application.persistentDataPath + "/" + data.UniqueId + EditMain.EXTENSION_THUMB;
+		Destroy (thumbTexture);
 		if (!File.Exists (thumbPath)) {
+			transform.FindChild ("Thumbnail").GetComponent<UITexture> ().material.mainTexture = null;
 			return;
 		}
 
@@ -48,6 +51,7 @@ public class CourseListPopup : MonoBehaviour {
 
 			// Writes to the shared material, so any other UITexture using it shows this thumbnail
 			// too.
+			thumbTexture = texture;
 			thumb.material.mainTexture = texture;
 		} catch (IOException e) {
 			NGUIDebug.Log (e.Message);

@@ -77,10 +77,11 @@ public class HomeCreate : MonoBehaviour
         }
 
         // Labelの親のGameObjectを先に取得。
-        var label = GameObject.Find("UI Root HomeStraight Create/RootContainer/WidthWindow/Control - Colored Slider/Label");
+        // The width window is inactive by now, so its children are found through it, not by GameObject.Find.
+        var label = m_widthWindow.transform.FindChild("Control - Colored Slider/Label").gameObject;
         // Labelを指定して、テキスト取得。
         m_widthText = label.GetComponent<UILabel>();
-        var obj = GameObject.Find("UI Root HomeStraight Create/RootContainer/WidthWindow/Control - Colored Slider");
+        var obj = m_widthWindow.transform.FindChild("Control - Colored Slider").gameObject;
         m_widthSlider = obj.GetComponent<UISliderColors>();
         // The slider starts from the last confirmed road width, not from the rail minimum.
         m_width = StaticObj.TrackWidth_AB;
@@ -104,7 +105,8 @@ public class HomeCreate : MonoBehaviour
             }
         }
 
-        var obj = GameObject.Find("UI Root TrackEditor/RootContainer/HomeStraight");
+        // EditMain hid the straight in its Awake, so it is found through its active parent.
+        var obj = GameObject.Find("UI Root TrackEditor/RootContainer").transform.FindChild("HomeStraight").gameObject;
         if (obj)
         {
             obj.SetActive(true);

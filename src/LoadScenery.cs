@@ -386,14 +386,15 @@ public partial class LoadScenery
 				reader = new BinaryReader(fs);
 			}
 			
-		 	// m_bHeightBin is only set when HeightMap.Read reports success; the reader and stream
-		 	// are not closed here.
+		 	// m_bHeightBin is only set when HeightMap.Read reports success. The reader is closed
+		 	// afterwards, and with it the stream, releasing the file.
 		 	if (StaticObj.m_heightMap.Read(reader))
 			{
 				m_bHeightBin = true;
                 if(m_bSceneryJpegOpen)
 					NGUIDebug.Log("Height:" + StaticObj.m_heightMap.minElevation.ToString("F1") + " ~ " + StaticObj.m_heightMap.maxElevation.ToString("F1"));
             }
+			reader.Close();
 
 		} catch (System.Exception e) {
       		Debug.LogError("Exception caught. " + e.Message);
