@@ -24,14 +24,17 @@ public static class Host
         { "207_HomeStraightCreate", () => Slider(Add<HomeCreate>("UI Root HomeStraight Create").WidthChanged, "/UI Root HomeStraight Create/RootContainer/WidthWindow/Control - Colored Slider") },
         { "208_Photo", () => Add<Photo>("UI Root Photo") },
         { "231_MessageBox", () => Add<MessageBox>("UI Root MessageBox") },
-        { "220_MapGuide", () => GameObject.Find("/UI Root MapGuide") },
+        { "220_MapGuide", () => GameObject.Find("/UI Root MapGuide").GetComponent<UIRoot>() },
         { "300_Options", () => { GameObject.Find("/UI Root Options/Popup/Item/Label").GetComponent<UILocalize>(); Add<Options>("UI Root Options"); } },
         { "301_License", () => Add<License>("UI Root License") },
     };
 
+    // A script on its object; a scene's "UI Root …" object also carries NGUI's UIRoot, as in the scene file.
     static T Add<T>(string path) where T : Component
     {
-        return GameObject.Find(path).GetComponent<T>();
+        GameObject go = GameObject.Find(path);
+        if (go.transform.root.name.StartsWith("UI Root")) go.transform.root.GetComponent<UIRoot>();
+        return go.GetComponent<T>();
     }
 
     // A slider the scene wires to its handler.

@@ -38,8 +38,7 @@ public class CourseList : MonoBehaviour {
 
 	private static string getSystemLanguage()
 	{
-		// Only works on Android, where the Java plugin class exists; other platforms reach this
-		// only when the "DefaultLanguage" pref is 1, which is also its default.
+		// Only works on Android, where the Java plugin class exists; Awake calls it only there.
 		using (AndroidJavaObject sysPlugin = new AndroidJavaObject("jp.co.lorvaren.systemplugin.SystemPlugin")) {
 			return sysPlugin.Call<string> ("GetSystemLanguage");
 		}
@@ -49,9 +48,9 @@ public class CourseList : MonoBehaviour {
 	void Awake () {
         StaticObj.Initialize();
 
-        // A missing "DefaultLanguage" key counts as 1, so the device language is used until the
-        // pref is set otherwise.
-        if (PlayerPrefs.GetInt("DefaultLanguage", 1) == 1)
+        // A missing "DefaultLanguage" key counts as 1, so on Android the device language is used
+        // until the pref is set otherwise; other platforms keep Localization's own language.
+        if (Application.platform == RuntimePlatform.Android && PlayerPrefs.GetInt("DefaultLanguage", 1) == 1)
         {
 		    Localization.language = getSystemLanguage();
             // The system "English" maps to the "US" localization set.

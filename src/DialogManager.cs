@@ -31,7 +31,7 @@ public class DialogManager
 		m_instance = MonoBehaviour.Instantiate(m_prefab) as GameObject;
 		// 0.0027777778 is 1/360, so a panel authored 360 units tall comes out 1 world unit tall.
 		m_instance.GetComponent<UIPanel>().transform.localScale = new Vector3(0.0027777778f, 0.0027777778f, 0.0027777778f); 
-		GameObject UIRoot = GameObject.FindObjectOfType( typeof(GameObject) ) as GameObject;
+		GameObject UIRoot = ( GameObject.FindObjectOfType( typeof(UIRoot) ) as UIRoot ).gameObject;
 		GameObject parent = UIRoot.transform.root.gameObject;
 		// SetMode must run before SetMessage, because SetMessage picks its target label from
 		// m_mode.
@@ -47,6 +47,11 @@ public class DialogManager
 			SetMode( dialogMode );
 			SetTitle( title );
 			SetMessage( message );
+			// A null func keeps the shown dialog's callback (a sign-in error over the editor's
+			// upload dialog still returns from the message box).
+			if( func != null ) {
+				SetCallback( func );
+			}
 		}
 		else {
 			Open( dialogMode, title, message, func );
@@ -90,11 +95,10 @@ public class DialogManager
 		GameObject ok = m_instance.transform.FindChild( "Dialog/Dialog/Button_OK" ).gameObject;
 		GameObject yes = m_instance.transform.FindChild( "Dialog/Dialog/Button_YES" ).gameObject;
 		GameObject no = m_instance.transform.FindChild( "Dialog/Dialog/Button_NO" ).gameObject;
-		// The handlers are added with +=, so each SetCallback on the same instance adds one more
-		// handler per button.
-		UIEventListener.Get(ok).onClick += ( g ) => { Close( Func, true ); };
-		UIEventListener.Get(yes).onClick += ( g ) => { Close( Func, true ); };
-		UIEventListener.Get(no).onClick += ( g ) => { Close( Func, false ); };
+		// The handlers are set with =, so a later SetCallback on the same instance replaces them.
+		UIEventListener.Get(ok).onClick = ( g ) => { Close( Func, true ); };
+		UIEventListener.Get(yes).onClick = ( g ) => { Close( Func, true ); };
+		UIEventListener.Get(no).onClick = ( g ) => { Close( Func, false ); };
 		m_existCallBack = !(Func == null);
 	}
 	

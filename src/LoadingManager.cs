@@ -9,14 +9,14 @@ public class LoadingManager : MonoBehaviour {
 
 	/// <summary>
 	/// m_is_opened makes extra Open or Close calls do nothing, so the native view is shown or
-	/// hidden once per pair.
+	/// hidden once per pair. Off Android there is no native view: Open does nothing, and so does Close.
 	/// </summary>
-	public LoadingManager() {
+	void Awake() {
 		m_prefab = Resources.Load("Prefabs/Loading", typeof(GameObject)) as GameObject;
 	}
 
 	public void Open() {
-		if ( m_is_opened ) {
+		if ( m_is_opened || Application.platform != RuntimePlatform.Android ) {
 			return;
 		}
 

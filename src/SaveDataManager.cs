@@ -62,6 +62,8 @@ public class SaveDataManager
     // リストを再更新する
     public void Refresh()
     {
+        // The selection is kept by its unique ID, so it follows its course to its new slot.
+        string selectedID = GetCurrentUniqueID();
         saveDatas = null;
         // The old list is dropped before the scan; slots beyond the files found stay null.
         GC.Collect();
@@ -80,6 +82,7 @@ public class SaveDataManager
             string uniqueID = filename.Replace(EditMain.EXTENSION_META, string.Empty);
             saveDatas[i] = new SaveData(uniqueID);
         }
+        saveDataSelected = Find(selectedID);
     }
 
     // 空き領域が存在するかチェック
@@ -219,6 +222,8 @@ public class SaveDataManager
 			meta.Save(ref destMetaStream);
 		} catch (IOException ioeMeta) {
 			NGUIDebug.Log(ioeMeta.Message);
+			// Without its meta file the copy is not a course, so the raw and image are not copied.
+			return false;
 		} finally {
 			if (metaStream != null) {
 				metaStream.Close();
@@ -275,18 +280,20 @@ public class SaveDataManager
 		if (-1 == index)
 			return false;
 		
-		// The first failing delete skips the remaining ones, and the method still returns true.
+		// The first failing delete skips the remaining ones, and the method then returns false.
+		bool isSuceed = true;
 		try {
 			File.Delete(saveDatas[index].metaPath);
 			File.Delete(saveDatas[index].rawPath);
 			File.Delete(saveDatas[index].imagePath);
 		} catch (IOException ioe) {
 			NGUIDebug.Log("Error: " + ioe.Message);
+			isSuceed = false;
 		}
 		
 		// ファイルリストの作り直し
 		Refresh();
-		return true;
+		return isSuceed;
 	}
 	
 	// 現在ロード・ダウンロードしているコースのユニークIDを取り出す
@@ -295,8 +302,8 @@ public class SaveDataManager
 		if (saveDataSelected == -1) {
 			return string.Empty;
 		}
-		// The index is from the last Select; a later Refresh can shift entries so it points
-		// elsewhere or at null.
+		// The index is from the last Select; Refresh moves it with its course, or to -1 once the
+		// course is gone.
 		return saveDatas[saveDataSelected].uniqueID;
 	}
 

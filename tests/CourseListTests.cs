@@ -9,7 +9,7 @@ using Xunit;
 public class CourseListTests
 {
 	const string Row = "/UI Root CourseList/Window/Scroll View Wide/Grid/CourseFileWide(Clone)";
-	const string Dialog = "/Companion Plugin/Dialog(Clone)/Dialog/Dialog/";
+	const string Dialog = "Dialog(Clone)/Dialog/Dialog/";
 
 	// Boots on a data folder made by `make`, with the first-run screens already seen.
 	static Game Boot(Action<string> make = null, bool firstRun = false)
@@ -155,13 +155,56 @@ public class CourseListTests
 	}
 
 	[Fact]
+	public void DeletingTheCourseLastOpenedLeavesNoCourseCurrent()
+	{
+		using (var game = Boot())
+		{
+			string id = SaveInEditor(game);
+			Assert.Equal(id, StaticObj.m_saveDataManager.GetCurrentUniqueID());
+			game.Run("click CourseList EnterDeleteMode", "tap " + Row + "/Upper", "click CourseList ExecuteSelection", "tap " + Dialog + "Button_YES");
+			Assert.Empty(Directory.GetFiles(game.Data, id + ".*"));
+			Assert.Equal("", StaticObj.m_saveDataManager.GetCurrentUniqueID());
+		}
+	}
+
+	[Fact]
+	public void OnADesktopTheListStartsWithItsHelpHiddenAndOpensANewCourse()
+	{
+		Application.platform = RuntimePlatform.WindowsEditor;  // no Java plug-ins there
+		try
+		{
+			using (var game = Boot())
+			{
+				Assert.False(Active("/UI Root CourseList/Window/Help"));
+				game.Run("click CourseList NewCourse", "frames 3");
+				Assert.Equal("110_ScenerySelect", Player.CurrentScene);
+			}
+		}
+		finally { Application.platform = RuntimePlatform.Android; }
+	}
+
+	[Fact]
 	public void NewCourseIsRefusedWith30SavedCourses()
 	{
 		using (var game = Boot(d => { for (int i = 0; i < 30; i++) Meta(d, "c" + i, 1, 100); }))
 		{
 			game.Run("click CourseList NewCourse", "frames 2");
 			Assert.Equal("400_CourseList", Player.CurrentScene);
-			Assert.Contains("Message: " + Localization.Get("ERROR_SAVE_MAX"), game.Show());
+			Assert.Contains("UI Root CourseList/" + Dialog + "Message: " + Localization.Get("ERROR_SAVE_MAX"), game.Show());
+		}
+	}
+
+	// No screen does it yet: a shown dialog replaced with a new callback answers to that one.
+	[Fact]
+	public void ADialogReplacedWithANewCallbackAnswersToIt()
+	{
+		using (var game = Boot())
+		{
+			string answers = "";
+			StaticObj.m_dialogManager.Open(DialogManager.DialogMode.YES_NO, "", "", yes => answers += "first ");
+			StaticObj.m_dialogManager.OpenOrReplace(DialogManager.DialogMode.OK, "", "", yes => answers += "second ");
+			game.Run("tap " + Dialog + "Button_OK");
+			Assert.Equal("second ", answers);
 		}
 	}
 

@@ -198,7 +198,7 @@ public class EditorTests
             Assert.Equal("Loop", Text("UI Root Layout/RootContainer/CourseEnd/Value"));
             Point[] points = Enumerable.Range(0, Path.m_numSegment).Select(i => Path.GetSegment(i).Value.endPos).ToArray();
             double length = Path.CourseTotalLength;
-            game.Run("click EditMain ButtonSave", "tap Companion Plugin/Dialog(Clone)/Dialog/Dialog/Button_OK");
+            game.Run("click EditMain ButtonSave", "tap UI Root TrackEditor/Dialog(Clone)/Dialog/Dialog/Button_OK");
             Assert.Single(Directory.GetFiles(game.Data, "*.Bin"));
 
             Reopen(game);
@@ -235,7 +235,7 @@ public class EditorTests
             Assert.Single(Path.GetItemKeys());
             Assert.True(StaticObj.m_needSave);
 
-            game.Run("click EditMain ButtonSave", "tap Companion Plugin/Dialog(Clone)/Dialog/Dialog/Button_OK");
+            game.Run("click EditMain ButtonSave", "tap UI Root TrackEditor/Dialog(Clone)/Dialog/Dialog/Button_OK");
             Host.Boot(game.Data);  // a new run: Items is the first action on the reopened course
             game.Run("click CourseList OnClickUpper UI Root CourseList/Window/Scroll View Wide/Grid/CourseFileWide(Clone)/Upper", "frames 8", "click EditMain ButtonItem", "frames 2");
             Assert.Contains("root UI Root Decorate", game.Show());
@@ -286,9 +286,9 @@ public class EditorTests
             Add(game, 350, -1350);
             // Items opened before the 2 s have passed: the back key still works there.
             game.Run("click EditMain ButtonItem", "frames 2", "tap /UI Root MapGuide/Container/Footer/Button", "frames 61", "back", "frames 1");
-            Assert.Equal(Localization.Get("DIALOG_ATTENTION_SAVE"), Text("Companion Plugin/Dialog(Clone)/Dialog/Dialog/Message"));
+            Assert.Equal(Localization.Get("DIALOG_ATTENTION_SAVE"), Text("UI Root TrackEditor/Dialog(Clone)/Dialog/Dialog/Message"));
             Assert.Empty(Directory.GetFiles(game.Data, "*.Meta"));
-            game.Run("tap Companion Plugin/Dialog(Clone)/Dialog/Dialog/" + answer, "frames 5");
+            game.Run("tap UI Root TrackEditor/Dialog(Clone)/Dialog/Dialog/" + answer, "frames 5");
             Assert.Contains("scene 400_CourseList", game.Show());
             Assert.Equal(saved, Directory.GetFiles(game.Data, "*.Meta").Length);
         }

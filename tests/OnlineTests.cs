@@ -11,7 +11,7 @@ using static Editing;
 // Sign-in, upload and export against the stand-in game server on loopback (jobs 13, 23, 24).
 public class OnlineTests : IDisposable
 {
-    const string Dialog = "/Companion Plugin/Dialog(Clone)/Dialog/Dialog/";
+    const string Dialog = "Dialog(Clone)/Dialog/Dialog/";
     readonly Game game = new Game();
 
     // The plug-in keeps its sign-in state in statics, as it would for the whole run of the app: start and end signed out.

@@ -73,7 +73,7 @@ public class PhotoTests : IDisposable
         Assert.Contains("root UI Root Layout", game.Show());
         Assert.Contains("Photo/Value: " + Localization.Get("HEADMENU_PHOTO_ON"), game.Show());
 
-        game.Run("click EditMain ButtonSave", "tap /Companion Plugin/Dialog(Clone)/Dialog/Dialog/Button_OK", "frames 60", "click EditMain ButtonExit", "frames 5",
+        game.Run("click EditMain ButtonSave", "tap /UI Root TrackEditor/Dialog(Clone)/Dialog/Dialog/Button_OK", "frames 60", "click EditMain ButtonExit", "frames 5",
             "tap /UI Root CourseList/Window/Scroll View Wide/Grid/CourseFileWide(Clone)/Upper", "frames 8");
         Assert.Contains("root UI Root Layout", game.Show());
         Transform photo = GameObject.Find("/UI Root TrackEditor/Panel/Container/Container").transform;

@@ -12,6 +12,8 @@ namespace UnityEngine
 
 		public AndroidJavaObject(string className, params object[] args)
 		{
+			// Off Android there is no Java VM, and the engine throws, as Unity does on a desktop or in the editor.
+			if (Application.platform != RuntimePlatform.Android) throw new Exception("JNI: no Java VM on " + Application.platform + " for " + className);
 			Type type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(className)).FirstOrDefault(t => t != null);
 			if (type == null) throw new Exception("java.lang.ClassNotFoundException: " + className);
 			m_instance = Activator.CreateInstance(type, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, args ?? new object[0], null);
