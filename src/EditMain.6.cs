@@ -647,14 +647,15 @@ public partial class EditMain : MonoBehaviour
 		Hashtable result_hash = null;
 		if( !string.IsNullOrEmpty( result_string ) )
 		{
-			result_hash = NGUIJson.jsonDecode( result_string ) as Hashtable;
-			// The result and auth_error fields are optional, and a missing field stays 0.
+			result_hash = NGUIJson.jsonDecode( result_string ) as Hashtable ?? new Hashtable();
+			// The result and auth_error fields are optional (a reply that is not a JSON object has
+			// neither), and a missing field stays 0.
 			// TOO_MANY_TRACKS takes priority over any auth error.
-			if( result_hash != null && result_hash.ContainsKey( "result" ) )
+			if( result_hash.ContainsKey( "result" ) )
 			{
 				result = Convert.ToInt32( result_hash[ "result" ] );
 			}
-			if( result_hash != null && result_hash.ContainsKey( "auth_error" ) )
+			if( result_hash.ContainsKey( "auth_error" ) )
 			{
 				auth_error = Convert.ToInt32( result_hash[ "auth_error" ] );
 			}
